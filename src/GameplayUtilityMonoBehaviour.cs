@@ -1,0 +1,26 @@
+using UnityEngine;
+using Hail;
+using Hail.UI;
+using Newtonsoft.Json;
+using BELNEZA;
+using BELNEZA.Client;
+using BELNEZA.Client.Data;
+using BELNEZA.DataModel;
+using Util = BELNEZA.Utility;
+
+
+/// <summary>
+/// Empty component that gives static helpers an object to run coroutines on.
+/// </summary>
+public class GameplayUtilityMonobehaviour : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,11 @@
+using BELNEZA.Pooling;
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour of its own; it only exists as a component.
+/// </summary>
+public class HailBot : MonoBehaviour 
+{
+
+
+}

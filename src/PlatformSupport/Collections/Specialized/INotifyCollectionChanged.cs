@@ -1,0 +1,10 @@
+namespace PlatformSupport.Collections.Specialized
+{
+    /// <summary>
+    /// Same shape as the System.Collections.Specialized interface, but a distinct type.
+    /// </summary>
+    public interface INotifyCollectionChanged
+    {
+        event NotifyCollectionChangedEventHandler CollectionChanged;
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using ProtoMode.Animation;
+
+
+public class SimpleActorController : MonoBehaviour  
+{	
+	// Use this for initialization
+	void Start () {
+	
+	}
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
