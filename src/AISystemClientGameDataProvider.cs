@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BELNEZA.Client;
-using GameplayCommon;
+using static GameplayCommon;
 
 /// <summary>
 /// Supplies the bot simulation with battle settings and card, unit, layout and program data read

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Newtonsoft.Json.Linq;
-using BELNEZA.UserManagement;
 using BELNEZA.Client.Gamedata;
 
 public class AchievementsManager : MonoBehaviour

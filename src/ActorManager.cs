@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using BELNEZA;
 using BELNEZA.Simulation;
 using BELNEZA.Client;
@@ -8,10 +9,8 @@ using System.Linq;
 using Hail.UI;
 using System;
 using BELNEZA.Telemetry;
-using JsonFx.Json;
 using UnityEngine.SceneManagement;
 using Newtonsoft.Json;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// An extension to HailManager, which knows how to add ActorController objects to the world
@@ -950,7 +949,7 @@ public class ActorManager : HailManager, IAIEventListener
             Renderer[] rends = hailActorObj.GetComponentsInChildren<Renderer>(true);
             foreach (Renderer rend in rends)
             {
-                rend.SetTeam(teamNumber);
+                MaterialOverrideMixer.SetTeam(rend, teamNumber);
             }
 
             //Change opponent tower base based on shard. Find object

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 
-using BELNEZA.Engine.Net;
 using BELNEZA.Client;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ public class AnimationEventFXTrigger : MonoBehaviour
 {
 	public ParticleSystem[] Particles;
 	public Animation[] Animations;
-	public Hail.UI.UIFXController[] FXControllers;
+	public Melreno.UI.UIFXController[] FXControllers;
 
 	public virtual void PlayParticle(int index)
 	{

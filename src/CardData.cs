@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Keystone.Gamedata;
 using BELNEZA.Simulation;
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.Globalization;
 using BELNEZA.Client.Model;
 using BELNEZA.Client;
 using BELNEZA.Events;
-using GameplayCommon;
+using static GameplayCommon;
 
 /// <summary>
 /// Card manager singleton that will manage the collection of cards that user has collected as well as decks.

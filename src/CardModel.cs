@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Keystone.Gamedata;
 
 /// <summary>
 /// Static card definition from gamedata; also usable as a consumable reward.

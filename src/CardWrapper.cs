@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Keystone.Gamedata;
 
 /// <summary>
 /// Card definitions keyed by card id, with cached id lists.

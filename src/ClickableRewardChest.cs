@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Events;
-using BELNEZA.AssetManager;
+using static BELNEZA.AssetManager;
 using BELNEZA.Keystone;
 using System;
 

@@ -1,10 +1,8 @@
 using BestHTTP;
-using BestHTTP.WebSocket;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using BELNEZA;
 using UnityEngine;
-using _3rd_party;
 
 /// <summary>
 /// Custom status codes in the 4xx range outside standard HTTP use.

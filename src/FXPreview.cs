@@ -12,7 +12,7 @@ public class FXPreview : MonoBehaviour {
 	public AnimationClip animClip;
 
 
-	public UIFXController UIFXController;
+	public Melreno.UI.UIFXController UIFXController;
 
 	/// <summary>
 	/// Drops any post-process override mixes the preview left behind, so they do not outlive it.

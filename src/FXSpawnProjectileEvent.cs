@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using HailEditor;
 using BELNEZA.Simulation;
 using BELNEZA.Keystone;
-using JsonFx.Json;
 
 /// <summary>
 /// Spawns one projectile per selected hit target when the event starts, then advances the

@@ -21,16 +21,47 @@ public class GameplayCommon {
 		SUPPORT,
 		TANK,
 		SPAWNER,
-		BUILDING
+		BUILDING,
+		offensive = OFFENSIVE,
+		invokeQuery = BUILDING // played on a place, not on a target
 	}
 
 	public enum CardTypes {
-		TROOP,
+		UNKNOWN = -1,
+		TROOP = 0,
 		BUILDING,
 		SPELL,
 		TOWER,
 		SPECIAL,
-		SPANWED
+		SPANWED,
+		double_cast = SPELL // area cards the bot aims at a group
+	}
+
+	/// <summary>
+	/// AgentData.AgentType values, compared with the int field directly.
+	/// </summary>
+	public static class AgentTypes {
+		public const int SPELL = 2;
+	}
+
+	public enum PlayerTeam {
+		A,
+		B
+	}
+
+	/// <summary>
+	/// cast is the spawn delay in ticks of a card play, as battle_spawn_delay_ticks' default.
+	/// </summary>
+	public enum TripleCode {
+		cast = 30
+	}
+
+	/// <summary>
+	/// AgentData.MoveType values the bot sorts agents by; SONGOKU (spells) are not rated.
+	/// </summary>
+	public enum UnitMoveTypes {
+		BUILDING = 0,
+		SONGOKU = 3
 	}
 
 	public enum MovementTypes {

@@ -4,9 +4,6 @@ using Hail.UI;
 using Newtonsoft.Json;
 using BELNEZA;
 using BELNEZA.Client;
-using BELNEZA.Client.Data;
-using BELNEZA.DataModel;
-using Util = BELNEZA.Utility;
 
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Hail.UI;
-using HailGame;
+using static HailGame;
 using BELNEZA.Client;
 using BELNEZA.Keystone;
 using BELNEZA.Simulation;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Hail;
-using HailGame;
+using static HailGame;
 using Hail.UI;
 using BELNEZA.Client;
 using BELNEZA.Keystone;

@@ -1,4 +1,3 @@
-using BELNEZA.Pooling;
 using UnityEngine;
 
 /// <summary>

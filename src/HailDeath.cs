@@ -1,5 +1,4 @@
-using BELNEZA.AssetManager;
-using BELNEZA.Pooling;
+using static BELNEZA.AssetManager;
 using UnityEngine;
 
 public class HailDeath : MonoBehaviour

@@ -1,9 +1,8 @@
-using HailService;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using BELNEZA;
-using BELNEZA.AssetManager;
+using static BELNEZA.AssetManager;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;
@@ -12,6 +11,7 @@ using BELNEZA.Keystone.Services;
 using BELNEZA.Simulation;
 using UI;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.SceneManagement;
 
 public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfiler
@@ -44,8 +44,8 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
     public HailBot OpponentBot { get { return _opponentBot; } }
     public HailGame.GameStates GameState { get; private set; }
     public HailGame.GameTypes GameType { get; private set; }
-    public Client.Gamedata.DataBattleMode BattleModeType { get; private set; }
-    public Client.Gamedata.BattleModesData BattleModeData { get; private set; }
+    public BELNEZA.Client.Gamedata.DataBattleMode BattleModeType { get; private set; }
+    public BELNEZA.Client.Gamedata.BattleModesData BattleModeData { get; private set; }
     public HailGame.GameResults GameResult { get; private set; }
     public bool InSuddenDeath { get; private set; }
     public string GameEndType { get; set; }
@@ -225,7 +225,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
 	    }
 
         AIEventManager.Instance.RegisterForAllEvents(this);
-        Events.GameEventsManager.Instance.RegisterListener("EMOTE_MESSAGE", OnEmote);
+        BELNEZA.Events.GameEventsManager.Instance.RegisterListener("EMOTE_MESSAGE", OnEmote);
 
         gameObject.AddComponent<HailTickManager>();
         FXManager.Instance.RegisterTickUpdate();
@@ -541,7 +541,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
             emoteInfo.EmoteId = emoteDataList[index].Id;
             emoteInfo.IsPlayer = false;
 
-            Events.GameEventsManager.Instance.BroadcastMessage("EMOTE_MESSAGE", emoteInfo);
+            BELNEZA.Events.GameEventsManager.Instance.BroadcastMessage("EMOTE_MESSAGE", emoteInfo);
         }
     }
 
@@ -908,7 +908,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
         // battle object is destroyed.
         AudioManager.Instance.UnloadAudioBank("Battle");
 
-        Events.GameEventsManager.Instance.UnregisterListener("EMOTE_MESSAGE", OnEmote);
+        BELNEZA.Events.GameEventsManager.Instance.UnregisterListener("EMOTE_MESSAGE", OnEmote);
 
         if (GameData.GameType == GameTypes.SPECTATE
             && ClientManager.Instance.SpectateService != null)
@@ -949,7 +949,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
 
         AudioManager.Instance.PlayFromAudioBank("battle_plop");
 
-        Events.GameEventsManager.Instance.BroadcastMessage("battle_card_played");
+        BELNEZA.Events.GameEventsManager.Instance.BroadcastMessage("battle_card_played");
     }
 
 
@@ -1223,7 +1223,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
             ChangeGameMode();
         }
 
-        Events.GameEventsManager.Instance.UnregisterListener("EMOTE_MESSAGE", OnEmote);
+        BELNEZA.Events.GameEventsManager.Instance.UnregisterListener("EMOTE_MESSAGE", OnEmote);
         Destroy(gameObject);
     }
 

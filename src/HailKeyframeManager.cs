@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using BELNEZA;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Loads the baked keyframe databases for units marked useBaked in the JSON config, keyed by

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Object = UnityEngine.Object;
 using System.Collections;
-using BELNEZA.DebugManger;
 using System;
-using BELNEZA.Input;
 using System.Collections.Generic;
 public class HailManager : MonoBehaviour
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using BELNEZA.Simulation;
 using System;
 using System.Linq;
-using BELNEZA.Simulation.AISystem;
+using static BELNEZA.Simulation.AISystem;
 using Newtonsoft.Json;
 
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using BELNEZA.Simulation;
 using System;
-using BELNEZA.Simulation.AISystem;
+using static BELNEZA.Simulation.AISystem;
 using Newtonsoft.Json;
 
 
@@ -66,13 +66,13 @@ public class HailMatchTester : IAIEventListener
 
         for (int i = 0; i < cardModels.Count; ++i)
         {
-            if(cardModels[i].CardType == CardModel.CardTypes.UNIT_SPAWNER &&
+            if(cardModels[i].CardType == GameplayCommon.CardTypes.TROOP &&
                 cardModels[i].AvailableDate == 0)
             {
                 cardModel = cardModels[i];
                 cardData = new CardData(cardModel, 1);
 
-                aiSys = new AISystem(_GamedataProvider);
+                aiSys = new AISystem(_GamedataProvider, false, false);
 
                 aiSys.LocalPriority = 0;
                 AIEventManager.Instance.RegisterForAllEvents(this);

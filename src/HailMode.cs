@@ -11,6 +11,7 @@ using BELNEZA.Keystone.Services;
 using BELNEZA.Keystone;
 using Newtonsoft.Json;
 using BELNEZA.Client;
+using BELNEZA;
 using Facebook.Unity;
 
 public class HailMode : GameMode

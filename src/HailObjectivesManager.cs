@@ -40,13 +40,13 @@ public class HailObjectivesManager : MonoBehaviour
 			if ( towerObj == null ) continue;
 
 			HailGameObjective tgo = towerObj.AddComponent<HailGameObjective>();
-			HailGame.PlayerTags owner = i < 3 ? HailGame.PlayerTags.Player : HailGame.PlayerTags.Opponent;
-			HailGameObjective.ObjectivePriority priority = (i % 3) == 0 ? HailGameObjective.ObjectivePriority.Primary : HailGameObjective.ObjectivePriority.Secondary;
+			HailGame.PlayerTags owner = i < 3 ? HailGame.PlayerTags.PLAYER : HailGame.PlayerTags.OPPONENT;
+			HailGameObjective.ObjectivePriority priority = (i % 3) == 0 ? HailGameObjective.ObjectivePriority.PRIMARY : HailGameObjective.ObjectivePriority.SECONDARY;
 			tgo.Init(owner, priority);
 			ActiveObjectives.Add( tgo );
 		}
 
-		EventManager.Instance.RegisterListener<GameObjectiveEvent>( OnObjectiveEvent );
+		Hail.EventManager.Instance.RegisterListener<GameObjectiveEvent>( OnObjectiveEvent );
 	}
 
 	public void OnObjectiveEvent( GameObjectiveEvent e )
@@ -59,12 +59,12 @@ public class HailObjectivesManager : MonoBehaviour
 
 				// The score goes to the objective's owner, meaning the side whose tower was
 				// completed, not the side that destroyed it.
-				if ( e.Objective.Owner == HailGame.PlayerTags.Player ) PlayerScore++;
+				if ( e.Objective.Owner == HailGame.PlayerTags.PLAYER ) PlayerScore++;
 				else OpponentScore++;
 
 				// In sandbox mode the score still counts, but the match-ending callback never
 				// fires.
-				if ( e.Objective.Priority == HailGameObjective.ObjectivePriority.Primary && HailGame.Instance.GameData.SandboxMode == false )
+				if ( e.Objective.Priority == HailGameObjective.ObjectivePriority.PRIMARY && HailGame.Instance.GameData.SandboxMode == false )
 				{
                     if( _onObjectivesComplete != null ) _onObjectivesComplete( e.Objective.Owner );
 				}
@@ -77,6 +77,6 @@ public class HailObjectivesManager : MonoBehaviour
 
 	public void OnDestroy()
 	{
-		EventManager.Instance.UnRegisterListener<GameObjectiveEvent>( OnObjectiveEvent );
+		Hail.EventManager.Instance.UnRegisterListener<GameObjectiveEvent>( OnObjectiveEvent );
 	}
 }

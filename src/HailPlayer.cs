@@ -7,6 +7,7 @@ using BELNEZA.Simulation;
 using BELNEZA.FTE;
 using Hail;
 using BELNEZA.Keystone;
+using BELNEZA;
 
 public class HailPlayer : MonoBehaviour
 {

@@ -7,11 +7,9 @@ using DebugLib;
 using BELNEZA;
 using BELNEZA.FTE;
 using BELNEZA.Simulation;
-using BELNEZA.Util;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;
-using BELNEZA.Client.Rest.Connection;
 
 /// <summary>
 /// Developer launcher: picks the level, decks, towers and specials for both sides, keeps them in

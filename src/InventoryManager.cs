@@ -6,7 +6,6 @@ using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;
 using BELNEZA.Client.Service;
-using BELNEZA.Engine;
 using BELNEZA.Events;
 using UnityEngine;
 

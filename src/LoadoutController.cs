@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using BELNEZA.Event;
-using BELNEZA.Localization;
 using Hail.UI;
 
 

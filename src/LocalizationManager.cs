@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 using System.Collections.Generic;
-using SimpleJSON;
 using TMPro;
 using BELNEZA;
 using BELNEZA.Client;
@@ -455,7 +454,7 @@ public class LocalizationManager : MonoBehaviour, ILocalizationProvider
         _dictionaries[locale] = new Dictionary<string, string>();
         if (GamedataManager.Instance != null)
         {
-            Gamedata.LocalizationWrapper loc = GamedataManager.Instance.Gamedata.Localization;
+            BELNEZA.Client.Gamedata.LocalizationWrapper loc = GamedataManager.Instance.Gamedata.Localization;
             if (locale != DEFAULT_LOCALE)
             {
                 // Non-default locales read SettingsLocalization instead of Localization.
@@ -464,7 +463,7 @@ public class LocalizationManager : MonoBehaviour, ILocalizationProvider
 
             if (loc != null)
             {
-                foreach (Gamedata.LocalizationData item in loc.Items)
+                foreach (BELNEZA.Client.Gamedata.LocalizationData item in loc.Items)
                 {
                     // Add throws on a duplicate ID in the game data.
                     _dictionaries[locale].Add(item.ID, item.Text);

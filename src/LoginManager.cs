@@ -1,8 +1,5 @@
 using UnityEngine;
 using BELNEZA.Client;
-using BELNEZA.Engine.Offline;
-using BELNEZA.Client.Asset;
-using BELNEZA.Engine;
 
 public class LoginManager : ClientListener
 {

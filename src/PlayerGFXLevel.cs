@@ -6,6 +6,12 @@ using UnityEngine;
 /// </summary>
 public class PlayerGFXLevel
 {
+	// Named levels (see GetGFXLevelFromProfile); Epic is the "Highest" profile.
+	public enum eGFXLevel
+	{
+		Epic = 4,
+	}
+
 	const string kPlayerGFXLevelSetting = "PlayerGFXLevelSetting";
 	public const int kNumPlayerGFXLevelSettings = 6;
 	

@@ -4,7 +4,6 @@ using BELNEZA.Client;
 using BELNEZA.Client.Service;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;
-using BELNEZA.Utils;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Events;

@@ -1,6 +1,4 @@
 using BELNEZA.Client;
-using BELNEZA.Client.Utilities;
-using BELNEZA.Simulation.Battle.Skill;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

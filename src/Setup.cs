@@ -5,15 +5,13 @@ using System.Collections.Generic;
 using BELNEZA;
 using BELNEZA.Keystone;
 using Hail;
-using ProtoMode;
+using static ProtoMode;
 using Helpshift;
 using OZ;
-using OZ.Gameplay;
 using Fabric.Crashlytics;
 using BELNEZA.Client;
 using UI;
 using TuneSDK;
-using FFP;
 /// <summary>
 /// Persistent boot object: it keeps itself alive across scene loads and holds the static flags that
 /// choose how the game starts.

@@ -1,6 +1,4 @@
 using System;
-using DG.Tweening;
-using DG.Tweening.Core;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ProtoMode.Animation;
 
 
 public class SimpleActorController : MonoBehaviour  

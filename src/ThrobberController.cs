@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BELNEZA.Extensions;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
 using UnityEngine;

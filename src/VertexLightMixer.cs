@@ -8,6 +8,8 @@ using UnityEngine;
 public class VertexLightMixer : Object
 {
     public string name;
+    // Pulls the result back toward the base colour: 0 applies the overrides as set, 1 ignores them.
+    public float ResetMix = 0.0f;
     private int numChannels;
     private Color[] colorOverride;
     private float[] multiplyOverride;
@@ -52,6 +54,7 @@ public class VertexLightMixer : Object
             // Time.timeScale. Half way through, overrides apply at half strength.
             rampValue = Mathf.Clamp(1.0f - ((Time.realtimeSinceStartup - rampDownStart) / rampDownTime), 0.0f, 1.0f);
         }
+        rampValue *= 1.0f - ResetMix;
 
         // Centring on 0.5 maps a colour component of 0..1 to -0.5..0.5 before multiplying.
         vector4Temp = new Vector4(baseColor.r, baseColor.g, baseColor.b, baseColor.a) - vector4Half;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
+using WindowsManager = BELNEZA.Keystone.UI.WindowsManager;
+using UILayer = BELNEZA.Keystone.UI.UILayer;
 using UnityEngine;
 
 namespace Dialogs

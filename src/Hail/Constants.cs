@@ -41,6 +41,10 @@ namespace Hail {
 		/// </summary>
 		public const string UI_LOADING_DIR = UI_DIR + "Loading/";
 		public const string GLOBAL_DIR = UI_DIR + "0.0_Global/";
+		/// <summary>
+		/// The same directory as GLOBAL_DIR, under the name the global HUD and callout code uses.
+		/// </summary>
+		public const string GlobalPath = GLOBAL_DIR;
 		public const string BATTLE_DIR = UI_DIR + "1.0_Battle/";
 		/// <summary>
 		/// Spelled out in full but equal to BATTLE_DIR + "Indicators/", so the two spellings must

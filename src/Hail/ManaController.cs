@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using BELNEZA.Event;
 using BELNEZA.Simulation;
 using Hail.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Model.Guilds;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Client;
 

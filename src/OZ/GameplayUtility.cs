@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using BELNEZA;
 using BELNEZA.Client;
-using BELNEZA.Client.Data;
 
 
 namespace OZ

@@ -1,6 +1,6 @@
 using Hail.UI;
 using BELNEZA.Client;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,6 +7,7 @@ using BELNEZA.Keystone.UI;
 
 using BELNEZA;
 using BELNEZA.Keystone;
+using Debug = UnityEngine.Debug;
 
 namespace UI
 {

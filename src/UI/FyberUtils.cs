@@ -1,20 +1,13 @@
-using JsonFx.Json;
 using UnityEngine;
 using BELNEZA;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
-using BELNEZA.Gamedata;
 using BELNEZA.Keystone;
-using BELNEZA.Networking;
 using Hail.UI;
 using BELNEZA.Events;
-using GameplayCommon;
-using Hail.Rss;
-using BELNEZA.Values;
+using static GameplayCommon;
 using FyberPlugin;
-using BELNEZA.Client.Consumables;
-using DebugLib;
-using Rss = Hail.Rss;
+using static BELNEZA.Client.Consumables;
 
 
 namespace UI {

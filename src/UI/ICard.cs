@@ -1,6 +1,6 @@
 using BELNEZA.Client.Gamedata;
 using System.Collections.Generic;
-using OZ.GameplayCommon;
+using static OZ.GameplayCommon;
 using System;
 
 namespace UI

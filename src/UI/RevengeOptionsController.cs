@@ -321,7 +321,7 @@ namespace UI
         /// </summary>
         void DisplayRevengeRequestPopup()
         {
-            RevengeRequestPopupController popup = WindowsManager.Open<RevengeRequestPopupController>("Hail/1.0_Battle/ConfirmRevengePopup", UILayer.POPUP);
+            RevengeRequestPopupController popup = Hail.UI.WindowsManager.Open<RevengeRequestPopupController>("Hail/1.0_Battle/ConfirmRevengePopup", Hail.UI.UILayer.POPUP);
             popup.Init((Action)OnAcceptRevengeClick, (Action)OnDeclineRevengeClick);
         }
 
@@ -329,7 +329,7 @@ namespace UI
         {
             CurrentState = State.DECK_SELECTION;
 
-            _confirmPopup = WindowsManager.Open<BattleConfirmPopupController>("Hail/2.0_MainHub/2.1.1_BattleConfirm", UILayer.POPUP);
+            _confirmPopup = Hail.UI.WindowsManager.Open<BattleConfirmPopupController>("Hail/2.0_MainHub/2.1.1_BattleConfirm", Hail.UI.UILayer.POPUP);
             // Both players get the same 10-second window to confirm a deck before OnFight.
             _confirmPopup.Init(TimeProvider.GetUTCTime() + 10d, (Action)OnFight);
         }

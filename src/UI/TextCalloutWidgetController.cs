@@ -100,7 +100,7 @@ namespace UI
             if (callout != null)
             {
                 // always add the callout to the OVERLAY LAYER
-                WindowsManager.AddToCanvas(callout, UILayer.OVERLAY);
+                Hail.UI.WindowsManager.AddToCanvas(callout, Hail.UI.UILayer.OVERLAY);
 
                 // Null when the prefab lacks this component, so later calls would fail.
                 TextCalloutWidgetController controller = callout.GetComponent<TextCalloutWidgetController>();
@@ -144,7 +144,7 @@ namespace UI
                 _onComplete();
             }
 
-            WindowsManager.RemoveFromCanvas(gameObject);
+            Hail.UI.WindowsManager.RemoveFromCanvas(gameObject);
 
             // Clears the shared slot even if another callout has since taken it.
             _currentCallout = null;

@@ -5,7 +5,6 @@ using System.Collections;
 using Hail.UI;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.Services;
-using BELNEZA.Keystone.Versioning;
 using UnityEngine.UI;
 
 namespace UI

@@ -1,9 +1,9 @@
-using GameplayCommon;
+using static GameplayCommon;
 
 using UnityEngine;
 
 using Hail.UI;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 
 namespace UI
 {

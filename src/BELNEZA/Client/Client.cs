@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using BestHTTP.JSON;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
 
@@ -167,7 +166,7 @@ namespace BELNEZA.Client {
             }
 
             _socket.On(message, (socket, packet, args) => {
-                ResponseDeserializer.DeserializeSocketResponse<MessageReceived<T>>((BaseResponseWrapper)null, args, (err, msg) => {
+                ResponseDeserializer.DeserializeSocketResponse<MessageReceived<T>>((RequestBuilder)null, args, (err, msg) => {
                     if(msg != null && msg.MessageId != null){
                         // Message ids are kept so a redelivered message calls the handler only
                         // once; the list is never trimmed.

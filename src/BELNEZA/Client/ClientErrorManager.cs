@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using UI;
 using UnityEngine;
 using Hail.UI;
-using Hail.UI.Controllers;
 
 namespace BELNEZA.Client
 {

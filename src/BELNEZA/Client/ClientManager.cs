@@ -11,7 +11,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
-using BybeeJson;
 using Facebook.Unity;
 using Hail;
 using Hail.UI;
@@ -23,7 +22,6 @@ using BELNEZA.Client;
 using BELNEZA.Client.Service;
 using BELNEZA.Client.Model;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.UI;
 
 using DebugLib;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using Newtonsoft.Json;
 using BELNEZA.Client.Gamedata;
+using BELNEZA.Client.Model;
 
 namespace BELNEZA.Client
 {

@@ -111,7 +111,7 @@ namespace BELNEZA.Client
 							// Parsing runs on its own thread. Errors are swallowed there, so a
 							// parse failure still completes, with the wrapper left as it was or
 							// null.
-							new Thread(delegate
+							new Thread(delegate()
 							{
 								try
 								{
@@ -218,7 +218,7 @@ namespace BELNEZA.Client
 						else
 						{
 							ClientManager.Instance.AppendLoginLog(LocalizationManager.Instance.Localize("ID_SET_1_STEP_14"));
-							new Thread(delegate
+							new Thread(delegate()
 							{
 								string text = null;
 								// The body is gunzipped when the Content-Type says gzip or the URL

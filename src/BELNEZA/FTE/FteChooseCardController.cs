@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace BELNEZA.FTE
 {
-    public class FteChooseCardController : WindowController
+    public class FteChooseCardController : Hail.UI.WindowController
     {
         [SerializeField]
         private UICharacterCardView _SelectedCardView;
@@ -98,10 +98,10 @@ namespace BELNEZA.FTE
             {
                 // The loading view blocks input until the server replies, and it is hidden on both
                 // success and error.
-                WindowsManager.ShowLoading(LoadingViewType.SERVER, true);
+                Hail.UI.WindowsManager.ShowLoading(LoadingViewType.SERVER, true);
                 ClientManager.Instance.UserSettingsService.FTEChooseCard(selectedCard.ID, (err) =>
                 {
-                    WindowsManager.HideLoading(LoadingViewType.SERVER);
+                    Hail.UI.WindowsManager.HideLoading(LoadingViewType.SERVER);
                     // On error the loading view is gone but this window stays open, so the player
                     // can confirm again.
                     if (err != null)
@@ -133,7 +133,7 @@ namespace BELNEZA.FTE
                     {
                         GameEventsManager.Instance.BroadcastMessage("fte_choose_card_reveal_complete");
                     };
-                    TreasureRevealController revealController = WindowsManager.Open<TreasureRevealController>("Hail/2.0_MainHub/2.2.2_ChestOpening", UILayer.POPUP, false);
+                    TreasureRevealController revealController = Hail.UI.WindowsManager.Open<TreasureRevealController>("Hail/2.0_MainHub/2.2.2_ChestOpening", Hail.UI.UILayer.POPUP, false);
                     revealController.Init(revealConfig);
                 });
             };
@@ -142,7 +142,7 @@ namespace BELNEZA.FTE
             {
                 Title = LocalizationProvider.Localize("ID_FTE_CHOOSEANEPIC_TITLE"),
                 Message = string.Format(LocalizationProvider.Localize("ID_FTE_CHOOSEANEPIC_BODY"), selectedCard.GetLocalizedName()),
-                UILayer = UILayer.POPUP,
+                UILayer = Hail.UI.UILayer.POPUP,
                 ButtonInfo = new List<string>()
                 {
                     LocalizationProvider.Localize("ID_BUTTON_CONFIRM")

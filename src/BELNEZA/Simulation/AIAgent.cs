@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 namespace BELNEZA.Simulation
 {
 	[System.Serializable]
-	public class AIAgent
+	public partial class AIAgent
 	{
 		public int HordeIndex;
 		

@@ -934,7 +934,7 @@ namespace BELNEZA.Simulation
             get
             {
                 // Parsed on each read; the JSON string must match a CardTypes name exactly.
-                return (int) (BELNEZA.GameplayCommon.CardTypes)System.Enum.Parse (typeof(BELNEZA.GameplayCommon.CardTypes), _cardType);
+                return (int) (GameplayCommon.CardTypes)System.Enum.Parse (typeof(GameplayCommon.CardTypes), _cardType);
             }
         }
     }

@@ -10,7 +10,7 @@ namespace BELNEZA.Simulation
     {
         int _i;
 
-        public AICommand_CheckTimer(int i, int msPerTick)
+        public AICommand_CheckTimer(int i, int msPerTick = AISystem.MILISECONDS_PER_TICK)
         {
             // Integer division truncates: 1000 ms at 33 ms per tick gives 30 ticks.
             _i = i / msPerTick;

@@ -11,7 +11,7 @@ namespace BELNEZA.Simulation
         /// The duration is turned into ticks with integer division, e.g. 250 ms at 100 ms per tick
         /// gives 2.
         /// </summary>
-        public AICommand_SetSubroutine(int i, int msPerTick)
+        public AICommand_SetSubroutine(int i, int msPerTick = AISystem.MILISECONDS_PER_TICK)
         {
 
             _i = i / msPerTick;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BELNEZA.Core;
 using System;
 
 namespace BELNEZA.Simulation {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BELNEZA.Core;
 
 namespace BELNEZA.Simulation {
 	[System.Serializable]

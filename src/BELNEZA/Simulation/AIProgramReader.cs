@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using BELNEZA;
-using BELNEZA.AI;
-using BELNEZA.AI.Commands;
 
 namespace BELNEZA.Simulation
 {

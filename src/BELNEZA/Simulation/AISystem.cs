@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using FixedPointy;
 using Newtonsoft.Json;
 using BELNEZA.Keystone;
 
@@ -15,7 +14,7 @@ namespace BELNEZA.Simulation
     /// second. All state that must match between peers is integer or fixed point, and agents are
     /// always processed in AgentIndex order.
     /// </summary>
-    public class AISystem : IKDTreeDelegate<AIRegisters>, IAIEventListener
+    public partial class AISystem : IKDTreeDelegate<AIRegisters>, IAIEventListener
     {
         [Serializable]
         public class State
@@ -2759,7 +2758,7 @@ namespace BELNEZA.Simulation
         /// </summary>
         public bool KDTreeChooseEquivalent(AIRegisters source, AIRegisters target1, AIRegisters target2)
         {
-            return target1.AgentIndex > target2.AgentIndex;
+            return target1 == null || target1.AgentIndex > target2.AgentIndex;
         }
 
         public KDTreeBoundingBox KDTreeGetMaxBoundingBox()

@@ -6,7 +6,7 @@ namespace BELNEZA.Simulation
     {
         public AIDamageOrder _damageOrder;
 
-        public DamageAISystemCommand(AIDamageOrder damageOrder, int tick, AISystem aiSystem, List<AIEvent> onEnqueueEvents, List<AIEvent> onExecuteEvents) : 
+        public DamageAISystemCommand(AIDamageOrder damageOrder, int tick, AISystem aiSystem, List<AIEvent> onEnqueueEvents = null, List<AIEvent> onExecuteEvents = null) : 
             base(tick, damageOrder.Source.Slot, aiSystem, onEnqueueEvents, onExecuteEvents)
         {
             this._damageOrder = damageOrder;

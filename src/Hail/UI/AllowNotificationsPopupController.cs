@@ -53,7 +53,7 @@ namespace Hail.UI
                     {
                         Title = LocalizationManager.Instance.Localize("Error"),
                         Message = LocalizationManager.Instance.Localize("Unable to register for push notifications at this time. Please try again later."),
-                        UILayer = BELNEZA.Keystone.UI.UILayer.POPUP
+                        UILayer = UILayer.POPUP
                     };
                     BELNEZA.Keystone.UI.Alert.Show(alert);
                     return;

@@ -1,7 +1,7 @@
 using BELNEZA.Client.Gamedata;
 using UnityEngine;
 using System.Collections.Generic;
-using GameplayCommon;
+using static GameplayCommon;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
 using BELNEZA.Keystone;

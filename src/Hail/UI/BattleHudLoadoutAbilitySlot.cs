@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using BELNEZA.Simulation;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Analytics;
 
 namespace Hail.UI
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using GameplayCommon;
+using static GameplayCommon;
 
 namespace Hail.UI
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using BELNEZA.Keystone.UI;
-using GameServices;
 
 namespace Hail.UI
 {

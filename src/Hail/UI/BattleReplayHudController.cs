@@ -4,9 +4,9 @@ using UnityEngine.UI;
 using BELNEZA;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
-using BELNEZA.Client.UI;
 
 using BELNEZA.Simulation;
+using PlayerTags = HailGame.PlayerTags;
 
 namespace Hail.UI
 {

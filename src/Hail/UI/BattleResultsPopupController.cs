@@ -6,7 +6,6 @@ using BELNEZA.Keystone.UI;
 
 using BELNEZA;
 using BELNEZA.Client;
-using BELNEZA.Client.UI;
 
 namespace Hail.UI
 {

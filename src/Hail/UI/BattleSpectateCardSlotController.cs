@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using BELNEZA;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
-using BELNEZA.Client.UI;
 
 namespace Hail.UI
 {

@@ -6,6 +6,7 @@ using BELNEZA;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Simulation;
+using PlayerTags = HailGame.PlayerTags;
 
 namespace Hail.UI
 {

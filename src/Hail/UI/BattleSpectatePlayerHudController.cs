@@ -8,7 +8,6 @@ using BELNEZA;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Client;
-using BELNEZA.Client.UI;
 
 namespace Hail.UI
 {

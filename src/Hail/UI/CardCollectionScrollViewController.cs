@@ -5,7 +5,6 @@ namespace Hail.UI
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using global::UI.Display;
 
     using BELNEZA.Client;
     using BELNEZA.Client.Model;
@@ -222,7 +221,7 @@ namespace Hail.UI
 
                 if (!_ScrollView.IsRangeVisible(slotPos, totalSize))
                 {
-                    _ScrollView.ScrollToRange(slotPos, totalSize);
+                    _ScrollView.ScrollToRange(slotPos, totalSize, false);
                 }
             }
 

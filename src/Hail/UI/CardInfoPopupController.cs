@@ -74,7 +74,7 @@ namespace Hail.UI
 
             if (_Card != null)
             {
-                _Card.Init(card);
+                _Card.Init(card, null);
             }
 
             SetupView(card.Model);

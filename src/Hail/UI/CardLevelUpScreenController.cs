@@ -111,10 +111,10 @@ namespace Hail.UI
 				_Animation.Stop();
 			}
 
-			WindowsManager.ShowLoading(BELNEZA.Keystone.LoadingViewType.UI);
+			WindowsManager.ShowLoading(LoadingViewType.UI);
 			CardManager.Instance.LevelUpCard(cardToUpgrade, (error) =>
 			{
-				WindowsManager.HideLoading(BELNEZA.Keystone.LoadingViewType.UI);
+				WindowsManager.HideLoading(LoadingViewType.UI);
 				if (onUpgradeComplete != null)
 					onUpgradeComplete();
 				// On failure the complete flag is set first, because Close returns early without

@@ -1,8 +1,6 @@
 using Hail.UI;
 using BELNEZA.Client;
-using BELNEZA.Client.Commands;
 using BELNEZA.Client.Model;
-using BELNEZA.DataProvider;
 using BELNEZA.Events;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Keystone.UI;

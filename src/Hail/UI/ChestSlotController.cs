@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using HailGameplay;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
 using BELNEZA.Keystone;
@@ -35,7 +34,9 @@ namespace Hail.UI
 			IDLE,
 			OPENING,
 			LOCKED,
-			READY
+			READY,
+			// Slot info whose state is not known; it is last so the other values keep their numbers.
+			UNKNOWN
 		}
 
 		public class Config

@@ -73,7 +73,7 @@ namespace Hail.UI {
                     prefabLoc = "Hail/1.0_Battle/Emotes/BtnEmoteText";
                 }
 
-                GameObject prefab = UIPrefabsManager.Load(prefabLoc, active: false, instantiate: true);
+                GameObject prefab = UIPrefabsManager.Load(prefabLoc, absolutePath: false, instantiate: true);
                 if (prefab == null) {
                     continue;
                 }

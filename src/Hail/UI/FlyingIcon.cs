@@ -1,5 +1,4 @@
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Assets;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

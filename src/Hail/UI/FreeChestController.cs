@@ -6,7 +6,6 @@ using UI;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
-using SimpleJSON;
 
 namespace Hail.UI
 {

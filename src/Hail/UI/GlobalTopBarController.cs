@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using BELNEZA.Keystone;
+using Melreno.UI;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Events;
@@ -266,7 +267,7 @@ namespace Hail.UI {
                     if (newLevel > currentLevel) {
                         
                         // Level up
-                        Gamedata.PlayerExperienceGD leveldata = GamedataProvider.Gamedata.PlayerExperience.FindByPK(currentLevel+1);
+                        BELNEZA.Client.Gamedata.PlayerExperienceData leveldata = GamedataProvider.Gamedata.PlayerExperience.FindByPK(currentLevel+1);
                         int newLevelXpRequired = leveldata.XpReq;
 
                         // Animate to the end for current level

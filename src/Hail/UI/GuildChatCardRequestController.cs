@@ -7,7 +7,7 @@ using TMPro;
 using Hail.UI;
 using BELNEZA.Client.Model;
 using BELNEZA.Events;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Keystone;
 using UI;
 using BELNEZA.Keystone.Services;

@@ -7,7 +7,6 @@ using BELNEZA.Events;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Keystone.UI;
-using BELNEZA.Keystone.Utilities;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GlobalCallouts;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;

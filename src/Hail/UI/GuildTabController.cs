@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GlobalCallouts;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
 using BELNEZA.Client.Service;

@@ -35,7 +35,7 @@ namespace Hail.UI {
 
             PlayerInfoController controller = WindowsManager.Open<PlayerInfoController>("Hail/2.0_MainHub/Guilds/6.7_PlayerInfo", UILayer.POPUP);
             if (controller != null) { // For some reason wasn't getting created correctly (possibly with prefabs manager caching)
-                controller.Init(ServiceLocator.Get<IUserProvider>().User.Nickname, viewClan: true);
+                controller.Init(ServiceLocator.Get<IUserProvider>().User.Nickname, showClanButton: true);
             }
         }
         

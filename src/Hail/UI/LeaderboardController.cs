@@ -62,11 +62,11 @@ namespace Hail.UI
                 {
                     // Callbacks are suppressed so setting the state here does not re-enter the
                     // click handlers.
-                    _LeaderboardTabButtons[i].SetState(ButtonState.SELECTED, suppressCallback: true);
+                    _LeaderboardTabButtons[i].SetState(ButtonState.SELECTED);
                 }
                 else
                 {
-                    _LeaderboardTabButtons[i].SetState(ButtonState.ACTIVE, suppressCallback: true);
+                    _LeaderboardTabButtons[i].SetState(ButtonState.ACTIVE);
                 }
             }
         }
@@ -90,11 +90,11 @@ namespace Hail.UI
             {
                 if (i == (int)_currentLeaderboardMode)
                 {
-                    _LeaderboardTabButtons[i].SetState(ButtonState.SELECTED, suppressCallback: true);
+                    _LeaderboardTabButtons[i].SetState(ButtonState.SELECTED);
                 }
                 else
                 {
-                    _LeaderboardTabButtons[i].SetState(ButtonState.ACTIVE, suppressCallback: true);
+                    _LeaderboardTabButtons[i].SetState(ButtonState.ACTIVE);
                 }
             }
         }
@@ -118,11 +118,11 @@ namespace Hail.UI
             {
                 if (i == (int)_currentLeaderboardMode)
                 {
-                    _LeaderboardTabButtons[i].SetState(ButtonState.SELECTED, suppressCallback: true);
+                    _LeaderboardTabButtons[i].SetState(ButtonState.SELECTED);
                 }
                 else
                 {
-                    _LeaderboardTabButtons[i].SetState(ButtonState.ACTIVE, suppressCallback: true);
+                    _LeaderboardTabButtons[i].SetState(ButtonState.ACTIVE);
                 }
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using BELNEZA.Client;
-using BELNEZA.DataProvider;
 using BELNEZA.Keystone.UI;
 using TMPro;
 using UnityEngine;

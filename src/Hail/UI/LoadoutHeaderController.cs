@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using BELNEZA.Client.Model;
-using Debug = BELNEZA.Keystone.Debug;
 using BELNEZA.Keystone.UI;
 using BELNEZA;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
-using GameplayCommon;
-using SwapUtility;
+using static GameplayCommon;
+using static Hail.UI.SwapUtility;
 using BELNEZA.Client.Model;
 using BELNEZA.Events;
 using BELNEZA.FTE;

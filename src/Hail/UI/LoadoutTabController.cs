@@ -3,7 +3,7 @@ using UnityEngine;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Client.Model;
-using GameplayCommon;
+using static GameplayCommon;
 using BELNEZA.Events;
 using UC = UI;
 

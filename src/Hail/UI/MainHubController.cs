@@ -89,7 +89,7 @@ namespace Hail.UI {
 
         private void OnClickBottomBarButton(int index, string id)
         {
-            _TabView.SelectTab(index, force: false);
+            _TabView.SelectTab(index, immediate: false);
         }
 
         public HubScreens GetCurrentTabType() {
@@ -112,7 +112,7 @@ namespace Hail.UI {
             }
         
             if (index >= 0 && index < _TabView.TabCount) {
-                _TabView.SelectTab(index, force:false);
+                _TabView.SelectTab(index, immediate: false);
             }
         }
 
@@ -184,7 +184,7 @@ namespace Hail.UI {
             // shows its overlay.
             this.SetTabLockedStates();
 
-            _TabView.SelectTab(GetDefaultTab(), force:true);
+            _TabView.SelectTab(GetDefaultTab(), immediate: true);
         }
 
         private void SetTabLockedStates()

@@ -1,6 +1,5 @@
 using System.Collections;
 using BELNEZA.Keystone.UI;
-using BELNEZA.Keystone.UI.Text;
 using BELNEZA.Client.Service;
 using BELNEZA.Client;
 using TMPro;

@@ -1,7 +1,6 @@
 using BELNEZA.Client;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
-using BELNEZA.Keystone.UI.Text;
 using BELNEZA.Client.Service;
 using System.Collections.Generic;
 using BELNEZA.Client.Gamedata;

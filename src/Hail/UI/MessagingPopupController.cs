@@ -5,7 +5,6 @@ using BELNEZA.Client.Service;
 using BELNEZA.Client;
 using TMPro;
 using BELNEZA.Events;
-using MiniJSON;
 using System;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Client.Gamedata;

@@ -4,7 +4,6 @@ using BELNEZA.Client.Model;
 using BELNEZA.Client.Service;
 using BELNEZA.Events;
 using BELNEZA.Keystone.UI;
-using BELNEZA.Keystone.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone.Services;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Keystone.Utility;
 using UnityEngine;
 using UI;
 

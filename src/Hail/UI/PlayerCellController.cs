@@ -6,7 +6,6 @@ using BELNEZA.Client;
 using UnityEngine.UI;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Events;
-using BELNEZA.Utility;
 
 namespace Hail.UI
 {

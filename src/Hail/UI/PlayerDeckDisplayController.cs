@@ -5,7 +5,7 @@ using BELNEZA.Client.Model;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone.Services;
 using TMPro;
-using GameplayCommon;
+using static GameplayCommon;
 
 namespace Hail.UI
 {

@@ -257,7 +257,7 @@ namespace Hail.UI
 					// Promote shows only for statuses strictly between MEMBER and CLAN_CHIEF in
 					// this numeric order.
 					if (_profile.Stat._guildUserStatus > (int)GuildUserStatus.MEMBER &&
-						_profile.Stat._guildUserStatus < (int)GuildUserStatus.CLAN_CHIEF)
+						_profile.Stat._guildUserStatus < (int)GuildUserStatus.LEADER)
 					{
 						_PromoteButton.gameObject.SetActive(true);
 					}

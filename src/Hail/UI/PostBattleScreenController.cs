@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using TMPro;
-using DG.Tweening;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
-using BELNEZA.Client.Consumables;
-using BELNEZA.Client.Services;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Extensions;
-using BELNEZA.Audio;
 
 namespace Hail.UI
 {

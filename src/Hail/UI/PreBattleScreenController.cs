@@ -1,4 +1,3 @@
-using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
@@ -8,21 +7,14 @@ using Facebook.Unity;
 using Newtonsoft.Json;
 
 using TMPro;
-using DG.Tweening;
-using BELNEZA.Audio;
 using BELNEZA.Client;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Client.Model;
-using BELNEZA.Client.Services;
 using BELNEZA.Events;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Extensions;
 using BELNEZA.Keystone.Services;
-using BELNEZA.Keystone.Serialization;
 using BELNEZA.Keystone.UI;
-using BELNEZA.PvpAttack.Gamedata;
-using BELNEZA.Reporting;
 
 namespace Hail.UI
 {

@@ -1,4 +1,3 @@
-using NewSharedModel.Business.Leaderboard;
 using BELNEZA.Client.Service;
 using TMPro;
 using UnityEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BELNEZA.Client;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Keystone.UI;
 using UI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using BELNEZA;
@@ -14,7 +13,6 @@ using TMPro;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using Helpshift;
-using Helpshift.Model;
 
 namespace Hail.UI
 {
@@ -104,7 +102,7 @@ namespace Hail.UI
             // authentication and refreshes the UI in the callback.
             if (PlayGamesPlatform.Instance.IsAuthenticated())
             {
-                Debug.LogError("ANDROID SIGNOUT");
+                UnityEngine.Debug.LogError("ANDROID SIGNOUT");
                 PlayGamesPlatform.Instance.SignOut();
                 Refresh();
             }

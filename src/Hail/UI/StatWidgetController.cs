@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using BELNEZA;
 using BELNEZA.Client;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Utilities;
 using BELNEZA.Keystone.UI;
 using TMPro;
 

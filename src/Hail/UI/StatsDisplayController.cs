@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using BELNEZA;
 using BELNEZA.Keystone;
-using BELNEZA.Parsers;
 
 namespace Hail.UI
 {

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Keystone.UI;
 using UnityEngine;
 using TMPro;
 using System;
 using BELNEZA.Events;
 using BELNEZA.Client.Model;
-using NewSharedModel.Consumables;
 
 namespace Hail.UI
 {

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using UnityEngine;
 using BELNEZA.Client;
 using TMPro;
-using NewSharedModel.Consumables;
 using BELNEZA.Events;
 
 namespace Hail.UI

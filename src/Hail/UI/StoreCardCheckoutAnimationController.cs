@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using BELNEZA.Client.Util;
 using BELNEZA.Keystone;
 using UnityEngine;
 

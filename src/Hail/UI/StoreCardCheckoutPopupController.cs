@@ -4,9 +4,8 @@ using UnityEngine;
 
 using TMPro;
 
-using BELNEZA.Client.Util;
 using BELNEZA.Client.Model;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;

@@ -4,7 +4,7 @@ using System.Collections;
 
 using BELNEZA.Events;
 using BELNEZA.Client.Model;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Keystone;
 using Keystone = BELNEZA.Keystone.Services;
 

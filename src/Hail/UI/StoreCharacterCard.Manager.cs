@@ -1,5 +1,5 @@
 using BELNEZA.Client;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Client.Model;
 
 namespace Hail.UI

@@ -8,9 +8,7 @@ using BELNEZA.Client;
 using BELNEZA.Client.Model;
 using BELNEZA.Keystone;
 using BELNEZA.Keystone.Services;
-using BELNEZA.Client.Consumables;
-using UI.Components.Controllers;
-using UI.Panels.MainHub;
+using static BELNEZA.Client.Consumables;
 
 #endregion
 

@@ -8,7 +8,6 @@ namespace Hail.UI
     using BELNEZA.Keystone;
     using BELNEZA.Keystone.UI;
     using BELNEZA.Keystone.Services;
-    using BELNEZA.Client.Managers;
     using TMPro;
     using BELNEZA.Client.Model;
 

@@ -7,8 +7,7 @@ namespace Hail.UI
     using BELNEZA.Keystone.Services;
     using UnityEngine;
     using BELNEZA.Client.Model;
-    using BELNEZA.Client.Managers;
-    using BELNEZA.Client.Consumables;
+    using static BELNEZA.Client.Consumables;
 
     /// <summary>
     /// A store section that also shows the player's guild and the guild gifts of its first product.

@@ -3,9 +3,8 @@ namespace Hail.UI
     using System.Collections.Generic;
     using UnityEngine;
     using BELNEZA.Client.Model;
-    using BELNEZA.Client.Consumables;
+    using static BELNEZA.Client.Consumables;
     using BELNEZA.Keystone.UI;
-    using BELNEZA.Client.Managers;
 
     /// <summary>
     /// A bundle checkout popup that also lists the guild gifts of the product being bought.

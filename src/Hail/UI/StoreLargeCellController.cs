@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Events;
 using BELNEZA.Keystone.UI;
 using UnityEngine;
 using BELNEZA.Client.Model;
 using BELNEZA.Client;
-using NewSharedModel.Consumables;
 using TMPro;
 
 namespace Hail.UI

@@ -2,7 +2,7 @@ namespace Hail.UI
 {
     using System;
     using System.Collections.Generic;
-    using BELNEZA.Client.Consumables;
+    using static BELNEZA.Client.Consumables;
     using BELNEZA.Client.Model;
 
     /// <summary>

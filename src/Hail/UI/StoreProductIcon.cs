@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UI;
-using BELNEZA.Client.Utilities;
 
 namespace Hail.UI
 {

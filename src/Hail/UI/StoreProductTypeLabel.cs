@@ -1,5 +1,5 @@
 using UnityEngine;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using TMPro;
 using UI;
 

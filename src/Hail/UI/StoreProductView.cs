@@ -5,7 +5,8 @@ namespace Hail.UI
     using Newtonsoft.Json;
     using BELNEZA.Client.Service;
     using BELNEZA.Client.Model;
-    using BELNEZA.Client.Consumables;
+    using BELNEZA.Client;
+    using static BELNEZA.Client.Consumables;
     using BELNEZA.Client.Gamedata;
     using BELNEZA.Keystone.Services;
 

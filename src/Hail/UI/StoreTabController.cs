@@ -10,10 +10,7 @@ namespace Hail.UI
     using UnityEngine;
     using UnityEngine.UI;
     using BELNEZA.Client.Model;
-    using BELNEZA.Client.Managers;
-    using BELNEZA.Client.Consumables;
-    using BELNEZA.Quests;
-    using BELNEZA.Scenario.Model;
+    using static BELNEZA.Client.Consumables;
     using TMPro;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameplayCommon;
+using static GameplayCommon;
 using TMPro;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Client.Model;

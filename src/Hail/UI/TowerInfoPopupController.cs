@@ -4,7 +4,7 @@ using UnityEngine;
 using TMPro;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone.Services;
-using GameplayCommon;
+using static GameplayCommon;
 using UC = UI;
 
 namespace Hail.UI

@@ -5,9 +5,7 @@ using BELNEZA.Keystone.UI;
 using BELNEZA.Keystone.Services;
 using System;
 using BELNEZA.Client;
-using GameplayCommon;
-using DebugLib;
-using DecorativeWorldPackage;
+using static GameplayCommon;
 
 namespace Hail.UI
 {

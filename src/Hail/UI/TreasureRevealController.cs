@@ -3,23 +3,19 @@ using Hail.UI;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using GameplayCommon;
+using static GameplayCommon;
 using TMPro;
 using UI;
 using BELNEZA.Client.Model;
 using BELNEZA.Keystone;
 using BELNEZA.Client;
 using BELNEZA.Keystone.Services;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Listeners;
 using System;
-using BELNEZA.Keystone.Localization;
-using Hail.Misc;
-using BELNEZA.AssetManager;
-using BELNEZA.Client.Gameconfig;
-using BELNEZA.Keystone.Logger;
+using static BELNEZA.AssetManager;
 using BELNEZA.Keystone.UI;
+using Melreno.UI;
 
 namespace Hail.UI
 {

@@ -3,8 +3,10 @@ using TMPro;
 using System.Collections;
 using BELNEZA.Client.Gamedata;
 using System;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
+using BELNEZA.Keystone;
 using BELNEZA.Keystone.UI;
+using Melreno.UI;
 
 namespace Hail.UI
 {

@@ -2,9 +2,8 @@ using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
 using UI;
-using GameplayCommon;
+using static GameplayCommon;
 using BELNEZA.Keystone.Services;
-using BELNEZA.Keystone.Localization;
 using System.Collections;
 using BELNEZA.Client.Model;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Client.Gamedata;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using BELNEZA.Keystone.UI;
 using UnityEngine;
-using HsLite.Common;
 using BELNEZA.Client.Model;
 
 namespace Hail.UI

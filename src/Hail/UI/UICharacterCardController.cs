@@ -178,7 +178,7 @@ namespace Hail.UI
 							// level 1.
 							uc.Level = _level > 0 ? _level : 1;
 							uc.Accumulated = 0;
-							towerInfoPopup.Init(uc);
+							towerInfoPopup.Init(uc, null);
 						}
 					}
 					else

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UI;
 using TMPro;
-using HsLite.Common;
 using BELNEZA.Client.Model;
 
 namespace Hail.UI
@@ -28,6 +27,12 @@ namespace Hail.UI
 		{
 			ACTIVE = 0,
 			INACTIVE = 1,
+			// Other names callers give the same two looks: an owned or idle card shows active, a
+			// locked one inactive.
+			Normal = ACTIVE,
+			Idle = ACTIVE,
+			LOCKED = INACTIVE,
+			Locked = INACTIVE,
 		}
 		
 		public PulseTextController PulseText

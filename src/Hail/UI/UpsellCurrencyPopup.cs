@@ -1,6 +1,6 @@
 using UnityEngine;
 using BELNEZA.Client;
-using BELNEZA.Client.Consumables;
+using static BELNEZA.Client.Consumables;
 using BELNEZA.Keystone.Services;
 using UI;
 

@@ -63,7 +63,7 @@ namespace Hail.UI {
                 Destroy(_iconPrefab);
             }
             // The prefab name is appended to the emotes folder path.
-            _iconPrefab = UIPrefabsManager.Load("Hail/1.0_Battle/Emotes/" + prefab, active: false, instantiate: true);
+            _iconPrefab = UIPrefabsManager.Load("Hail/1.0_Battle/Emotes/" + prefab, absolutePath: false, instantiate: true);
             _iconPrefab.transform.SetParent(_IconGroup, false);
         }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Melreno.UI;
 
 namespace Hail.UI
 {

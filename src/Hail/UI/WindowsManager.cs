@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using BELNEZA.Events;
 using BELNEZA;
+using Melreno.UI;
 
 namespace Hail.UI {
 	public class WindowsManager : MonoBehaviour

@@ -41,6 +41,14 @@ namespace Melreno.UI
         }
 
         /// <summary>
+        /// The state names that WindowsManager compares CurrentState with.
+        /// </summary>
+        public static class State
+        {
+            public const FaderState Idle = FaderState.IDLE;
+        }
+
+        /// <summary>
         /// Fades the out.
         /// </summary>
         /// <param name="onFadeOut">On fade out callback.</param>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Hail.UI;
 using UnityEngine;
 
 namespace Melreno.UI

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Hail.UI;
 
 namespace Melreno.UI
 {

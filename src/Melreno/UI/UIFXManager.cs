@@ -1,4 +1,5 @@
 using BELNEZA;
+using Hail.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using BELNEZA.Client.Model;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Keystone.UI;
 using BELNEZA.Events;
-using BELNEZA.Events.UI;
 using BELNEZA.Keystone;
 
 namespace Valnolin.UI

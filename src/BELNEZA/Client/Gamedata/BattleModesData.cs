@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Gamedata;
-using BELNEZA.Keystone.Sim;
 using BELNEZA.Simulation;
 
 namespace BELNEZA.Client.Gamedata {

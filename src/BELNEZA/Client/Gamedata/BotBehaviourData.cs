@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Gamedata;
-using BELNEZA.Keystone.Sim;
 using BELNEZA.Simulation;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Gamedata;
-using BELNEZA.Keystone.Sim;
 using BELNEZA.Simulation;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Gamedata;
-using BELNEZA.Keystone.Sim;
 using BELNEZA.Simulation;
 
 namespace BELNEZA.Client.Gamedata {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Gamedata;
 using BELNEZA.Keystone.Services;
 
-using Facebook.MiniJSON;
 
 using Newtonsoft.Json;
 

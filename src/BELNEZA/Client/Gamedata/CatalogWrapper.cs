@@ -1,5 +1,4 @@
 using BELNEZA.Keystone;
-using BELNEZA.Keystone.Gamedata;
 
 namespace BELNEZA.Client.Gamedata
 {

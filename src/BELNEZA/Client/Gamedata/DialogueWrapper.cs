@@ -1,6 +1,5 @@
 using System;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Gamedata.Factories;
 using System.Collections.Generic;
 
 //

@@ -1,5 +1,4 @@
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Gamedata.Factories;
 using Newtonsoft.Json;
 using BELNEZA.Keystone;
 namespace BELNEZA.Client.Gamedata {

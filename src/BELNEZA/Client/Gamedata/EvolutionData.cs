@@ -38,12 +38,12 @@ namespace BELNEZA.Client.Gamedata
 
                 ;
     [JsonProperty("level")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt Level
 
                 ;
     [JsonProperty("level_req")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt LevelRequired
 
                 ;
@@ -52,7 +52,7 @@ namespace BELNEZA.Client.Gamedata
 
                 ;
     [JsonProperty("gem_slots_unlocked")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt GemSlotsUnlocked
 
                 ;

@@ -31,42 +31,42 @@ namespace BELNEZA.Client.Gamedata
         [JsonProperty("type")]
         public String Type;
         [JsonProperty("tier")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Tier;
         [JsonProperty("hp")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Health;
         [JsonProperty("str")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Strength;
         [JsonProperty("def")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Defense;
         [JsonProperty("eva")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Evasion;
         [JsonProperty("luk")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Luck;
         [JsonProperty("init")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Initiative;
         [JsonProperty("req_level")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt RequiredLevel;
         [JsonProperty("upcost")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt Upcost;
         [JsonProperty("req_items")]
         public List<GamedataKeyValueStringInteger> RequiredItems;
         [JsonProperty("sell_value")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt SellValue;
         [JsonProperty("socket_cost")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt SocketCost;
         [JsonProperty("remove_cost")]
-        [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+        [JsonConverter(typeof(SafeIntJsonConverter))]
         public BELNEZA.Keystone.SafeInt RemoveCost;
     }
 }
@@ -74,7 +74,6 @@ namespace BELNEZA.Client.Gamedata
 namespace BELNEZA.Client.Gamedata
 {
     using System;
-    using BELNEZA.Client.Gamedata.Factories;
 
     public partial class GemData : IConsumable
     {

@@ -1,5 +1,5 @@
 using System;
-using OZ.GameplayCommon;
+using static OZ.GameplayCommon;
 //
 // ### CUSTOM CODE SECTION ###
 //

@@ -3,7 +3,6 @@ using System;
 // ### CUSTOM CODE SECTION ###
 //
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Gamedata.Factories;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 namespace BELNEZA.Client.Gamedata {

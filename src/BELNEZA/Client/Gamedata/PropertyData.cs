@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using OZ.GameplayCommon;
+using static OZ.GameplayCommon;
 using UnityEngine;
-using UnityEngine.Assertions;
 //
 // ### CUSTOM CODE SECTION ###
 //
@@ -127,51 +126,51 @@ namespace BELNEZA.Client.Gamedata
     [JsonProperty("tid")]
     public String TID { get; private set; }
     [JsonProperty("base_pow")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt BasePower { get; private set; }
     [JsonProperty("max_pow")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt MaxPower { get; private set; }
     [JsonProperty("hitval")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt HitValue { get; private set; }
     [JsonProperty("attribute")]
     public String Attribute { get; private set; }
     [JsonProperty("att_bas")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt AttributeBase { get; private set; }
     [JsonProperty("att_mult")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt AttributeMod { get; private set; }
     [JsonProperty("att_src")]
     public String AttributeSource { get; private set; }
     [JsonProperty("dur")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt Duration { get; private set; }
     [JsonProperty("stack")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt Stack { get; private set; }
     [JsonProperty("hitchance")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt Chance { get; private set; }
     [JsonProperty("crit_rate")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt CritRate { get; private set; }
     [JsonProperty("crit_dmg")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt CritDamage { get; private set; }
     [JsonProperty("precise")]
     public Boolean PreciseHit { get; private set; }
     [JsonProperty("modable")]
     public Boolean CanModAttribute { get; private set; }
     [JsonProperty("mid")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt MightID { get; private set; }
     [JsonProperty("mwt")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt MightWeight { get; private set; }
     [JsonProperty("mmod")]
-    [JsonConverter(typeof(BELNEZA.Client.Gamedata.SafeIntJsonConverter))]
+    [JsonConverter(typeof(SafeIntJsonConverter))]
     public BELNEZA.Keystone.SafeInt MightMod { get; private set; }
 
     public FamilyData GetFamilyData()

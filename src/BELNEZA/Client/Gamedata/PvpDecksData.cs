@@ -3,7 +3,6 @@ using System.Collections.Generic;
 // ### CUSTOM CODE SECTION ###
 //
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Gamedata.Factories;
 using Newtonsoft.Json;
 namespace BELNEZA.Client.Gamedata {
 

@@ -1,6 +1,5 @@
 using System;
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Gamedata.Factories;
 
 //
 // ### GENERATED CODE - DO NOT EDIT OUTSIDE OF SECTION MARKERS ###

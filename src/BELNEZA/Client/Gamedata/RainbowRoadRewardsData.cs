@@ -2,7 +2,6 @@
 // ### CUSTOM CODE SECTION ###
 //
 using BELNEZA.Client.Gamedata;
-using BELNEZA.Client.Gamedata.Factories;
 using Newtonsoft.Json;
 namespace BELNEZA.Client.Gamedata {
     /// <summary>

@@ -222,7 +222,7 @@ namespace BELNEZA.Client.Model{
 
         // Returns true if the client should open the IAP receipt, rather than the store 
         public bool IsIAP(){
-            return (int)Consumables.Types.Store == CurrencyType;
+            return (int)Consumables.Types.InAppPurchase == CurrencyType;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using BELNEZA.Keystone;
 using BELNEZA.Client.Service;
 using UnityEngine;
-using BELNEZA.Enums;
 
 namespace BELNEZA.Client.Model{
     /// <summary>
@@ -12,6 +11,12 @@ namespace BELNEZA.Client.Model{
     /// device, locale and time zone data go with every login.
     /// </summary>
     public class User {
+        // Where an account signs in from.
+        public enum AccountSource
+        {
+            GOOGLE_PLAY,
+        }
+
         [JsonProperty("_id")]
         public string Id;
         [JsonProperty("name")]

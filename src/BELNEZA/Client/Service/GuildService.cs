@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using BELNEZA.Client.Model;
-using BELNEZA.Client.Response;
 using BELNEZA.Events;
-using BELNEZA.Unity;
 using Newtonsoft.Json;
 
 namespace BELNEZA.Client.Service

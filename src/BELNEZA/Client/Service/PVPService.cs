@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using I2.Loc;
-using OZ.GameplayUtility;
+using static OZ.GameplayUtility;
 using BELNEZA.Client.Gamedata;
 using BELNEZA.Keystone.UI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BELNEZA.Extensions;
 using BELNEZA.Keystone.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -710,7 +710,7 @@ namespace BELNEZA.Keystone.UI
                 }
                 else
                 {
-                    Vector2 screen = WindowsManager.Instance.ViewSize;
+                    Vector2 screen = Hail.UI.WindowsManager.Instance.ViewSize;
                     _cellSize = new Vector2(screen.x, screen.y);
                 }
 

@@ -1,0 +1,11 @@
+namespace BELNEZA.Simulation
+{
+    /// <summary>
+    /// Team indices as AISystem.SlotToTeam returns them: the local player's team is 0.
+    /// </summary>
+    public static class HailTeams
+    {
+        public const int PLAYER_TEAM = 0;
+        public const int OPPONENT_TEAM = 1;
+    }
+}

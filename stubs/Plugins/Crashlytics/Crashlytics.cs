@@ -1,0 +1,15 @@
+// Plug-in stand-in for Fabric Crashlytics: keeps the key/values it is given and reports nothing.
+using System.Collections.Generic;
+
+namespace Fabric.Crashlytics
+{
+    public static class Crashlytics
+    {
+        static readonly Dictionary<string, string> s_values = new Dictionary<string, string>();
+
+        public static void SetKeyValue(string key, string value)
+        {
+            s_values[key] = value;
+        }
+    }
+}

@@ -1,0 +1,138 @@
+// Engine stand-in: Component, Behaviour, MonoBehaviour (lifecycle, coroutines, Invoke) and ScriptableObject.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_gameObject;
+
+        public GameObject gameObject { get { return m_gameObject; } }
+        public Transform transform { get { return m_gameObject != null ? m_gameObject.m_transform : null; } }
+        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public override string name
+        {
+            get { return m_gameObject != null ? m_gameObject.name : base.name; }
+            set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; }
+        }
+        public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
+
+        public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+        public void GetComponents<T>(List<T> results) { m_gameObject.GetComponents(results); }
+        public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type t) { return m_gameObject.GetComponentInChildren(t); }
+        public Component GetComponentInChildren(Type t, bool includeInactive) { return m_gameObject.GetComponentInChildren(t, includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> results) { m_gameObject.GetComponentsInChildren(results); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_gameObject.GetComponentsInChildren(includeInactive, results); }
+        public Component[] GetComponentsInChildren(Type t) { return m_gameObject.GetComponentsInChildren(t); }
+        public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return m_gameObject.GetComponentsInChildren(t, includeInactive); }
+        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
+        public T GetComponentInParent<T>(bool includeInactive) { return m_gameObject.GetComponentInParent<T>(includeInactive); }
+        public Component GetComponentInParent(Type t) { return m_gameObject.GetComponentInParent(t); }
+        public T[] GetComponentsInParent<T>() { return m_gameObject.GetComponentsInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
+        public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
+        public void SendMessageUpwards(string methodName, object value) { m_gameObject.SendMessageUpwards(methodName, value); }
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
+        public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_enabled = true;
+        internal bool m_awoken;
+        internal bool m_onEnableCalled;
+        internal bool m_started;
+
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                EngineLoop.BehaviourEnabledChanged(this);
+            }
+        }
+        public bool isActiveAndEnabled { get { return m_enabled && m_onEnableCalled && !m_destroyed; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+
+        public static void print(object message) { Debug.Log(message); }
+
+        // ---- coroutines ----
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (m_gameObject == null || !m_gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine, null);
+        }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var m = Messages.FindMethod(GetType(), methodName, value);
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            IEnumerator e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
+            if (e == null) return null;
+            if (m_gameObject == null || !m_gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, e, methodName);
+        }
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.m_root == routine); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(this, c => c == routine); }
+        public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.m_methodName == methodName); }
+        public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+
+        // ---- Invoke ----
+        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { EngineLoop.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { EngineLoop.CancelInvoke(this, methodName); }
+        public bool IsInvoking() { return EngineLoop.IsInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return EngineLoop.IsInvoking(this, methodName); }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public ScriptableObject() { }
+        public static ScriptableObject CreateInstance(string className)
+        {
+            Type t = TypeResolver.Find(className);
+            return t == null ? null : CreateInstance(t);
+        }
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Messages.CallIfExists(so, "Awake");
+            Messages.CallIfExists(so, "OnEnable");
+            return so;
+        }
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+    }
+}

@@ -1,0 +1,101 @@
+// Engine stand-in: immediate-mode GUI (keeps its skin and colour, lays out and draws nothing; no control is ever pressed).
+using System;
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+
+    public class GUIStyleState
+    {
+        public Texture2D background { get; set; }
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other)
+        {
+            if (other == null) return;
+            fontSize = other.fontSize; alignment = other.alignment; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
+            margin = other.margin; normal = other.normal;
+        }
+        public int fontSize { get; set; }
+        public TextAnchor alignment { get; set; }
+        public float fixedWidth { get; set; }
+        public float fixedHeight { get; set; }
+        public RectOffset margin { get; set; } = new RectOffset();
+        public GUIStyleState normal { get; set; } = new GUIStyleState();
+    }
+
+    public class GUISkin : ScriptableObject
+    {
+        public GUIStyle box { get; set; } = new GUIStyle();
+        public GUIStyle label { get; set; } = new GUIStyle();
+        public GUIStyle textField { get; set; } = new GUIStyle();
+        public GUIStyle button { get; set; } = new GUIStyle();
+        public GUIStyle horizontalSlider { get; set; } = new GUIStyle();
+        public GUIStyle horizontalSliderThumb { get; set; } = new GUIStyle();
+        public GUIStyle verticalSlider { get; set; } = new GUIStyle();
+        public GUIStyle verticalSliderThumb { get; set; } = new GUIStyle();
+        public GUIStyle horizontalScrollbar { get; set; } = new GUIStyle();
+        public GUIStyle horizontalScrollbarThumb { get; set; } = new GUIStyle();
+        public GUIStyle verticalScrollbar { get; set; } = new GUIStyle();
+        public GUIStyle verticalScrollbarThumb { get; set; } = new GUIStyle();
+    }
+
+    public sealed class GUILayoutOption
+    {
+        internal readonly string m_kind;
+        internal readonly float m_value;
+        internal GUILayoutOption(string kind, float value) { m_kind = kind; m_value = value; }
+    }
+
+    public static class GUI
+    {
+        static GUISkin s_skin;
+        public static GUISkin skin
+        {
+            get { if (s_skin == null) s_skin = new GUISkin(); return s_skin; }
+            set { s_skin = value; }
+        }
+        public static Color color { get; set; } = Color.white;
+        public static Color backgroundColor { get; set; } = Color.white;
+        public static bool changed { get; set; }
+        public static bool enabled { get; set; } = true;
+        public static int depth { get; set; }
+    }
+
+    public static class GUILayout
+    {
+        public static GUILayoutOption Width(float width) { return new GUILayoutOption("Width", width); }
+        public static GUILayoutOption Height(float height) { return new GUILayoutOption("Height", height); }
+        public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption("MinHeight", minHeight); }
+        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption("ExpandHeight", expand ? 1f : 0f); }
+
+        public static void BeginArea(Rect screenRect) { }
+        public static void EndArea() { }
+        public static void BeginHorizontal(params GUILayoutOption[] options) { }
+        public static void EndHorizontal() { }
+        public static void BeginVertical(params GUILayoutOption[] options) { }
+        public static void EndVertical() { }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return scrollPosition; }
+        public static void EndScrollView() { }
+        public static void FlexibleSpace() { }
+        public static void Space(float pixels) { }
+
+        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
+        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
+        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using BELNEZA.Client;
+using BELNEZA.Keystone;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Runs the engine stand-in's player loop for the tests, and the services Core starts.</summary>
+    public static class GameHost
+    {
+        public static readonly string AssetsDir = FindAssets();
+
+        static string FindAssets()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                if (File.Exists(Path.Combine(dir.FullName, "assets", "gamedata.json")))
+                    return Path.Combine(dir.FullName, "assets");
+            }
+            throw new DirectoryNotFoundException("assets/gamedata.json");
+        }
+
+        /// <summary>Frames until the condition holds; fails after the given number of seconds of real time.</summary>
+        public static void RunUntil(Func<bool> done, double seconds = 20)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("condition not reached");
+                EngineLoop.Frame();
+                Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>A clean engine with a fresh data folder and the Core services, as Setup adds them.</summary>
+        public static GameObject StartCore()
+        {
+            EngineLoop.Reset();
+            var setup = new GameObject("Setup");
+            setup.RegisterComponent<Core>();
+            EngineLoop.Frame();
+            return setup;
+        }
+
+        /// <summary>Serves assets/gamedata.json over HTTP on this machine and parses it through GamedataManager.</summary>
+        public static void LoadGamedata()
+        {
+            string json = File.ReadAllText(Path.Combine(AssetsDir, "gamedata.json"));
+            string hash = Md5(json);
+            var listener = new HttpListener();
+            int port = 41000 + Environment.ProcessId % 1000;
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            listener.BeginGetContext(ar =>
+            {
+                var ctx = listener.EndGetContext(ar);
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(json);
+                ctx.Response.ContentType = "application/json";
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }, null);
+            try
+            {
+                GamedataManager.Instance.DownloadAndParse("http://127.0.0.1:" + port + "/gamedata-" + Guid.NewGuid().ToString("N") + ".json", hash, "test", null);
+                RunUntil(() => GamedataManager.Instance.Initialized);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        public static string Md5(string text)
+        {
+            byte[] h = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text));
+            return Convert.ToHexString(h).ToLowerInvariant();
+        }
+    }
+}
