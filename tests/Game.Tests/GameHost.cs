@@ -5,6 +5,7 @@ using System.Threading;
 using BELNEZA.Client;
 using BELNEZA.Keystone;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -46,6 +47,26 @@ namespace Game.Tests
             setup.RegisterComponent<Core>();
             EngineLoop.Frame();
             return setup;
+        }
+
+        /// <summary>A clean engine, a fresh data folder, and the boot scene's root objects as stubs/Player builds them; Setup starts on the first frame.</summary>
+        public static BootScript StartBoot(Action<string> beforeStart = null)
+        {
+            EngineLoop.Reset();
+            string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            // BootScripts of earlier tests stay subscribed to the plug-in's static event: forget them.
+            typeof(PermissionGranter).GetField("PermissionRequestCallback", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            PermissionGranter.DenyRequests = false;
+            if (beforeStart != null) beforeStart(dir);
+
+            return Program.BuildBootScene();
+        }
+
+        /// <summary>A tap on an object's button, as the event system delivers it.</summary>
+        public static void Tap(GameObject go)
+        {
+            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         }
 
         /// <summary>Serves assets/gamedata.json over HTTP on this machine and parses it through GamedataManager.</summary>

@@ -97,6 +97,7 @@ namespace UnityEngine
             }
             Component c = EngineLoop.CreateComponentInstance(componentType);
             c.m_gameObject = this;
+            ObjectCloner.InitSerializedFields(c, 0);
             m_components.Add(c);
             EngineLoop.ComponentAdded(c);
             return c;

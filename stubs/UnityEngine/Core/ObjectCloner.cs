@@ -13,6 +13,7 @@ namespace UnityEngine
         static readonly Assembly EngineAssembly = typeof(Object).Assembly;
         static readonly HashSet<Type> EngineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(ScriptableObject) };
         static readonly Dictionary<Type, List<FieldInfo>> s_fieldCache = new Dictionary<Type, List<FieldInfo>>();
+        static readonly Dictionary<Type, List<FieldInfo>> s_serializedCache = new Dictionary<Type, List<FieldInfo>>();
 
         sealed class RefComparer : IEqualityComparer<object>
         {
@@ -104,12 +105,40 @@ namespace UnityEngine
         // Fields that the editor would serialize on a script: public or [SerializeField], not static/readonly/[NonSerialized].
         internal static List<FieldInfo> SerializedFields(Type type)
         {
-            List<FieldInfo> all = new List<FieldInfo>();
-            for (Type t = type; t != null && !EngineBases.Contains(t) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(InstanceFields))
-                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
-                        all.Add(f);
+            List<FieldInfo> all;
+            lock (s_serializedCache)
+            {
+                if (s_serializedCache.TryGetValue(type, out all)) return all;
+                all = new List<FieldInfo>();
+                for (Type t = type; t != null && !EngineBases.Contains(t) && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(InstanceFields))
+                        if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                            all.Add(f);
+                s_serializedCache[type] = all;
+            }
             return all;
+        }
+
+        // As the serializer does for a new script: a null serialized field of a [Serializable] class gets
+        // a new instance (its own such fields likewise, depth-bounded), an array or list an empty one.
+        internal static void InitSerializedFields(object obj, int depth)
+        {
+            if (depth > 6 || (depth == 0 && IsEngineType(obj.GetType()))) return;
+            foreach (FieldInfo f in SerializedFields(obj.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(obj) != null || !IsSerializable(t, 0) || typeof(Object).IsAssignableFrom(t) || t.IsValueType || t == typeof(string)) continue;
+                object v;
+                if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType) v = Activator.CreateInstance(t);
+                else if (t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(InstanceFields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null)
+                {
+                    v = Activator.CreateInstance(t, true);
+                    InitSerializedFields(v, depth + 1);
+                }
+                else continue;
+                f.SetValue(obj, v);
+            }
         }
 
         // Fields copied by Instantiate: every field of engine-declared parts, serialized fields of game-declared parts.

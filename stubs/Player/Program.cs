@@ -1,0 +1,114 @@
+// The start: plays the engine's part: builds the boot scene's root objects (Setup, BootUI) and runs the player loop at 30 fps.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    const double FrameSeconds = 1.0 / 30.0;
+    static BootScript s_boot;
+    static readonly HashSet<int> s_seen = new HashSet<int>();
+    static readonly HashSet<GameObject> s_shown = new HashSet<GameObject>();
+
+    static int Main(string[] args)
+    {
+        double limit = 0;
+        int i = Array.IndexOf(args, "--seconds");
+        if (i >= 0 && i + 1 < args.Length) limit = double.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+
+        bool stop = false;
+        Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop = true; };
+
+        // There is no scene file: when the code loads "Boot" again, its objects are built again.
+        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Boot" && mode == LoadSceneMode.Single) BuildBootScene(); };
+        BuildBootScene();
+
+        Stopwatch clock = Stopwatch.StartNew();
+        for (long frame = 1; !stop && !EngineLoop.QuitRequested && (limit <= 0 || clock.Elapsed.TotalSeconds < limit); frame++)
+        {
+            EngineLoop.Frame((float)FrameSeconds);
+            Trace();
+            TapPermissionInfo();
+            double wait = frame * FrameSeconds - clock.Elapsed.TotalSeconds;
+            if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+        }
+        if (!EngineLoop.QuitRequested) Application.Quit();
+        EngineLoop.Frame((float)FrameSeconds);   // OnApplicationQuit, PlayerPrefs saved
+        return 0;
+    }
+
+    /// <summary>The boot scene's root objects: "Setup", the offline strings, and "BootUI" with BootScript and the children its Awake finds by name.</summary>
+    public static BootScript BuildBootScene()
+    {
+        new GameObject("Setup").AddComponent<Setup>();
+        new GameObject("offline_loc_en").AddComponent<BootOfflineLoc>().locData = Resources.Load<TextAsset>("OfflineData/offline_loc_en");
+
+        // Built inactive, then activated, so BootScript wakes with its references set, as after a scene load.
+        GameObject bootUI = new GameObject("BootUI");
+        bootUI.SetActive(false);
+        GameObject canvas = Child(bootUI, "BootCanvas");
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasGroup>().alpha = 0f;
+        Child(Child(canvas, "FileBar"), "BarTexture").AddComponent<Image>();
+        GameObject overall = Child(canvas, "OverallBar");
+        Child(overall, "BarTexture").AddComponent<Image>();
+        Child(overall, "Text").AddComponent<Text>();
+
+        BootScript boot = bootUI.AddComponent<BootScript>();
+        boot.BootCanvas = canvas.GetComponent<Canvas>();
+        boot.popupPermissions = Popup(canvas, "PopupPermissions", boot.PermissionInfoClicked);
+        boot.popupNoConnection = Popup(canvas, "PopupNoConnection", boot.RetryDownload);
+        boot.popupMediaRequired = Popup(canvas, "PopupMediaRequired", boot.GoToSettings);
+        boot.popupDialog = Popup(canvas, "PopupDialog", null);
+        s_boot = boot;
+        bootUI.SetActive(true);
+        return boot;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // A hidden popup; its button calls the BootScript method the scene wires to it.
+    static GameObject Popup(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
+    {
+        GameObject go = Child(parent, name);
+        go.SetActive(false);
+        if (onClick != null) go.AddComponent<Button>().onClick.AddListener(onClick);
+        return go;
+    }
+
+    // The user's part: the permission info popup's button is tapped when it shows.
+    static void TapPermissionInfo()
+    {
+        if (s_boot == null || !s_boot.popupPermissions.activeInHierarchy) return;
+        Console.WriteLine("[Player] tap: " + s_boot.popupPermissions.name);
+        ExecuteEvents.Execute(s_boot.popupPermissions, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    // A line for each game script that appears in the scene and each boot popup shown, so every boot step shows in the output.
+    static void Trace()
+    {
+        foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+        {
+            if (mb.GetType().Assembly == typeof(UnityEngine.Object).Assembly || !s_seen.Add(mb.GetInstanceID())) continue;
+            string path = mb.name;
+            for (Transform t = mb.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+            Console.WriteLine("[Player] t=" + Time.time.ToString("0.0") + " " + path + ": " + mb.GetType().Name);
+        }
+        if (s_boot == null) return;
+        foreach (GameObject popup in new[] { s_boot.popupPermissions, s_boot.popupNoConnection, s_boot.popupMediaRequired, s_boot.popupDialog })
+        {
+            if (popup.activeInHierarchy && s_shown.Add(popup)) Console.WriteLine("[Player] t=" + Time.time.ToString("0.0") + " shown: " + popup.name);
+            else if (!popup.activeInHierarchy) s_shown.Remove(popup);
+        }
+    }
+}
