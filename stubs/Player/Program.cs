@@ -21,6 +21,10 @@ public static class Program
         int i = Array.IndexOf(args, "--seconds");
         if (i >= 0 && i + 1 < args.Length) limit = double.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
 
+        // The game's servers are the stand-in on this machine (README: GAME_SERVER_OVERRIDE), port 3000 unless set.
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_OVERRIDE")))
+            Environment.SetEnvironmentVariable("GAME_SERVER_OVERRIDE", "http://127.0.0.1:3000");
+
         bool stop = false;
         Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop = true; };
 
@@ -103,6 +107,9 @@ public static class Program
             string path = mb.name;
             for (Transform t = mb.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
             Console.WriteLine("[Player] t=" + Time.time.ToString("0.0") + " " + path + ": " + mb.GetType().Name);
+            // An alert popup's text, as the player would read it.
+            BELNEZA.Keystone.UI.AlertController alert = mb as BELNEZA.Keystone.UI.AlertController;
+            if (alert != null && alert.Title != null) Console.WriteLine("[Player] t=" + Time.time.ToString("0.0") + " popup: " + alert.Title.text + ": " + alert.Message.text);
         }
         if (s_boot == null) return;
         foreach (GameObject popup in new[] { s_boot.popupPermissions, s_boot.popupNoConnection, s_boot.popupMediaRequired, s_boot.popupDialog })

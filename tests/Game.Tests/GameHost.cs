@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Threading;
 using BELNEZA.Client;
 using BELNEZA.Keystone;
@@ -18,6 +17,8 @@ namespace Game.Tests
 
         static string FindAssets()
         {
+            string env = Environment.GetEnvironmentVariable("GAME_ASSETS_DIR");
+            if (!string.IsNullOrEmpty(env)) return env;
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
                 if (File.Exists(Path.Combine(dir.FullName, "assets", "gamedata.json")))
@@ -49,11 +50,13 @@ namespace Game.Tests
             return setup;
         }
 
-        /// <summary>A clean engine, a fresh data folder, and the boot scene's root objects as stubs/Player builds them; Setup starts on the first frame.</summary>
-        public static BootScript StartBoot(Action<string> beforeStart = null)
+        /// <summary>A clean engine, a fresh data folder (or the given one), and the boot scene's root objects as stubs/Player builds them; Setup starts on the first frame.
+        /// The game's requests go to the server stand-in.</summary>
+        public static BootScript StartBoot(Action<string> beforeStart = null, string dataDir = null)
         {
+            GameServer.Ensure();
             EngineLoop.Reset();
-            string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             // BootScripts of earlier tests stay subscribed to the plug-in's static event: forget them.
             typeof(PermissionGranter).GetField("PermissionRequestCallback", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
@@ -69,32 +72,13 @@ namespace Game.Tests
             ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         }
 
-        /// <summary>Serves assets/gamedata.json over HTTP on this machine and parses it through GamedataManager.</summary>
+        /// <summary>Downloads assets/gamedata.json from the server stand-in and parses it through GamedataManager.</summary>
         public static void LoadGamedata()
         {
             string json = File.ReadAllText(Path.Combine(AssetsDir, "gamedata.json"));
-            string hash = Md5(json);
-            var listener = new HttpListener();
-            int port = 41000 + Environment.ProcessId % 1000;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            listener.BeginGetContext(ar =>
-            {
-                var ctx = listener.EndGetContext(ar);
-                byte[] body = System.Text.Encoding.UTF8.GetBytes(json);
-                ctx.Response.ContentType = "application/json";
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            }, null);
-            try
-            {
-                GamedataManager.Instance.DownloadAndParse("http://127.0.0.1:" + port + "/gamedata-" + Guid.NewGuid().ToString("N") + ".json", hash, "test", null);
-                RunUntil(() => GamedataManager.Instance.Initialized);
-            }
-            finally
-            {
-                listener.Close();
-            }
+            string url = GameServer.Address + "/gamedata/" + Guid.NewGuid().ToString("N") + "/gamedata.json";
+            GamedataManager.Instance.DownloadAndParse(url, Md5(json), "test", null);
+            RunUntil(() => GamedataManager.Instance.Initialized);
         }
 
         public static string Md5(string text)

@@ -1,5 +1,4 @@
-// Engine stand-in: legacy Animation and Animator (they keep their parameters and states and move nothing; clips are zero-length, so a state finishes as soon as it starts unless it loops).
-using System;
+// Engine stand-in: legacy Animation and Animator (they keep their parameters and states and move nothing; clips are zero-length, so a state plays for the frame it started in only, unless it loops).
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -7,8 +6,8 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2 }
+    public enum AnimationCullingType { AlwaysAnimate = 0 }
 
     public class Motion : Object { }
 
@@ -24,6 +23,9 @@ namespace UnityEngine
     public class AnimationState
     {
         internal bool m_playing;
+        internal int m_frame = -1;
+        // A zero-length clip is still playing in the frame it was started in: the animation system evaluates it after that frame's scripts, as the engine does.
+        internal bool Playing { get { return m_playing && (Loops || m_frame == Time.frameCount); } }
         public AnimationClip clip { get; internal set; }
         public string name { get; set; }
         public float time { get; set; }
@@ -37,14 +39,20 @@ namespace UnityEngine
             get { return length > 0f ? time / length : 0f; }
             set { time = value * length; }
         }
-        internal bool Loops { get { WrapMode w = wrapMode != WrapMode.Default ? wrapMode : (clip != null ? clip.wrapMode : WrapMode.Default); return w == WrapMode.Loop || w == WrapMode.PingPong; } }
+        internal bool Loops { get { WrapMode w = wrapMode != WrapMode.Default ? wrapMode : (clip != null ? clip.wrapMode : WrapMode.Default); return w == WrapMode.Loop; } }
     }
 
     public class Animation : Behaviour, IEnumerable
     {
         readonly List<AnimationState> m_states = new List<AnimationState>();
+        AnimationClip m_clip;
 
-        public AnimationClip clip { get; set; }
+        // An authored component has a default clip; a placeholder gets a blank one.
+        public AnimationClip clip
+        {
+            get { if (m_clip == null) m_clip = new AnimationClip { name = "Default" }; return m_clip; }
+            set { m_clip = value; }
+        }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public AnimationCullingType cullingType { get; set; }
@@ -63,7 +71,7 @@ namespace UnityEngine
             AnimationState s = Find(name);
             if (s == null)
             {
-                AnimationClip c = (clip != null && clip.name == name) ? clip : new AnimationClip { name = name };
+                AnimationClip c = clip.name == name ? clip : new AnimationClip { name = name };
                 s = new AnimationState { name = name, clip = c, wrapMode = wrapMode };
                 m_states.Add(s);
             }
@@ -74,10 +82,10 @@ namespace UnityEngine
         public AnimationClip GetClip(string name) { AnimationState s = State(name); return s != null ? s.clip : null; }
         public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
 
-        public bool isPlaying { get { foreach (AnimationState s in m_states) if (s.m_playing) return true; return false; } }
-        public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.m_playing; }
+        public bool isPlaying { get { foreach (AnimationState s in m_states) if (s.Playing) return true; return false; } }
+        public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.Playing; }
 
-        public bool Play() { return clip != null && Play(clip.name); }
+        public bool Play() { return Play(clip.name); }
         public bool Play(string animation)
         {
             AnimationState s = State(animation);
@@ -86,7 +94,8 @@ namespace UnityEngine
             s.enabled = true;
             s.weight = 1f;
             s.time = s.Loops ? 0f : s.length;
-            s.m_playing = s.Loops;
+            s.m_playing = true;
+            s.m_frame = Time.frameCount;
             return true;
         }
         public AnimationState PlayQueued(string animation)
@@ -129,24 +138,20 @@ namespace UnityEngine
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         internal AnimatorOverrideController() { }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public AnimationClipPair[] clips { get; set; } = new AnimationClipPair[0];
     }
 
     public struct AnimatorStateInfo
     {
-        internal int m_fullPath, m_shortName;
-        internal float m_normalizedTime, m_length, m_speed;
-        internal bool m_loop;
+        internal int m_nameHash;
+        internal float m_normalizedTime;
 
         public float normalizedTime { get { return m_normalizedTime; } }
-        public float length { get { return m_length; } }
-        public float speed { get { return m_speed; } }
-        public bool loop { get { return m_loop; } }
+        public float length { get { return 0f; } }
         public bool IsName(string name)
         {
             int h = Animator.StringToHash(name);
-            return h != 0 && (h == m_fullPath || h == m_shortName);
+            return h != 0 && h == m_nameHash;
         }
     }
 
@@ -163,74 +168,47 @@ namespace UnityEngine
         // Parameters live beside the component, so a copy made by Instantiate starts from none, as a new animator does.
         static readonly ConditionalWeakTable<Animator, Dictionary<int, object>> s_params = new ConditionalWeakTable<Animator, Dictionary<int, object>>();
         Dictionary<int, object> m_params { get { return s_params.GetOrCreateValue(this); } }
-        int m_stateHash, m_statePathHash;
+        int m_stateHash;
         int m_stateFrame = -1;
 
         public float speed { get; set; } = 1f;
         public float playbackTime { get; set; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        // A name hash: CRC-32 of the UTF-8 name.
+        // A stable name hash (FNV-1a over the UTF-8 bytes).
         public static int StringToHash(string name)
         {
             if (string.IsNullOrEmpty(name)) return 0;
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte b in Encoding.UTF8.GetBytes(name))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-            }
-            return (int)~crc;
+            uint h = 2166136261u;
+            foreach (byte b in Encoding.UTF8.GetBytes(name)) h = (h ^ b) * 16777619u;
+            return (int)h;
         }
 
         // Entering a state: its clip is zero-length, so it is current for the frame it was entered in only.
-        void Enter(string stateName) { Enter(StringToHash(stateName), StringToHash("Base Layer." + stateName)); }
-        void Enter(int shortHash, int pathHash)
+        void Enter(int nameHash)
         {
-            m_stateHash = shortHash;
-            m_statePathHash = pathHash;
+            m_stateHash = nameHash;
             m_stateFrame = Time.frameCount;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorStateInfo info = new AnimatorStateInfo();
-            info.m_speed = 1f;
-            if (m_stateFrame == Time.frameCount)
-            {
-                info.m_shortName = m_stateHash;
-                info.m_fullPath = m_statePathHash;
-                info.m_normalizedTime = 0f;
-            }
-            else
-            {
-                info.m_normalizedTime = 1f;
-            }
+            if (m_stateFrame == Time.frameCount) info.m_nameHash = m_stateHash;
+            else info.m_normalizedTime = 1f;
             return info;
         }
 
-        public void Play(string stateName) { Enter(stateName); }
-        public void Play(string stateName, int layer) { Enter(stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); }
-        public void Play(int stateNameHash) { Enter(stateNameHash, stateNameHash); }
-        public void Play(int stateNameHash, int layer) { Enter(stateNameHash, stateNameHash); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(stateNameHash, stateNameHash); }
-
-        T Get<T>(int id) { object v; return m_params.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
+        public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(stateNameHash); }
 
         // A trigger is taken at once by the transition into the state of the same name.
-        public void SetTrigger(string name) { m_params[StringToHash(name)] = true; Enter(name); m_params.Remove(StringToHash(name)); }
-        public void SetTrigger(int id) { Enter(id, id); }
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(int id) { m_params.Remove(id); Enter(id); }
         public void ResetTrigger(string name) { m_params.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_params.Remove(id); }
         public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { m_params[id] = value; }
         public void SetFloat(string name, float value) { m_params[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { m_params[id] = value; }
-        public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-        public float GetFloat(int id) { return Get<float>(id); }
         public void SetInteger(string name, int value) { m_params[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { m_params[id] = value; }
 
         // The state machine behaviours come from the controller asset, which a placeholder does not have.
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }

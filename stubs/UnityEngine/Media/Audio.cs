@@ -4,7 +4,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         internal AudioClip() { }
-        public float length { get; set; }
     }
 
     public class AudioSource : Behaviour

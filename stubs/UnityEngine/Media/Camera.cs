@@ -1,10 +1,9 @@
 // Engine stand-in: Camera (keeps its settings, renders nothing; the screen/world conversions are real maths).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
     public class Camera : Behaviour
     {

@@ -1,9 +1,7 @@
 // Engine stand-in: immediate-mode GUI (keeps its skin and colour, lays out and draws nothing; no control is ever pressed).
-using System;
-
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
 
     public class GUIStyleState
     {
@@ -12,13 +10,6 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle other)
-        {
-            if (other == null) return;
-            fontSize = other.fontSize; alignment = other.alignment; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
-            margin = other.margin; normal = other.normal;
-        }
         public int fontSize { get; set; }
         public TextAnchor alignment { get; set; }
         public float fixedWidth { get; set; }
@@ -59,10 +50,7 @@ namespace UnityEngine
             set { s_skin = value; }
         }
         public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
         public static bool changed { get; set; }
-        public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
     }
 
     public static class GUILayout
@@ -84,10 +72,8 @@ namespace UnityEngine
         public static void Space(float pixels) { }
 
         public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
         public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
     }

@@ -7,7 +7,8 @@ namespace UnityEngine
         {
             int w, h;
             if (!Size(data, out w, out h)) return false;
-            tex.Resize(w, h);
+            tex.width = w;
+            tex.height = h;
             return true;
         }
 

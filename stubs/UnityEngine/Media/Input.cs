@@ -1,6 +1,5 @@
 // Engine stand-in: input and screen (no device: nothing is pressed or touched; the screen keeps the size set on it).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,15 +7,14 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57
+        Escape = 27, Space = 32,
+        Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54
     }
 
     public static class Input
@@ -31,7 +29,6 @@ namespace UnityEngine
         {
             throw new ArgumentException("Index out of bounds.");
         }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
@@ -61,7 +58,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
+    public enum TouchScreenKeyboardType { Default = 0 }
 
     // The on-screen keyboard: opened with its text, it stays open until the code closes it.
     public class TouchScreenKeyboard

@@ -115,10 +115,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] m_data;
-        public void Dispose() { }
     }
 
     public class DownloadHandlerTexture : DownloadHandler

@@ -9,7 +9,6 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
             public Vector3 rotation3D { get; set; }
             internal float remainingLifetime;
             internal float m_born;
@@ -102,7 +101,6 @@ namespace UnityEngine
         }
 
         // Simulation only advances the clock; restart starts it from zero.
-        public void Simulate(float t) { Simulate(t, true, true); }
         public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
         public void Simulate(float t, bool withChildren, bool restart)
         {
@@ -136,13 +134,7 @@ namespace UnityEngine
         public void SetParticles(Particle[] particles, int size)
         {
             m_particles.Clear();
-            float now = Time.time;
-            for (int i = 0; i < size && i < particles.Length; i++)
-            {
-                Particle p = particles[i];
-                if (p.m_born == 0f && p.remainingLifetime > 0f) p.m_born = now;
-                m_particles.Add(p);
-            }
+            for (int i = 0; i < size && i < particles.Length; i++) m_particles.Add(particles[i]);
         }
     }
 }

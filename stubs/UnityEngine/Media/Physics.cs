@@ -1,7 +1,7 @@
 // Engine stand-in: physics (no bodies are simulated and no collider is ever hit).
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0 }
 
     public struct RaycastHit
     {

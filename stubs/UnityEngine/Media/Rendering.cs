@@ -61,30 +61,17 @@ namespace UnityEngine
     public class Mesh : Object
     {
         Vector2[] m_uv = new Vector2[0];
-        internal Vector3[] vertices = new Vector3[0];
-        internal int[] triangles = new int[0];
         // The engine hands out a copy; the caller assigns the edited array back.
         public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
 
+        // The only data a mesh holds here is its UVs, which are joined in order.
         public void CombineMeshes(CombineInstance[] combine)
         {
-            List<Vector3> verts = new List<Vector3>();
             List<Vector2> uvs = new List<Vector2>();
-            List<int> tris = new List<int>();
             if (combine != null)
-            {
                 foreach (CombineInstance c in combine)
-                {
-                    if (c.mesh == null) continue;
-                    int baseIndex = verts.Count;
-                    foreach (Vector3 v in c.mesh.vertices) { Matrix4x4 m = c.transform; verts.Add(new Vector3(m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03, m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13, m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23)); }
-                    uvs.AddRange(c.mesh.m_uv);
-                    foreach (int t in c.mesh.triangles) tris.Add(baseIndex + t);
-                }
-            }
-            vertices = verts.ToArray();
+                    if (c.mesh != null) uvs.AddRange(c.mesh.m_uv);
             m_uv = uvs.ToArray();
-            triangles = tris.ToArray();
         }
     }
 
@@ -110,9 +97,7 @@ namespace UnityEngine
                     if (m_mesh != null)
                     {
                         copy.name = m_mesh.name + " Instance";
-                        copy.vertices = (Vector3[])m_mesh.vertices.Clone();
                         copy.uv = m_mesh.uv;
-                        copy.triangles = (int[])m_mesh.triangles.Clone();
                     }
                     m_mesh = copy;
                     m_ownMesh = true;
@@ -164,15 +149,10 @@ namespace UnityEngine
         static void SetGlobal(int id, object v) { lock (s_globals) s_globals[id] = v; }
 
         public static void SetGlobalFloat(string name, float value) { SetGlobal(PropertyToID(name), value); }
-        public static void SetGlobalFloat(int nameID, float value) { SetGlobal(nameID, value); }
         public static void SetGlobalColor(string name, Color value) { SetGlobal(PropertyToID(name), value); }
-        public static void SetGlobalColor(int nameID, Color value) { SetGlobal(nameID, value); }
         public static void SetGlobalVector(string name, Vector4 value) { SetGlobal(PropertyToID(name), value); }
-        public static void SetGlobalVector(int nameID, Vector4 value) { SetGlobal(nameID, value); }
         public static void SetGlobalMatrix(string name, Matrix4x4 value) { SetGlobal(PropertyToID(name), value); }
-        public static void SetGlobalMatrix(int nameID, Matrix4x4 value) { SetGlobal(nameID, value); }
         public static void SetGlobalTexture(string name, Texture value) { SetGlobal(PropertyToID(name), value); }
-        public static void SetGlobalTexture(int nameID, Texture value) { SetGlobal(nameID, value); }
     }
 
     public class Material : Object
@@ -216,19 +196,14 @@ namespace UnityEngine
         public bool HasProperty(int nameID) { return true; }
 
         public void SetFloat(string name, float value) { m_props[Shader.PropertyToID(name)] = value; }
-        public void SetFloat(int nameID, float value) { m_props[nameID] = value; }
-        public float GetFloat(string name) { return Get<float>(Shader.PropertyToID(name)); }
         public float GetFloat(int nameID) { return Get<float>(nameID); }
         public void SetColor(string name, Color value) { m_props[Shader.PropertyToID(name)] = value; }
-        public void SetColor(int nameID, Color value) { m_props[nameID] = value; }
         public Color GetColor(string name) { return Get<Color>(Shader.PropertyToID(name)); }
         public Color GetColor(int nameID) { return Get<Color>(nameID); }
         public void SetVector(string name, Vector4 value) { m_props[Shader.PropertyToID(name)] = value; }
         public void SetVector(int nameID, Vector4 value) { m_props[nameID] = value; }
         public void SetTexture(string name, Texture value) { m_props[Shader.PropertyToID(name)] = value; }
-        public void SetTexture(int nameID, Texture value) { m_props[nameID] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int nameID) { return Get<Texture>(nameID); }
 
         public void EnableKeyword(string keyword) { m_keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_keywords.Remove(keyword); }
@@ -241,19 +216,14 @@ namespace UnityEngine
         public void Clear() { m_props.Clear(); }
         public void SetFloat(string name, float value) { m_props[Shader.PropertyToID(name)] = value; }
         public void SetFloat(int nameID, float value) { m_props[nameID] = value; }
-        public void SetColor(string name, Color value) { m_props[Shader.PropertyToID(name)] = value; }
         public void SetColor(int nameID, Color value) { m_props[nameID] = value; }
-        public void SetVector(string name, Vector4 value) { m_props[Shader.PropertyToID(name)] = value; }
-        public void SetVector(int nameID, Vector4 value) { m_props[nameID] = value; }
-        public void SetTexture(string name, Texture value) { m_props[Shader.PropertyToID(name)] = value; }
-        public void SetTexture(int nameID, Texture value) { m_props[nameID] = value; }
-        public float GetFloat(string name) { object v; return m_props.TryGetValue(Shader.PropertyToID(name), out v) && v is float ? (float)v : 0f; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2, Default = 7 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
 
+    // Textures keep their size and settings; no pixels are stored or drawn.
     public class Texture : Object
     {
         public virtual int width { get; set; }
@@ -263,41 +233,16 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        Color[] m_pixels;
-
         internal Texture2D() : this(2, 2) { }
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            this.width = width;
-            this.height = height;
-            format = textureFormat;
-            m_pixels = new Color[Math.Max(0, width) * Math.Max(0, height)];
-        }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
-        public TextureFormat format { get; private set; }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null) throw new ArgumentNullException("colors");
-            Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
-        }
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = color; }
-        internal Color GetPixel(int x, int y) { return (x >= 0 && y >= 0 && x < width && y < height) ? m_pixels[y * width + x] : Color.clear; }
+        public void SetPixels(Color[] colors) { if (colors == null) throw new ArgumentNullException("colors"); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         internal bool LoadImage(byte[] data) { return ImageInfo.Load(this, data); }
 
-        internal void Resize(int w, int h)
-        {
-            width = w; height = h;
-            m_pixels = new Color[Math.Max(0, w) * Math.Max(0, h)];
-        }
-
-        // Packs the textures into this one, each in its own row shelf; answers their rects in
-        // 0..1 texture space. Sizes are honoured; pixels are copied.
+        // Places the textures on shelves within the size limit and answers their rects in 0..1
+        // texture space; this texture takes the atlas size.
         public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
         {
             Rect[] rects = new Rect[textures.Length];
@@ -313,31 +258,23 @@ namespace UnityEngine
                 shelf = Math.Max(shelf, h);
                 maxW = Math.Max(maxW, px[i] + w);
             }
-            int aw = Math.Max(1, Math.Min(maximumAtlasSize, maxW)), ah = Math.Max(1, Math.Min(maximumAtlasSize, y + shelf));
-            Resize(aw, ah);
+            width = Math.Max(1, Math.Min(maximumAtlasSize, maxW));
+            height = Math.Max(1, Math.Min(maximumAtlasSize, y + shelf));
             for (int i = 0; i < textures.Length; i++)
-            {
-                Texture2D t = textures[i];
-                if (t == null) continue;
-                for (int ty = 0; ty < t.height; ty++)
-                    for (int tx = 0; tx < t.width; tx++)
-                        SetPixel(px[i] + tx, py[i] + ty, t.GetPixel(tx, ty));
-                rects[i] = new Rect((float)px[i] / aw, (float)py[i] / ah, (float)t.width / aw, (float)t.height / ah);
-            }
+                if (textures[i] != null)
+                    rects[i] = new Rect((float)px[i] / width, (float)py[i] / height, (float)textures[i].width / width, (float)textures[i].height / height);
             return rects;
         }
     }
 
     public class Cubemap : Texture
     {
-        readonly Dictionary<int, Color> m_pixels = new Dictionary<int, Color>();
         internal Cubemap() : this(1, TextureFormat.RGBA32, false) { }
         public Cubemap(int width, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = width; }
-        public void SetPixel(CubemapFace face, int x, int y, Color color) { m_pixels[((int)face * width + y) * width + x] = color; }
-        public void Apply() { }
+        public void SetPixel(CubemapFace face, int x, int y, Color color) { }
     }
 
-    public enum CubemapFace { Unknown = -1, PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
+    public enum CubemapFace { PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
 
     public class RenderTexture : Texture
     {
@@ -360,8 +297,6 @@ namespace UnityEngine
         public bool IsCreated() { return m_created; }
         public void Release() { m_created = false; }
 
-        public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
             lock (s_pool)
@@ -416,7 +351,6 @@ namespace UnityEngine
     {
         // Nothing is drawn; the destination keeps its size and contents.
         public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
     }
 
@@ -425,9 +359,8 @@ namespace UnityEngine
         static int s_level = 2;
         public static string[] names { get; } = { "Low", "Medium", "High" };
         public static int antiAliasing { get; set; }
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = Math.Max(0, Math.Min(names.Length - 1, index)); }
     }
 
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { None = 0, Depth = 1 }
 }

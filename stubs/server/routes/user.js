@@ -90,9 +90,17 @@ route('POST', '/user/login/gamecenter', ctx => {
   return social(ctx, 'gamecenter', gc.playerID, gc.alias);
 }, { auth: false });
 
+// Google Play sign-in finds only an account already linked to that Google identity (linking is
+// /user/link/google); for any other it answers a silent 404 and the client goes on to its tokens
+// or a new guest account.
 route('POST', '/user/login/play', ctx => {
   const b = body(ctx);
-  return social(ctx, 'google', b._gpToken ? 'gp' + sha(b._gpToken) : null, b.name);
+  const id = b._gpToken ? 'gp' + sha(b._gpToken) : null;
+  if (!id) state.fail(400, 'ID_ERROR_VALIDATING_GOOGLE');
+  const user = state.find(u => u.profile.google && u.profile.google.id === id);
+  if (!user) state.fail(404, 'ID_ERROR_USER_NOT_FOUND', { silent: true });
+  state.updateFromLogin(user, b);
+  return signIn(ctx, user);
 }, { auth: false });
 
 function link(ctx, field, id, token) {
@@ -165,12 +173,12 @@ route('GET', '/user/stat', ctx => { ctx.include.stat = true; return null; });
 route('GET', '/stats', ctx => { ctx.include.stat = true; return ctx.user.stat; });
 
 // Device profile: the render settings for the device the query describes (small memory or
-// screen gets the low profile).
+// screen gets the low profile). The client asks before it has signed in, so no token is needed.
 route('GET', '/user/getDeviceProfile', ctx => {
   const b = body(ctx);
   const ram = Number(b.ram) || 0;
   const pixels = Number(b.pixels) || 0;
-  ctx.user.profile.device_config = { model: b.model || null, gpu: b.gpu || null, cpu: b.cpu || null, os: b.os || null, ram: ram, pixels: pixels };
+  if (ctx.user) ctx.user.profile.device_config = { model: b.model || null, gpu: b.gpu || null, cpu: b.cpu || null, os: b.os || null, ram: ram, pixels: pixels };
   const low = (ram > 0 && ram < 1536) || (pixels > 0 && pixels < 1280 * 720);
   const q = low ? 'Low' : 'High';
   return {
@@ -182,7 +190,7 @@ route('GET', '/user/getDeviceProfile', ctx => {
     fx_trails: q, fx_flare: !low, fx_particles: q, system_quality: low ? 'Fastest' : 'Fantastic',
     screen_height: low ? '720' : '0', general_fps_target: '30',
   };
-});
+}, { auth: false });
 
 route('POST', '/user/attribution', ctx => { ctx.user.attribution = body(ctx).attribution || null; return true; });
 
