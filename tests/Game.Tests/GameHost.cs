@@ -72,14 +72,18 @@ namespace Game.Tests
             ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         }
 
-        /// <summary>Downloads assets/gamedata.json from the server stand-in and parses it through GamedataManager.</summary>
-        public static void LoadGamedata()
+        /// <summary>The boot until the condition holds; the permission info popup is tapped when it shows.</summary>
+        public static void BootUntil(Func<bool> until, string dataDir = null)
         {
-            string json = File.ReadAllText(Path.Combine(AssetsDir, "gamedata.json"));
-            string url = GameServer.Address + "/gamedata/" + Guid.NewGuid().ToString("N") + "/gamedata.json";
-            GamedataManager.Instance.DownloadAndParse(url, Md5(json), "test", null);
-            RunUntil(() => GamedataManager.Instance.Initialized);
+            BootScript boot = StartBoot(null, dataDir);
+            RunUntil(() =>
+            {
+                if (boot != null && boot.popupPermissions.activeInHierarchy) Tap(boot.popupPermissions);
+                return until();
+            }, 60);
         }
+
+        public static bool ClientReady() { return ClientManager.Instance != null && ClientManager.Instance.IsClientReady; }
 
         public static string Md5(string text)
         {

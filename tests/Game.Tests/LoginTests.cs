@@ -12,23 +12,10 @@ namespace Game.Tests
     {
         static string AccessToken { get { return EncryptedPlayerPrefs.GetString(ClientManager.CYCLONE_ACCESS_TOKEN_KEY); } }
 
-        // The boot until the condition holds; the permission info popup is tapped when it shows.
-        static void Boot(Func<bool> until, string dataDir = null)
-        {
-            BootScript boot = GameHost.StartBoot(null, dataDir);
-            GameHost.RunUntil(() =>
-            {
-                if (boot != null && boot.popupPermissions.activeInHierarchy) GameHost.Tap(boot.popupPermissions);
-                return until();
-            }, 60);
-        }
-
-        static bool ClientReady() { return ClientManager.Instance != null && ClientManager.Instance.IsClientReady; }
-
         [Fact]
         public void AFirstStartCreatesAGuestStoresItsTokenAndGetsTheClientDataReady()
         {
-            Boot(ClientReady);
+            GameHost.BootUntil(GameHost.ClientReady);
 
             ClientManager client = ClientManager.Instance;
             Assert.True(client.User.Guest);
@@ -46,12 +33,12 @@ namespace Game.Tests
         public void ALaterStartLogsInWithTheStoredToken()
         {
             string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Boot(ClientReady, dir);
+            GameHost.BootUntil(GameHost.ClientReady, dir);
             string userId = ClientManager.Instance.User.Id;
             string token = AccessToken;
             PlayerPrefs.Save();
 
-            Boot(ClientReady, dir);
+            GameHost.BootUntil(GameHost.ClientReady, dir);
 
             // The token login keeps the session token; a guest login would have been given a new one.
             Assert.Equal(userId, ClientManager.Instance.User.Id);
@@ -62,7 +49,7 @@ namespace Game.Tests
         public void TheLoginGoesOnToTheMainHub()
         {
             // The hub's tabs are made on the frame after it opens.
-            Boot(() => GameModeManager.Instance != null && GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode
+            GameHost.BootUntil(() => GameModeManager.Instance != null && GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode
                 && WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN) != null
                 && WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN).GetHubTabController<BELNEZA.Keystone.UI.TabViewCell>(MainHubController.HubScreens.Rankings) != null);
 

@@ -14,11 +14,10 @@ namespace Game.Tests
             _events.Add(e);
         }
 
-        /// <summary>The game data parsed by GamedataManager, an AISystem built as HailGame builds it, towers on both sides.</summary>
+        /// <summary>After the login (the game data parsed by GamedataManager, the user's stats known), an AISystem built as HailGame builds it, towers on both sides.</summary>
         AISystem StartBattle()
         {
-            GameHost.StartCore();
-            GameHost.LoadGamedata();
+            GameHost.BootUntil(GameHost.ClientReady);
             var ai = new AISystem(new AISystemClientGameDataProvider(), false, false, "test-match");
             ai.LocalPriority = 0;
             AIEventManager.Instance.RegisterForAllEvents(this);
@@ -40,6 +39,12 @@ namespace Game.Tests
         public void PlayedCardsSpawnMoveDamageTowersAndEndTheMatch()
         {
             var ai = StartBattle();
+            // The bot takes the slot that is not local, with its loadout as LoadoutController builds the simulation's copy.
+            ai.AddBotForSlot(1);
+            var loadout = new AICardLoadout();
+            loadout.Init(new[] { "card_knight", "card_archers", "card_giant", "card_cannon", "card_fireball" }
+                .Select(id => new AICardData(ai.GameDataProvider.GetCardModel(id), 1, 0)).ToList(), new List<AICardData>(), true);
+            ai.AddCardsForBot(1, loadout);
             string[] hand = { "card_giant", "card_knight", "card_archers" };
             int plays = 0;
             while (!ai.MatchOver && ai.TotalTicks < 30 * 400)
@@ -53,10 +58,16 @@ namespace Game.Tests
                 ai.LateTick();
             }
             Assert.True(ai.MatchOver);
-            Assert.Contains(_events, e => e.EventType == AIEvent.AIEventTypes.SPAWN);
-            Assert.Contains(_events, e => e.EventType == AIEvent.AIEventTypes.MOVE);
-            Assert.Contains(_events, e => e.EventType == AIEvent.AIEventTypes.DEATH && e.Agent != null && e.Agent.Registers.Slot == 1);
-            Assert.True(ai.CurrentState.player.score > ai.CurrentState.opponent.score);
+            foreach (int slot in new[] { 0, 1 })
+            {
+                Assert.Contains(_events, e => e.EventType == AIEvent.AIEventTypes.SPAWN && e.Agent.Registers.Slot == slot);
+                Assert.Contains(_events, e => e.EventType == AIEvent.AIEventTypes.MOVE && e.Agent.Registers.Slot == slot);
+            }
+            // Units brought a king tower down, and the result is the one the simulation keeps: the other side gets 3.
+            var kings = _events.Where(e => e.EventType == AIEvent.AIEventTypes.DEATH && e.Agent != null && e.Agent.Registers.Objective == AISystem.KING_TOWER_OBJECTIVE).ToList();
+            Assert.Single(kings);
+            var winner = AISystem.SlotToTeam(kings[0].Agent.Registers.Slot) == 0 ? ai.CurrentState.opponent : ai.CurrentState.player;
+            Assert.Equal(3, winner.score);
             ai.CleanUp();
         }
 
