@@ -7,8 +7,6 @@ using UnityEngine;
 [System.Serializable]
 public class AudioCategory
 {
-    public string m_Name = string.Empty;
-
     float m_VolumeScalar = 1f;
     AudioLerper m_Duck;
 

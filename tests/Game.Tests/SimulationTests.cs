@@ -85,5 +85,26 @@ namespace Game.Tests
             Assert.Equal(agentsBefore + 1, ai.Agents.Count);
             ai.CleanUp();
         }
+
+        [Fact]
+        public void ATroopPlacedInTheEnemyHalfIsPulledBackToItsOwnSide()
+        {
+            var ai = StartBattle();
+            for (int i = 0; i < 5; i++) { ai.Tick(); ai.LateTick(); }
+            Play(ai, 0, "card_knight", 4500, 25000, "k1");
+            Play(ai, 1, "card_knight", 4500, 25000, "k2");
+            // Checked as they appear, before they walk.
+            var spawned = new List<AIAgent>();
+            while (spawned.Count < 2 && ai.TotalTicks < 60)
+            {
+                ai.Tick(); ai.LateTick();
+                spawned = ai.Agents.Values.Where(a => a.Registers.Objective == 0).ToList();
+            }
+            Assert.Equal(2, spawned.Count);
+            // Each side's own half ends a tile before the river; slot 1 plays on a mirrored board.
+            Assert.True(spawned.Single(a => a.Registers.Slot == 0).Registers.PosY <= 14000);
+            Assert.True(spawned.Single(a => a.Registers.Slot == 1).Registers.PosY >= AIWorld.SIM_HEIGHT - 14000);
+            ai.CleanUp();
+        }
     }
 }

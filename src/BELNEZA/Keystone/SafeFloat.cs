@@ -22,16 +22,6 @@ namespace BELNEZA.Keystone
             return BitConverter.Int32BitsToSingle(_masked ^ Mask);
         }
 
-        public static implicit operator SafeFloat(float value)
-        {
-            return new SafeFloat(value);
-        }
-
-        public static implicit operator float(SafeFloat value)
-        {
-            return value.GetValue();
-        }
-
         public override string ToString()
         {
             return GetValue().ToString();

@@ -38,11 +38,6 @@ namespace BELNEZA.Keystone
             return new SafeInt(value.GetValue() + 1);
         }
 
-        public static SafeInt operator --(SafeInt value)
-        {
-            return new SafeInt(value.GetValue() - 1);
-        }
-
         public static bool operator ==(SafeInt a, SafeInt b)
         {
             return a.GetValue() == b.GetValue();

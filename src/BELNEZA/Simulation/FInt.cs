@@ -54,17 +54,7 @@ namespace BELNEZA.Simulation
             get { return FInt.Create(-RawValue, false); }
         }
 
-        public double ToDouble()
-        {
-            return (double)RawValue / One;
-        }
-
         public static explicit operator FInt(int src)
-        {
-            return FInt.Create(src, true);
-        }
-
-        public static explicit operator FInt(long src)
         {
             return FInt.Create(src, true);
         }
@@ -97,11 +87,6 @@ namespace BELNEZA.Simulation
             return FInt.Create((a.RawValue << SHIFT_AMOUNT) / b.RawValue, false);
         }
 
-        public static FInt operator %(FInt a, FInt b)
-        {
-            return FInt.Create(a.RawValue % b.RawValue, false);
-        }
-
         public static bool operator ==(FInt a, FInt b) { return a.RawValue == b.RawValue; }
         public static bool operator !=(FInt a, FInt b) { return a.RawValue != b.RawValue; }
         public static bool operator >(FInt a, FInt b) { return a.RawValue > b.RawValue; }
@@ -109,14 +94,8 @@ namespace BELNEZA.Simulation
         public static bool operator >=(FInt a, FInt b) { return a.RawValue >= b.RawValue; }
         public static bool operator <=(FInt a, FInt b) { return a.RawValue <= b.RawValue; }
 
-        public static bool operator >(int a, FInt b) { return (FInt)a > b; }
-        public static bool operator <(int a, FInt b) { return (FInt)a < b; }
         public static bool operator >=(int a, FInt b) { return (FInt)a >= b; }
         public static bool operator <=(int a, FInt b) { return (FInt)a <= b; }
-        public static bool operator >(FInt a, int b) { return a > (FInt)b; }
-        public static bool operator <(FInt a, int b) { return a < (FInt)b; }
-        public static bool operator >=(FInt a, int b) { return a >= (FInt)b; }
-        public static bool operator <=(FInt a, int b) { return a <= (FInt)b; }
 
         public override bool Equals(object obj)
         {
@@ -170,11 +149,6 @@ namespace BELNEZA.Simulation
         {
             if (f.RawValue <= 0) return FInt.ZeroF;
             return FInt.Create(ISqrt((ulong)f.RawValue << FInt.SHIFT_AMOUNT), false);
-        }
-
-        public static FInt Sqrt(FInt f)
-        {
-            return Sqrt2(f);
         }
 
         /// <summary>

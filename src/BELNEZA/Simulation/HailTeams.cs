@@ -5,7 +5,6 @@ namespace BELNEZA.Simulation
     /// </summary>
     public static class HailTeams
     {
-        public const int PLAYER_TEAM = 0;
         public const int OPPONENT_TEAM = 1;
     }
 }

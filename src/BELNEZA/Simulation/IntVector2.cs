@@ -22,16 +22,6 @@ namespace BELNEZA.Simulation
             return new IntVector2(a.X * b, a.Y * b);
         }
 
-        public static IntVector2 operator +(IntVector2 a, IntVector2 b)
-        {
-            return new IntVector2(a.X + b.X, a.Y + b.Y);
-        }
-
-        public static IntVector2 operator -(IntVector2 a, IntVector2 b)
-        {
-            return new IntVector2(a.X - b.X, a.Y - b.Y);
-        }
-
         public static bool operator ==(IntVector2 a, IntVector2 b)
         {
             return a.X == b.X && a.Y == b.Y;

@@ -1,4 +1,4 @@
-// Plug-in stand-in for TextMeshPro: the text component base, kept as plain UI text (text, color, size, font) that draws nothing.
+// Plug-in stand-in for TextMeshPro: the text component base, kept as plain UI text (text, color, font) that draws nothing.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,7 +15,6 @@ namespace TMPro
             set { m_text = value ?? string.Empty; }
         }
 
-        public float fontSize { get; set; } = 36f;
         public TMP_FontAsset font { get; set; }
         public virtual Material fontSharedMaterial { get; set; }
         public bool richText { get; set; } = true;

@@ -13,7 +13,6 @@ namespace UnityEngine
         const string IapObject = "InAppPurchaseManager";   // the object InAppPurchaseManager.Initialize names for the store's callbacks
 
         static AndroidJavaObject s_Activity;
-        static string s_PaidReceipt;
 
         static readonly Dictionary<string, Func<object>> s_Statics = new Dictionary<string, Func<object>>
         {
@@ -56,9 +55,6 @@ namespace UnityEngine
             { Activity + "#PurchaseProduct", (o, a) => { Send(IapObject, "PurchaseCallback", PurchaseAnswer(Arg(a, 0))); return null; } },
             { Activity + "#ConsumeProduct", (o, a) => null },
         };
-
-        /// <summary>Only for a test: the next purchase answers paid with this receipt JSON instead of unpaid.</summary>
-        public static void SetNextPurchasePaid(string receiptJson) { s_PaidReceipt = receiptJson; }
 
         internal static string Normalize(string className) => (className ?? "").Replace('/', '.');
 
@@ -104,9 +100,7 @@ namespace UnityEngine
 
         static string PurchaseAnswer(string productId)
         {
-            string paid = s_PaidReceipt;
-            s_PaidReceipt = null;
-            return paid ?? "Error: purchase of " + productId + " was not paid";
+            return "Error: purchase of " + productId + " was not paid";
         }
 
         // UnitySendMessage: delivered to the named object on a later frame, as from the Java thread.

@@ -15,10 +15,8 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static string version { get; set; } = "1.0";
         public static string identifier { get { return "com.example.game"; } }
         [Obsolete] public static string bundleIdentifier { get { return identifier; } }
-        public static string productName { get { return "Game"; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
@@ -31,10 +29,6 @@ namespace UnityEngine
                 Directory.CreateDirectory(dir);
                 return dir;
             }
-        }
-        public static string temporaryCachePath
-        {
-            get { string dir = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(dir); return dir; }
         }
 
         static string s_dataPath;
@@ -60,7 +54,6 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
         public static void Quit() { EngineLoop.QuitRequested = true; }
-        public static void Quit(int exitCode) { Quit(); }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
         [Obsolete] public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name, SceneManagement.LoadSceneMode.Single); }

@@ -22,48 +22,16 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; m_until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return !m_predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return m_predicate(); } }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         bool m_isDone;
-        Action<AsyncOperation> m_completed;
-        internal float m_progress;
         public bool isDone { get { return m_isDone; } }
-        public float progress { get { return m_isDone ? 1f : m_progress; } }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_isDone) value(this); else m_completed += value; }
-            remove { m_completed -= value; }
-        }
-        // Marks the operation finished and tells the listeners (stand-ins that derive from this call it).
+        // Marks the operation finished (stand-ins that derive from this call it).
         protected internal void Complete()
         {
-            if (m_isDone) return;
             m_isDone = true;
-            Action<AsyncOperation> c = m_completed;
-            m_completed = null;
-            if (c != null) c(this);
         }
     }
 

@@ -217,10 +217,6 @@ namespace UnityEngine
         {
             s_invokes.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_invokes.Exists(e => e.owner == (object)owner && (method == null || e.method == method));
-        }
         static void RunInvokes()
         {
             foreach (InvokeEntry e in s_invokes.ToArray())
@@ -304,12 +300,6 @@ namespace UnityEngine
         {
             foreach (GameObject go in AllGameObjects())
                 if (go.m_transform.m_parent == null && !go.m_dontDestroyOnLoad) DestroyNow(go);
-        }
-
-        internal static void SendToAll(string method, object arg)
-        {
-            foreach (Behaviour b in Behaviours())
-                if (b.m_awoken && !b.m_destroyed) Messages.Send(b, method, arg);
         }
     }
 

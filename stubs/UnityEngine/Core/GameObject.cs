@@ -1,7 +1,6 @@
 // Engine stand-in: GameObject (components, activation, tags, layers, Find, messages).
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
         internal bool m_activeCached;      // activeInHierarchy as last announced to the behaviours
         internal bool m_template;          // a loaded prefab asset: not in the scene, never awakened
         internal bool m_dontDestroyOnLoad;
-        internal string m_sceneName;
         string m_tag = "Untagged";
         int m_layer;
 
@@ -35,7 +33,6 @@ namespace UnityEngine
             m_components.Add(m_transform);
             if (!template)
             {
-                m_sceneName = SceneManager.s_activeSceneName;
                 EngineLoop.Register(this);
                 m_activeCached = true;
             }
@@ -43,7 +40,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return m_transform; } }
-        public Scene scene { get { return new Scene(m_template ? null : (m_transform.root.m_gameObject.m_dontDestroyOnLoad ? "DontDestroyOnLoad" : m_transform.root.m_gameObject.m_sceneName)); } }
 
         public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
         public bool CompareTag(string tag) { return m_tag == tag; }
@@ -92,7 +88,7 @@ namespace UnityEngine
             foreach (object a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 RequireComponent rc = (RequireComponent)a;
-                foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (Type t in new[] { rc.m_Type0, rc.m_Type1 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             }
             Component c = EngineLoop.CreateComponentInstance(componentType);
@@ -109,15 +105,7 @@ namespace UnityEngine
             foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components)
-                for (Type t = c.GetType(); t != null; t = t.BaseType)
-                    if (t.Name == type || t.FullName == type) return c;
-            return null;
-        }
         public T[] GetComponents<T>() { return ToArray<T>(GetComponents(typeof(T))); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); foreach (Component c in GetComponents(typeof(T))) results.Add((T)(object)c); }
         public Component[] GetComponents(Type type)
         {
             List<Component> list = new List<Component>();
@@ -127,7 +115,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             Component[] all = GetComponentsInChildren(type, includeInactive);
@@ -135,9 +122,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return ToArray<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
@@ -153,7 +137,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
         public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
@@ -165,17 +148,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.m_template && !t.m_gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_gameObject.GetComponents(typeof(T))) list.Add((T)(object)c);
-            }
-            return list.ToArray();
-        }
 
         internal static T[] ToArray<T>(Component[] comps)
         {
@@ -185,7 +157,6 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -193,18 +164,8 @@ namespace UnityEngine
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            for (Transform t = m_transform; t != null; t = t.m_parent) any |= Messages.Send(t.m_gameObject, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
         public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             if (!Broadcast(this, methodName, parameter) && options == SendMessageOptions.RequireReceiver)
@@ -233,18 +194,6 @@ namespace UnityEngine
                 if (t != null && t.m_gameObject.activeInHierarchy) return t.m_gameObject;
             }
             return null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in EngineLoop.AllGameObjects()) if (go.m_tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.AllGameObjects()) if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
 
         internal override void MarkDestroyed()

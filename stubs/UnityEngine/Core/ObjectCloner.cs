@@ -92,7 +92,6 @@ namespace UnityEngine
             go.m_template = template;
             if (!template)
             {
-                go.m_sceneName = SceneManagement.SceneManager.s_activeSceneName;
                 go.m_activeCached = false;
                 EngineLoop.Register(go);
             }

@@ -84,13 +84,5 @@ namespace UnityEngine
             if (fourCornersArray == null || fourCornersArray.Length < 4) return;
             for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
         }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect();
-            if (axis == Axis.Horizontal) m_sizeDelta = new Vector2(size - pr.width * (m_anchorMax.x - m_anchorMin.x), m_sizeDelta.y);
-            else m_sizeDelta = new Vector2(m_sizeDelta.x, size - pr.height * (m_anchorMax.y - m_anchorMin.y));
-        }
-        public void ForceUpdateRectTransforms() { }
     }
 }

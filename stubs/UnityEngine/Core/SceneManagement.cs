@@ -11,18 +11,6 @@ namespace UnityEngine.SceneManagement
         readonly string m_name;
         internal Scene(string name) { m_name = name; }
         public string name { get { return m_name; } }
-        public int buildIndex { get { return -1; } }
-        public bool isLoaded { get { return m_name != null; } }
-        public bool IsValid() { return m_name != null; }
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.AllGameObjects())
-                if (go.m_transform.m_parent == null && go.scene.m_name == m_name) list.Add(go);
-            return list.ToArray();
-        }
-        public static bool operator ==(Scene a, Scene b) { return a.m_name == b.m_name; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_name != b.m_name; }
         public override bool Equals(object o) { return o is Scene && ((Scene)o).m_name == m_name; }
         public override int GetHashCode() { return m_name == null ? 0 : m_name.GetHashCode(); }
     }
@@ -31,7 +19,6 @@ namespace UnityEngine.SceneManagement
     {
         internal const string BootScene = "Boot";
         internal static string s_activeSceneName = BootScene;
-        internal static float s_loadTime;
         static readonly List<KeyValuePair<string, LoadSceneMode>> s_pending = new List<KeyValuePair<string, LoadSceneMode>>();
         static readonly List<AsyncOperation> s_pendingOps = new List<AsyncOperation>();
 
@@ -41,12 +28,9 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode, null); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene("Scene" + sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             AsyncOperation op = new AsyncOperation();
-            op.m_progress = 0.9f;
             Queue(sceneName, mode, op);
             return op;
         }
@@ -70,7 +54,6 @@ namespace UnityEngine.SceneManagement
                 {
                     EngineLoop.DestroySceneObjects();
                     s_activeSceneName = name;
-                    s_loadTime = Time.s_time;
                 }
                 Scene loaded = new Scene(name);
                 if (sceneLoaded != null) sceneLoaded(loaded, mode);
@@ -81,7 +64,6 @@ namespace UnityEngine.SceneManagement
         internal static void ResetState()
         {
             s_activeSceneName = BootScene;
-            s_loadTime = 0f;
             s_pending.Clear();
             s_pendingOps.Clear();
         }

@@ -31,11 +31,6 @@ namespace UnityEngine
             s_names[0] = "Default"; s_names[1] = "TransparentFX"; s_names[2] = "Ignore Raycast"; s_names[4] = "Water"; s_names[5] = "UI";
         }
 
-        int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
-
         // The project's own layer names are not known: each new name takes the next free user layer (8..31).
         public static int NameToLayer(string layerName)
         {
@@ -47,6 +42,5 @@ namespace UnityEngine
             }
             return -1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_names[layer] ?? "" : ""; }
     }
 }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float s_time, s_unscaledTime, s_deltaTime, s_unscaledDeltaTime, s_fixedTime;
+        internal static float s_time, s_deltaTime, s_unscaledDeltaTime, s_fixedTime;
         internal static bool s_inFixedStep;
         static int s_frameCount;
         static float s_timeScale = 1f;
@@ -14,9 +14,7 @@ namespace UnityEngine
         static double s_realAtLastFrame;
 
         public static float time { get { return s_inFixedStep ? s_fixedTime : s_time; } }
-        public static float timeSinceLevelLoad { get { return s_time - SceneManagement.SceneManager.s_loadTime; } }
         public static float deltaTime { get { return s_inFixedStep ? fixedDeltaTime : s_deltaTime; } }
-        public static float unscaledTime { get { return s_unscaledTime; } }
         public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
         public static float fixedTime { get { return s_fixedTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -38,14 +36,13 @@ namespace UnityEngine
             s_realAtLastFrame = now;
             s_frameCount++;
             s_unscaledDeltaTime = dt;
-            s_unscaledTime += dt;
             s_deltaTime = System.Math.Min(dt, maximumDeltaTime) * s_timeScale;
             s_time += s_deltaTime;
         }
 
         internal static void ResetState()
         {
-            s_time = s_unscaledTime = s_deltaTime = s_unscaledDeltaTime = s_fixedTime = 0f;
+            s_time = s_deltaTime = s_unscaledDeltaTime = s_fixedTime = 0f;
             s_frameCount = 0;
             s_timeScale = 1f;
             fixedDeltaTime = 0.02f;

@@ -109,11 +109,6 @@ namespace UnityEngine
         {
             foreach (AnimationState s in m_states) { s.m_playing = false; s.enabled = false; s.time = 0f; }
         }
-        public void Stop(string name)
-        {
-            AnimationState s = Find(name);
-            if (s != null) { s.m_playing = false; s.enabled = false; s.time = 0f; }
-        }
         public void Sample() { }
     }
 

@@ -21,7 +21,6 @@ namespace UnityEngine.Events
         UnityAction m_calls;
 
         public void AddListener(UnityAction call) { m_calls += call; }
-        public void RemoveListener(UnityAction call) { m_calls = (UnityAction)Delegate.RemoveAll(m_calls, call); }
         public override void RemoveAllListeners() { m_calls = null; }
 
         public void Invoke()
@@ -37,7 +36,6 @@ namespace UnityEngine.Events
         UnityAction<T0> m_calls;
 
         public void AddListener(UnityAction<T0> call) { m_calls += call; }
-        public void RemoveListener(UnityAction<T0> call) { m_calls = (UnityAction<T0>)Delegate.RemoveAll(m_calls, call); }
         public override void RemoveAllListeners() { m_calls = null; }
 
         public void Invoke(T0 arg0)
