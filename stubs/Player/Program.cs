@@ -1,4 +1,4 @@
-// The start: plays the engine's part: builds the boot scene's root objects (Setup, BootUI) and runs the player loop at 30 fps.
+// The start: plays the engine's part: builds the boot scene's root objects (Setup, BootUI) and runs the player loop at 30 fps, playing the user's typed commands (Hand) from standard input.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -32,9 +32,21 @@ public static class Program
         SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Boot" && mode == LoadSceneMode.Single) BuildBootScene(); };
         BuildBootScene();
 
+        // The user's commands, one a line; piped from a file, the Player stops once the last has been played.
+        bool inputEnded = false;
+        Thread reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) Hand.Enqueue(line);
+            inputEnded = true;
+        }) { IsBackground = true };
+        reader.Start();
+
         Stopwatch clock = Stopwatch.StartNew();
         for (long frame = 1; !stop && !EngineLoop.QuitRequested && (limit <= 0 || clock.Elapsed.TotalSeconds < limit); frame++)
         {
+            if (inputEnded && Console.IsInputRedirected && Hand.Idle) break;
+            Hand.Step();
             EngineLoop.Frame((float)FrameSeconds);
             Trace();
             TapPermissionInfo();

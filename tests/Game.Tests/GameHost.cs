@@ -72,6 +72,22 @@ namespace Game.Tests
             ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         }
 
+        /// <summary>The user's typed commands (README), played by the Player's hand frame by frame until the last is done.</summary>
+        public static void Play(params string[] commands)
+        {
+            foreach (string c in commands) Hand.Enqueue(c);
+            RunUntil(() => { Hand.Step(); return Hand.Idle; }, 60);
+        }
+
+        /// <summary>A first start up to the main hub with its tabs made.</summary>
+        public static Hail.UI.MainHubController BootToHub()
+        {
+            BootUntil(() => GameModeManager.Instance != null && GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode
+                && Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN) != null
+                && Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN).GetHubTabController<BELNEZA.Keystone.UI.TabViewCell>(Hail.UI.MainHubController.HubScreens.Rankings) != null);
+            return Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN);
+        }
+
         /// <summary>The boot until the condition holds; the permission info popup is tapped when it shows.</summary>
         public static void BootUntil(Func<bool> until, string dataDir = null)
         {

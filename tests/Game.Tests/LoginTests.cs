@@ -49,9 +49,7 @@ namespace Game.Tests
         public void TheLoginGoesOnToTheMainHub()
         {
             // The hub's tabs are made on the frame after it opens.
-            GameHost.BootUntil(() => GameModeManager.Instance != null && GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode
-                && WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN) != null
-                && WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN).GetHubTabController<BELNEZA.Keystone.UI.TabViewCell>(MainHubController.HubScreens.Rankings) != null);
+            GameHost.BootToHub();
 
             GlobalHudController hud = WindowsManager.GetLayerComponent<GlobalHudController>(UILayer.OVERLAY);
             Assert.NotNull(hud.TopBar);

@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
+// The Player plays the device's part: its finger, keyboard and IMGUI taps.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Player")]
+
 namespace UnityEngine
 {
     public static class EngineLoop
@@ -22,6 +25,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 1f / 30f)
         {
             Time.BeginFrame(deltaTime);
+            Input.BeginFrame();
             Application.FlushThreadedLogs();
             SceneManager.ProcessPendingLoads();
             RunStarts();
@@ -42,6 +46,8 @@ namespace UnityEngine
             Coroutines.Resume(0);
             RunInvokes();
             CallAll("LateUpdate");
+            GUI.BeginPass();
+            CallAll("OnGUI");
             Coroutines.Resume(2);
             RunDestroys();
 

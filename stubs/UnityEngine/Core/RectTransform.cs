@@ -16,6 +16,8 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
         public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
 
+        internal void Stretch() { m_anchorMin = Vector2.zero; m_anchorMax = Vector2.one; m_sizeDelta = Vector2.zero; }
+
         Rect ParentRect()
         {
             RectTransform p = m_parent as RectTransform;
@@ -42,6 +44,8 @@ namespace UnityEngine
                 Rect pr = ParentRect();
                 float w = pr.width * (m_anchorMax.x - m_anchorMin.x) + m_sizeDelta.x;
                 float h = pr.height * (m_anchorMax.y - m_anchorMin.y) + m_sizeDelta.y;
+                // A root canvas covers the screen.
+                if (m_parent == null && m_gameObject != null && m_gameObject.GetComponent<Canvas>() != null) { w = Screen.width; h = Screen.height; }
                 return new Rect(-m_pivot.x * w, -m_pivot.y * h, w, h);
             }
         }

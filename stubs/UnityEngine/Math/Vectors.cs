@@ -9,6 +9,12 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
+        public float this[int i]
+        {
+            get { switch (i) { case 0: return x; case 1: return y; default: throw new IndexOutOfRangeException(); } }
+            set { switch (i) { case 0: x = value; break; case 1: y = value; break; default: throw new IndexOutOfRangeException(); } }
+        }
+
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
 

@@ -1,4 +1,6 @@
-// Engine stand-in: immediate-mode GUI (keeps its skin and colour, lays out and draws nothing; no control is ever pressed).
+// Engine stand-in: immediate-mode GUI (keeps its skin and colour, lays out and draws nothing; a button is pressed and a text field typed into by the Player, by the label or text they show).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
@@ -51,6 +53,40 @@ namespace UnityEngine
         }
         public static Color color { get; set; } = Color.white;
         public static bool changed { get; set; }
+
+        // What the last OnGUI pass drew: the buttons' labels and the text fields' texts, in order.
+        internal static readonly List<string> s_buttons = new List<string>(), s_fields = new List<string>();
+        static readonly List<string> s_drawingButtons = new List<string>(), s_drawingFields = new List<string>();
+        // The Player's tap on a button by its label, and the text typed into the focused field (by its place in the pass).
+        internal static string s_tapped;
+        internal static int s_focusedField;
+        internal static string s_typed;
+
+        internal static void BeginPass()
+        {
+            s_buttons.Clear(); s_buttons.AddRange(s_drawingButtons); s_drawingButtons.Clear();
+            s_fields.Clear(); s_fields.AddRange(s_drawingFields); s_drawingFields.Clear();
+        }
+
+        internal static bool Button(string text)
+        {
+            s_drawingButtons.Add(text);
+            if (s_tapped == null || s_tapped != text) return false;
+            s_tapped = null;
+            changed = true;
+            return true;
+        }
+
+        internal static string TextField(string text)
+        {
+            int index = s_drawingFields.Count;
+            s_drawingFields.Add(text);
+            if (s_typed == null || index != s_focusedField) return text;
+            string typed = s_typed;
+            s_typed = null;
+            changed = true;
+            return typed;
+        }
     }
 
     public static class GUILayout
@@ -73,9 +109,9 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(text); }
+        public static bool RepeatButton(string text, params GUILayoutOption[] options) { return GUI.Button(text); }
+        public static string TextField(string text, params GUILayoutOption[] options) { return GUI.TextField(text); }
     }
 
     public static class Gizmos

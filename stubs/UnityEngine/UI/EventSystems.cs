@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.EventSystems (UIBehaviour, event data, handler interfaces, EventSystem, ExecuteEvents). Raycasts and input modules are not modelled; events reach handlers only through ExecuteEvents.
+// Engine stand-in: UnityEngine.EventSystems (UIBehaviour, event data, handler interfaces, EventSystem, ExecuteEvents). Raycasts and input modules are not modelled: events reach handlers through ExecuteEvents, called by the code or by the Player's typed taps and drags.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -101,8 +101,39 @@ namespace UnityEngine.EventSystems
             return t;
         }
 
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
+
+        // The object itself or its nearest ancestor with an active handler of that kind.
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+                if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+            return null;
+        }
+
+        static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                Behaviour b = c as Behaviour;
+                if (c is T && (b == null || b.isActiveAndEnabled)) return true;
+            }
+            return false;
+        }
+
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            GameObject handler = GetEventHandler<T>(root);
+            if (handler != null) Execute(handler, eventData, callbackFunction);
+            return handler;
+        }
 
         // Calls the handler on every component of target that implements T (behaviours only when
         // active and enabled); returns whether any was found.
