@@ -199,24 +199,17 @@ public static class Hand
     {
         List<GameObject> found = new List<GameObject>();
         string want = "/" + path.Trim('/');
-        foreach (Transform root in Roots()) Collect(root, found, want);
+        foreach (Transform root in Roots()) Collect(root, "", "", found, want);
         GameObject best = found.Find(Shown) ?? (found.Count > 0 ? found[0] : null);
         if (report && found.Count > 1) Print("note: " + found.Count + " objects match " + path + "; using " + Path(best));
         return best;
     }
 
-    static void Collect(Transform t, List<GameObject> found, string want)
+    static void Collect(Transform t, string parentPath, string parentPlainPath, List<GameObject> found, string want)
     {
-        string path = "/" + Path(t.gameObject);
-        if (path.EndsWith(want, StringComparison.Ordinal) || ("/" + PlainPath(t)).EndsWith(want, StringComparison.Ordinal)) found.Add(t.gameObject);
-        foreach (Transform c in Children(t)) Collect(c, found, want);
-    }
-
-    static string PlainPath(Transform t)
-    {
-        string path = t.name;
-        for (Transform p = t.parent; p != null; p = p.parent) path = p.name + "/" + path;
-        return path;
+        string path = parentPath + "/" + Segment(t), plain = parentPlainPath + "/" + t.name;
+        if (path.EndsWith(want, StringComparison.Ordinal) || plain.EndsWith(want, StringComparison.Ordinal)) found.Add(t.gameObject);
+        foreach (Transform c in Children(t)) Collect(c, path, plain, found, want);
     }
 
     static bool TakesTap(GameObject go)
