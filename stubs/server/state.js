@@ -58,8 +58,9 @@ function leagueFor(trophies) {
   return Number(league.num) || 1;
 }
 
+// The released cards of the starting league and below (a card's u is the league that unlocks it).
 function startingCards(userId) {
-  return { _id: userId, cards: gd.releasedCards().map(c => ({ id: c.id, level: 1, acc: 0 })) };
+  return { _id: userId, cards: gd.releasedCards().filter(c => (Number(c.u) || 0) <= leagueFor(0)).map(c => ({ id: c.id, level: 1, acc: 0 })) };
 }
 
 // A deck from the first pvpdecks row when there is one, else from the owned cards: up to eight

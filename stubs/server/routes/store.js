@@ -145,6 +145,7 @@ route('POST', '/user/update-selected-deck', ctx => {
   const n = Number(body(ctx).selected_deck);
   if (!ctx.user.deck.decks.some(d => d.id === n)) state.fail(400, 'ID_ERROR_INVALID_DECK');
   ctx.user.deck.selected_deck = n;
+  ctx.include.deck = true;
   return null;
 });
 
