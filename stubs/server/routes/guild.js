@@ -97,7 +97,7 @@ route('POST', '/guild', ctx => {
   const name = String(b.name || '').trim();
   if (!name || name.length > 32) state.fail(400, 'ID_ERROR_INVALID_GUILD_NAME');
   for (const g of guilds.values()) if (g.name.toLowerCase() === name.toLowerCase()) state.fail(409, 'ID_ERROR_GUILD_NAME_TAKEN');
-  state.spend(u, T.SoftCurrency, gd.constant('guild_essence_create_cost', 0));
+  state.spend(u, T.SoftCurrency, gd.constant('guild_create_cost', 0));
   const g = { _id: state.rid('gd'), name: name, g_type: 0, max_users: gd.constant('guild_max_users', 50), message: '', icon: null, region: null, min_points: 0, xp: 0, level: 1, w_don: 0, score: 0, members: [], messages: [] };
   applyFields(g, b);
   guilds.set(g._id, g);
@@ -207,7 +207,9 @@ route('GET', '/guild/leaderboard', ctx => {
 
 route('POST', '/guild/search', ctx => {
   const q = body(ctx);
-  const name = String(q.name || '').toLowerCase();
+  // "*" (the client's empty name or region) matches every guild.
+  const name = q.name === '*' ? '' : String(q.name || '').toLowerCase();
+  if (q.region === '*') q.region = null;
   const list = Array.from(guilds.values()).filter(g =>
     (!name || g.name.toLowerCase().indexOf(name) >= 0) &&
     (!q.region || g.region === q.region) &&
@@ -277,12 +279,13 @@ function changeRank(ctx, up) {
 route('POST', '/guild/promote', ctx => changeRank(ctx, true));
 route('POST', '/guild/demote', ctx => changeRank(ctx, false));
 
-// Donation limit per request: the league's g_don entry for the card's rarity (10 without one).
-function donationMax(user, card) {
-  const league = gd.table('pvpleagues').find(l => Number(l.num) === user.stat.league);
-  const list = league && Array.isArray(league.g_don) ? league.g_don : [];
+// The league's limit for the card's rarity: g_req (cards one request may collect), g_don (cards one
+// member may give to one request); don_max caps a member's donations a day.
+function leagueOf(user) { return gd.table('pvpleagues').find(l => Number(l.num) === user.stat.league) || {}; }
+function leagueLimit(user, card, field, def) {
+  const list = Array.isArray(leagueOf(user)[field]) ? leagueOf(user)[field] : [];
   const v = Number(list[Number(card.rarity) || 0]);
-  return v > 0 ? v : 10;
+  return v > 0 ? v : def;
 }
 
 route('POST', '/guild/donation/ask', ctx => {
@@ -291,9 +294,9 @@ route('POST', '/guild/donation/ask', ctx => {
   const id = body(ctx).itemId;
   const card = gd.card(id);
   if (!card || !u.cards.cards.some(c => c.id === id)) state.fail(404, 'ID_ERROR_CARD_NOT_FOUND');
-  // One open request per member: an earlier one is closed.
-  for (const e of g.messages) if (e.userId === u.id && e.msg.type === MSG.ASK_DONATION && e.msg._c === 0) e.msg._c = 1;
-  const e = post(g, u, MSG.ASK_DONATION, '', { i_id: id, d_max: donationMax(u, card), total_i: 0 });
+  // One open request per member: an earlier one is closed. A request's _c counts the cards given.
+  for (const e of g.messages) if (e.userId === u.id && e.msg.type === MSG.ASK_DONATION) e.closed = true;
+  const e = post(g, u, MSG.ASK_DONATION, '', { i_id: id, d_max: leagueLimit(u, card, 'g_req', 10), total_i: 0 });
   ctx.after.push(() => broadcast(g, e.msg, u));
   return chatReply(u, e.msg);
 });
@@ -312,18 +315,20 @@ route('POST', '/guild/donation/send', ctx => {
   const u = ctx.user;
   const e = messageById(g, body(ctx).messageId);
   const p = e.msg.payload;
-  if (e.msg.type !== MSG.ASK_DONATION || e.msg._c !== 0) state.fail(409, 'ID_ERROR_REQUEST_CLOSED');
+  if (e.msg.type !== MSG.ASK_DONATION || e.closed) state.fail(409, 'ID_ERROR_REQUEST_CLOSED');
   if (e.userId === u.id) state.fail(403, 'ID_ERROR_OWN_REQUEST');
   if (p.total_i >= p.d_max) state.fail(409, 'ID_ERROR_REQUEST_FULL');
+  const card = gd.card(p.i_id) || {};
+  if (e.msg._d_by.filter(h => h === u.profile.shash).length >= leagueLimit(u, card, 'g_don', 10)) state.fail(409, 'ID_ERROR_DONATION_LIMIT');
+  if ((u.dailyDonations || 0) >= (Number(leagueOf(u).don_max) || Infinity)) state.fail(409, 'ID_ERROR_DAILY_DONATION_LIMIT');
   const mine = u.cards.cards.find(c => c.id === p.i_id);
   if (!mine || mine.acc < 1) state.fail(400, 'ID_ERROR_NOT_ENOUGH_CARDS');
   const requester = state.users.get(e.userId);
   mine.acc -= 1;
   state.addCard(requester, p.i_id, 1);
-  const card = gd.card(p.i_id) || {};
   const reward = gd.table('donationrewards').find(r => Number(r.donation_rarity) === (Number(card.rarity) || 0));
-  u.stat.soft += reward ? Number(reward.soft || reward.sc || reward.reward || 0) || 0 : 0;
-  if (reward) state.addXp(u, Number(reward.xp) || 0);
+  u.stat.soft += reward ? Number(reward.donation_essence) || 0 : 0;
+  if (reward) state.addXp(u, Number(reward.donation_xp) || 0);
   u.stat.donations += 1;
   u.dailyDonations = (u.dailyDonations || 0) + 1;
   me.donations += 1;
@@ -332,9 +337,9 @@ route('POST', '/guild/donation/send', ctx => {
   addGuildXp(g, 1);
   state.countEvent(u, 'donation');
   p.total_i += 1;
+  e.msg._c = p.total_i;
   e.msg._d_by.push(u.profile.shash);
   e.msg._d_nick[u.profile.shash] = nick(u);
-  if (p.total_i >= p.d_max) e.msg._c = 1;
   const v = view(g);
   ctx.after.push(() => {
     broadcast(g, e.msg, u);
