@@ -59,6 +59,20 @@ namespace Hail.UI
         /// </summary>
         public void OnClickFight()
         {
+            // The request shows in the guild chat until a member accepts it; the match found starts
+            // the battle from the hub, a refusal or the timeout hides the pending-battle group.
+            System.Action<bool> onConfirm = _onConfirm;
+            ClientManager.Instance.GuildService.FriendlyRequest(ClientManager.Instance.User.SelectedCharacter, (matchResponse, err) =>
+            {
+                if (err != null || matchResponse == null)
+                {
+                    if (onConfirm != null) onConfirm(false);
+                    return;
+                }
+                GameModeManager.Instance.GameModeObject.GetComponent<HailMenuMode>().LoadIntoHailGameMode(matchResponse, MainHubController.HubScreens.Chat);
+            });
+            if (onConfirm != null) onConfirm(true);
+            Close();
         }
 
         public void OnClickInfo()

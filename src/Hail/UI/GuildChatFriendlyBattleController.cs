@@ -25,7 +25,14 @@ namespace Hail.UI
 
 		public void OnClickFight()
 		{
-			
+			// Accepts this request; the match found starts the battle from the hub.
+			ClientManager.Instance.GuildService.FriendlyAccept(ClientManager.Instance.User.SelectedCharacter, _message.Timestamp, (matchResponse, err) =>
+			{
+				if (err == null && matchResponse != null)
+				{
+					GameModeManager.Instance.GameModeObject.GetComponent<HailMenuMode>().LoadIntoHailGameMode(matchResponse, MainHubController.HubScreens.Chat);
+				}
+			});
 		}
 
 	}

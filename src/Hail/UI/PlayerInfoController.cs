@@ -254,10 +254,10 @@ namespace Hail.UI
 				{
 					_KickButton.gameObject.SetActive(true);
 
-					// Promote shows only for statuses strictly between MEMBER and CLAN_CHIEF in
-					// this numeric order.
-					if (_profile.Stat._guildUserStatus > (int)GuildUserStatus.MEMBER &&
-						_profile.Stat._guildUserStatus < (int)GuildUserStatus.LEADER)
+					// Promote shows for ranks from MEMBER up to below LEADER (a lower number is a
+					// higher rank).
+					if (_profile.Stat._guildUserStatus <= (int)GuildUserStatus.MEMBER &&
+						_profile.Stat._guildUserStatus > (int)GuildUserStatus.LEADER)
 					{
 						_PromoteButton.gameObject.SetActive(true);
 					}
