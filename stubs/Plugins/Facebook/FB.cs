@@ -1,4 +1,4 @@
-// Plug-in stand-in for the Facebook SDK (Facebook.Unity): initialises at once, logs nothing, and no one is ever logged in.
+// Plug-in stand-in for the Facebook SDK (Facebook.Unity): initialises at once, logs nothing; a login signs in this device's local account.
 using System.Collections.Generic;
 
 namespace Facebook.Unity
@@ -24,6 +24,7 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
+        internal AccessToken(string tokenString) { TokenString = tokenString; }
         public string TokenString { get; private set; }
     }
 
@@ -45,10 +46,12 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>Always false: the stand-in has no login.</summary>
+        static bool s_loggedIn;
+
+        /// <summary>True once this device's account has logged in.</summary>
         public static bool IsLoggedIn
         {
-            get { return false; }
+            get { return s_loggedIn; }
         }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
@@ -61,10 +64,12 @@ namespace Facebook.Unity
         {
         }
 
-        /// <summary>Answers as a cancelled login: no error and no access token.</summary>
+        /// <summary>Logs in the local account of this device (its data folder): its token is the same on every login.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            if (callback != null) callback(new Result());
+            s_loggedIn = true;
+            byte[] h = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(UnityEngine.SystemInfo.deviceUniqueIdentifier + ":" + UnityEngine.Application.persistentDataPath));
+            if (callback != null) callback(new Result { AccessToken = new AccessToken("local-fb-" + System.Convert.ToHexString(h).ToLowerInvariant()) });
         }
 
         public static void LogAppEvent(string logEvent, float? valueToSum, Dictionary<string, object> parameters)
@@ -88,7 +93,7 @@ namespace Facebook.Unity
         {
             public string Error { get { return null; } }
             public string Url { get { return null; } }
-            public AccessToken AccessToken { get { return null; } }
+            public AccessToken AccessToken { get; set; }
         }
     }
 }
