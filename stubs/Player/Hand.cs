@@ -237,7 +237,7 @@ public static class Hand
         return text != null && text.enabled ? text.text : null;
     }
 
-    // Each shown object that takes a tap, and each shown text with what it says; then the IMGUI controls of the last pass.
+    // Each shown object that takes a tap, each shown slider's value, and each shown text with what it says; then the IMGUI controls of the last pass.
     static void List()
     {
         StringBuilder sb = new StringBuilder();
@@ -253,6 +253,8 @@ public static class Hand
         CanvasGroup g = go.GetComponent<CanvasGroup>();
         if (g != null && g.alpha <= 0f) return;
         if (TakesTap(go)) sb.Append("  tap:  ").Append(Path(go)).Append('\n');
+        Slider slider = go.GetComponent<Slider>();
+        if (slider != null && slider.isActiveAndEnabled) sb.Append("  slider: ").Append(Path(go)).Append(": ").Append(slider.value.ToString("0.##", CultureInfo.InvariantCulture)).Append('\n');
         string says = Says(go);
         if (!string.IsNullOrEmpty(says)) sb.Append("  text: ").Append(Path(go)).Append(": ").Append(says.Replace("\n", " ")).Append('\n');
         foreach (Transform c in Children(t)) ListUnder(c, sb);

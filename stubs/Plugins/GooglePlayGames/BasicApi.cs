@@ -65,7 +65,9 @@ namespace GooglePlayGames.Native
 {
     using GooglePlayGames.BasicApi;
 
-    /// <summary>The device client: signing in always succeeds, with one local account on this device.</summary>
+    /// <summary>The device client: one Google account on this device (GAME_GOOGLE_ACCOUNT names another); an interactive
+    /// sign-in always succeeds, a silent one fails once the player has signed out on this device (remembered, as the
+    /// Java side reports it through IsSignInDeclined).</summary>
     internal class NativeClient : IPlayGamesClient
     {
         bool m_signedIn;
@@ -76,13 +78,18 @@ namespace GooglePlayGames.Native
 
         public void Authenticate(Action<bool> callback, bool silent)
         {
-            m_signedIn = true;
-            if (callback != null) callback(true);
+            m_signedIn = !silent || UnityEngine.PlayerPrefs.GetInt(UnityEngine.AndroidDevice.SignInDeclinedKey, 0) == 0;
+            if (m_signedIn) UnityEngine.PlayerPrefs.DeleteKey(UnityEngine.AndroidDevice.SignInDeclinedKey);
+            if (callback != null) callback(m_signedIn);
         }
 
         public bool IsAuthenticated() { return m_signedIn; }
-        public void SignOut() { m_signedIn = false; }
-        public string GetUserId() { return "g" + UnityEngine.SystemInfo.deviceUniqueIdentifier.Substring(0, 20); }
+        public void SignOut() { m_signedIn = false; UnityEngine.PlayerPrefs.SetInt(UnityEngine.AndroidDevice.SignInDeclinedKey, 1); }
+        public string GetUserId()
+        {
+            string account = Environment.GetEnvironmentVariable("GAME_GOOGLE_ACCOUNT");
+            return "g" + (string.IsNullOrEmpty(account) ? UnityEngine.SystemInfo.deviceUniqueIdentifier.Substring(0, 20) : account);
+        }
         public string GetUserDisplayName() { return "Player"; }
 
         public void GetServerAuthCode(Action<CommonStatusCodes, string> callback)

@@ -1,4 +1,4 @@
-// Plug-in stand-in for the Helpshift support SDK: keeps the user id it is given and shows no support screens.
+// Plug-in stand-in for the Helpshift support SDK: keeps the user id it is given; its FAQ screen is a log line with the user and the metadata the game hands over.
 using System.Collections.Generic;
 
 namespace Helpshift
@@ -25,6 +25,10 @@ namespace Helpshift
 
         public void showFAQs(Dictionary<string, object> configMap)
         {
+            object meta;
+            configMap.TryGetValue("hs-custom-metadata", out meta);
+            Dictionary<string, object> m = meta as Dictionary<string, object>;
+            UnityEngine.Debug.Log("[Helpshift] FAQ shown for user " + m_userIdentifier + (m == null ? "" : " (" + string.Join(", ", System.Linq.Enumerable.Select(m, kv => kv.Key + "=" + kv.Value)) + ")"));
         }
     }
 }

@@ -10,6 +10,8 @@ namespace UnityEngine
     {
         public const int SdkInt = 28;
         const string Activity = "com.unity3d.player.UnityPlayerActivity";
+        // Set by the sign-in plug-in when the player signs out of Google Play on this device.
+        public const string SignInDeclinedKey = "GooglePlayGames.SignedOut";
         const string IapObject = "InAppPurchaseManager";   // the object InAppPurchaseManager.Initialize names for the store's callbacks
 
         static AndroidJavaObject s_Activity;
@@ -42,7 +44,7 @@ namespace UnityEngine
             { "android.app.AlertDialog#show", (o, a) => { o.m_State.TryGetValue("title", out object t); o.m_State.TryGetValue("message", out object m); Debug.Log("[Android dialog] " + t + ": " + m); return null; } },
             // the game's Java side: expansion-file helper activity, sign-in, screen capture
             { "com.valraria.chaosbattleleague.DummyActivity#Launch", (o, a) => null },
-            { Activity + "#IsSignInDeclined", (o, a) => false },
+            { Activity + "#IsSignInDeclined", (o, a) => PlayerPrefs.GetInt(SignInDeclinedKey, 0) == 1 },
             { Activity + "#SetUpGoogleApiClient", (o, a) => null },
             { Activity + "#IsCaptureSupported", (o, a) => false },
             { Activity + "#IsCaptureOverlayOpen", (o, a) => false },

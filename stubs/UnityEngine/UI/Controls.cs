@@ -31,17 +31,42 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // A value changed by code or by the finger (pressed or dragged along its rect, left to right) calls onValueChanged.
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] protected float m_Value;
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; m_Value = ClampValue(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; m_Value = ClampValue(m_Value); } }
-        public virtual float value { get { return m_Value; } set { m_Value = ClampValue(value); } }
+        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
+        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
+        public virtual float value { get { return m_Value; } set { Set(value); } }
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        float ClampValue(float input) { return Mathf.Clamp(input, m_MinValue, m_MaxValue); }
+        void Set(float input)
+        {
+            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (v == m_Value) return;
+            m_Value = v;
+            m_OnValueChanged.Invoke(v);
+        }
+
+        public void OnPointerDown(PointerEventData eventData) { UpdateDrag(eventData); }
+        public void OnDrag(PointerEventData eventData) { UpdateDrag(eventData); }
+
+        void UpdateDrag(PointerEventData eventData)
+        {
+            RectTransform rt = transform as RectTransform;
+            if (!IsActive() || !IsInteractable() || rt == null) return;
+            Vector3[] c = new Vector3[4];
+            rt.GetWorldCorners(c);
+            float width = c[2].x - c[0].x;
+            if (width > 0f) value = Mathf.Lerp(m_MinValue, m_MaxValue, (eventData.position.x - c[0].x) / width);
+        }
     }
 
     public class ScrollRect : UIBehaviour

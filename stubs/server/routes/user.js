@@ -13,6 +13,9 @@ const ANDROID_KEY = Buffer.from(Array.from(BILLING_KEY, (ch, i) => String.fromCh
 const linkCodes = new Map(); // code -> { userId, expires }
 
 function sha(text) { return crypto.createHash('sha1').update(String(text)).digest('hex').slice(0, 16); }
+// The Google player id behind a server auth code: the sign-in stand-in's codes name it ("local-auth-<id>"), as
+// Google's answer to the code would; the client compares it with the signed-in player's id.
+function googleId(code) { return code ? String(code).replace(/^local-auth-/, '') : null; }
 
 // A sign-in reply: the session token (stored by the client as its access token) and the billing
 // key in headers, the account in user (and result), the stat before any game data is loaded.
@@ -95,7 +98,7 @@ route('POST', '/user/login/gamecenter', ctx => {
 // or a new guest account.
 route('POST', '/user/login/play', ctx => {
   const b = body(ctx);
-  const id = b._gpToken ? 'gp' + sha(b._gpToken) : null;
+  const id = googleId(b._gpToken);
   if (!id) state.fail(400, 'ID_ERROR_VALIDATING_GOOGLE');
   const user = state.find(u => u.profile.google && u.profile.google.id === id);
   if (!user) state.fail(404, 'ID_ERROR_USER_NOT_FOUND', { silent: true });
@@ -106,7 +109,8 @@ route('POST', '/user/login/play', ctx => {
 function link(ctx, field, id, token) {
   if (!id) state.fail(400, 'ID_ERROR_VALIDATING_' + field.toUpperCase());
   const other = state.find(u => u !== ctx.user && u.profile[field] && u.profile[field].id === id);
-  if (other) state.fail(409, 'ID_ERROR_ACCOUNT_ALREADY_LINKED');
+  // Silent: the client answers this conflict with its own account-switch popup.
+  if (other) state.fail(409, 'ID_ERROR_ACCOUNT_ALREADY_LINKED', { silent: true });
   ctx.user.profile[field] = { id: id, token: token || null };
   ctx.user.profile.guest = false;
   ctx.include.user = true;
@@ -120,7 +124,7 @@ route('POST', '/user/connect/facebook', ctx => {
 route('POST', '/user/link/google', ctx => {
   const b = body(ctx);
   if (b.name) ctx.user.profile.name = b.name;
-  return link(ctx, 'google', b._gpToken ? 'gp' + sha(b._gpToken) : null);
+  return link(ctx, 'google', googleId(b._gpToken));
 });
 route('POST', '/user/link/gamecenter', ctx => {
   const gc = body(ctx)._gcInfo || {};
