@@ -28,7 +28,7 @@ namespace UnityEngine
         {
             // device
             { "java.util.Locale#getDefault", (o, a) => new AndroidJavaObject("java.util.Locale", "en", "US") },
-            { "java.util.Locale#getLanguage", (o, a) => "en" },
+            { "java.util.Locale#getLanguage", (o, a) => string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_LOCALE")) ? "en" : Environment.GetEnvironmentVariable("GAME_LOCALE") },
             { "java.util.Locale#getCountry", (o, a) => "US" },
             { "android.os.StatFs#getBlockSize", (o, a) => 4096 },
             { "android.os.StatFs#getAvailableBlocks", (o, a) => 16 * 1024 * 1024 },

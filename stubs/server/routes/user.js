@@ -186,7 +186,7 @@ route('GET', '/user/getDeviceProfile', ctx => {
   const low = (ram > 0 && ram < 1536) || (pixels > 0 && pixels < 1280 * 720);
   const q = low ? 'Low' : 'High';
   return {
-    _id: 'profile_' + (low ? 'low' : 'high'),
+    _id: 'profile_' + q,
     general_lowest: low, postfx_shadows: !low, postfx_planar_reflections: !low, postfx_fsaa: false,
     character_fresnel: !low, character_specular: !low, character_outline: true, character_normalmap: !low, character_reflections: !low,
     enviro_reflections: !low, enviro_fresnel: !low, enviro_specular: !low, enviro_normalmap: !low, enviro_fog: true,
