@@ -58,19 +58,25 @@ function leagueFor(trophies) {
   return Number(league.num) || 1;
 }
 
-// The released cards of the starting league and below (a card's u is the league that unlocks it).
+// The released cards of the starting league and below (a card's u is the league that unlocks it),
+// and the hidden ones (d -2, held but never shown in the collection, such as the king tower).
 function startingCards(userId) {
-  return { _id: userId, cards: gd.releasedCards().filter(c => (Number(c.u) || 0) <= leagueFor(0)).map(c => ({ id: c.id, level: 1, acc: 0 })) };
+  const cards = gd.releasedCards().filter(c => (Number(c.u) || 0) <= leagueFor(0)).concat(gd.table('cards').filter(c => Number(c.d) === -2));
+  const copies = gd.constant('start_card_copies', 0);
+  return { _id: userId, cards: cards.map(c => ({ id: c.id, level: 1, acc: gd.cardType(c) === 'TOWER' || gd.cardType(c) === 'SPECIAL' ? 0 : copies })) };
 }
 
 // A deck from the first pvpdecks row when there is one, else from the owned cards: up to eight
-// troops/buildings/spells, every tower and special.
+// troops/buildings/spells; the hidden (king) tower, then the first other tower in both arena tower
+// slots; the first special.
 function startingDeck(userId, cards) {
   const owned = cards.cards.map(c => gd.card(c.id)).filter(Boolean);
   const preset = gd.table('pvpdecks')[0];
+  const ownedTowers = owned.filter(c => gd.cardType(c) === 'TOWER');
+  const arena = ownedTowers.filter(c => Number(c.d) !== -2).slice(0, 1).map(c => c.id);
   const towers = preset && Array.isArray(preset.towers) && preset.towers.length ? preset.towers.slice()
-    : owned.filter(c => gd.cardType(c) === 'TOWER').map(c => c.id);
-  const specials = owned.filter(c => gd.cardType(c) === 'SPECIAL').map(c => c.id);
+    : ownedTowers.filter(c => Number(c.d) === -2).map(c => c.id).concat(arena, arena);
+  const specials = owned.filter(c => gd.cardType(c) === 'SPECIAL').slice(0, 1).map(c => c.id);
   const troops = preset && Array.isArray(preset.cards) && preset.cards.length ? preset.cards.slice(0, 8)
     : owned.filter(c => ['TOWER', 'SPECIAL'].indexOf(gd.cardType(c)) < 0).slice(0, 8).map(c => c.id);
   const decks = [0, 1, 2].map(i => ({ id: i, name: 'Deck ' + (i + 1), specials: specials.slice(), towers: towers.slice(), cards: troops.slice() }));

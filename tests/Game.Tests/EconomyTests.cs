@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BELNEZA.Client;
 using Hail.UI;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,67 @@ namespace Game.Tests
             // Below the deck: the owned cards outside it, those not found yet, those coming soon, each in rows.
             List<string> rows = CardIds(tab.GetComponentsInChildren<LoadoutCardRowController>().SelectMany(r => r.GetComponentsInChildren<LoadoutSlotController>()));
             Assert.Equal(new[] { "card_dragon", "card_golem", "card_minions" }, rows.OrderBy(x => x));
+        }
+
+        /// <summary>The commands again, as a user repeats them, until the condition holds (a screen that closes once its sequence has played).</summary>
+        static void PlayUntil(System.Func<bool> done, params string[] commands)
+        {
+            for (int i = 0; i < 20 && !done(); i++) GameHost.Play(commands);
+            Assert.True(done());
+        }
+
+        /// <summary>The server's copy of the decks, fetched again.</summary>
+        static BELNEZA.Client.Model.Deck ServerDecks()
+        {
+            BELNEZA.Client.Model.Deck got = null;
+            CardManager.Instance.CallGetUserDecks((err, deck) => { Assert.Null(err); got = deck; });
+            GameHost.RunUntil(() => got != null);
+            return got;
+        }
+
+        [Fact]
+        public void DeckEditsInTheLoadoutReachTheServer()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap btnglobalmenu(Clone)[1]", "wait 1",
+                // A collection card into the deck's first slot.
+                "tap cardrow(Clone)[2]/Slot0/charactercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
+                "tap _TopRowContainer/Slot[0]/charactercardslot(Clone)", "wait 1.5",
+                // The arena tower and the special through their pickers.
+                "tap towerequipslot(Clone)[0]/_ChangeButton", "wait 0.5", "tap towercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
+                "tap towerequipslot(Clone)[1]/_ChangeButton", "wait 0.5", "tap towercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
+                // A new name, typed.
+                "tap _DeckNameButton", "wait 0.5", "tap _TextInputField/_InputField", "type Rush", "wait 0.3", "tap _ConfirmButton", "wait 1",
+                // Another deck, sent when the tab is left.
+                "tap Deck3", "wait 0.5", "tap btnglobalmenu(Clone)[2]", "wait 1");
+
+            BELNEZA.Client.Model.Deck decks = ServerDecks();
+            BELNEZA.Client.Model.UserDeck first = decks.UserDecks[0];
+            Assert.Equal("card_minions", first.Cards[0]);
+            Assert.Equal(new[] { "card_tower_king", "card_tower_mage", "card_tower_mage" }, first.Towers);
+            Assert.Equal(new[] { "card_special_freeze" }, first.Abilities);
+            Assert.Equal("Rush", first.Name);
+            Assert.Equal(2, decks.SelectedDeckId);
+        }
+
+        [Fact]
+        public void ACardUpgradeRaisesItsLevelTakesItsCostAndShowsThePlayerLevelUp()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap btnglobalmenu(Clone)[1]", "wait 1",
+                "tap _TopRowContainer/Slot[0]/charactercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UpgradeButton", "wait 0.5",
+                "tap 3.1_CardInfo/_UpgradeButton");
+            BELNEZA.Client.Model.UserCard knight = CardManager.Instance.GetUserCardById("card_knight");
+            GameHost.RunUntil(() => knight.Level == 2);
+            // The level-up screen closes once its sequence has played; the player level-up follows.
+            PlayUntil(() => WindowsManager.GetLayerComponent<PlayerLevelUpController>(UILayer.POPUP) != null, "wait 1", "tap 3.2_CardLevelUpScreen/_CloseButton");
+
+            Assert.Equal(0, knight.Accumulated);
+            BELNEZA.Client.Model.UserStat stat = ClientManager.Instance.UserStat;
+            Assert.Equal(1000 - 5, (int)stat.SoftCurrency);
+            // The upgrade's experience reaches the next player level: its popup shows.
+            Assert.Equal(2, (int)stat.Level);
+            Assert.NotNull(WindowsManager.GetLayerComponent<PlayerLevelUpController>(UILayer.POPUP));
         }
     }
 }

@@ -44,6 +44,7 @@ namespace Game.Tests
         public static GameObject StartCore()
         {
             EngineLoop.Reset();
+            ForgetServices();
             var setup = new GameObject("Setup");
             setup.RegisterComponent<Core>();
             EngineLoop.Frame();
@@ -58,12 +59,19 @@ namespace Game.Tests
             EngineLoop.Reset();
             string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            ForgetServices();
             // BootScripts of earlier tests stay subscribed to the plug-in's static event: forget them.
             typeof(PermissionGranter).GetField("PermissionRequestCallback", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             PermissionGranter.DenyRequests = false;
             if (beforeStart != null) beforeStart(dir);
 
             return Program.BuildBootScene();
+        }
+
+        /// <summary>The service registry keeps its first provider of each type for the process's life, as the game's one Core does: each test's Core registers its own.</summary>
+        static void ForgetServices()
+        {
+            typeof(BELNEZA.Keystone.Services.ServiceLocator).GetField("_serviceLocator", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
         /// <summary>A tap on an object's button, as the event system delivers it.</summary>

@@ -171,7 +171,7 @@ route('POST', '/user/cards/level-up', ctx => {
   c.acc -= dupes;
   c.level = next;
   const xpRow = levelRow('cardupgradexp', next);
-  if (xpRow) state.addXp(u, Number(xpRow[col] !== undefined ? xpRow[col] : xpRow.xp) || 0);
+  if (xpRow) state.addXp(u, Number(xpRow['xp_' + col.slice(4)]) || 0);
   state.countEvent(u, 'card_upgrade');
   checkAchievements(u);
   ctx.include.stat = true;
