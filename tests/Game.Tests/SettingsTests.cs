@@ -84,5 +84,45 @@ namespace Game.Tests
             }
             finally { Environment.SetEnvironmentVariable("GAME_GOOGLE_ACCOUNT", null); }
         }
+
+        // The hub tutorial's first sequence: its two dialogs, then the card choice and its confirmation.
+        static readonly string[] ChooseACard = { "tap ButtonHitBox", "wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap Card1/Button", "tap _ConfirmButton", "wait 0.5", "tap GlobalPopup/Button1", "wait 1" };
+
+        [Fact]
+        public void ANewAccountsTutorialGivesTheChosenCardWithTabsLockedAndIsNotShownAgain()
+        {
+            string dir = NewDir();
+            MainHubController hub = GameHost.BootToHub(dir);
+            GameHost.Play("wait 0.5");
+            Assert.Equal("Welcome to the hub!", UnityEngine.Object.FindObjectOfType<BELNEZA.FTE.FteDialogController>().GetComponentsInChildren<TMPro.TextMeshProUGUI>()[1].text);
+            Assert.NotNull(hub.GetHubTabController<RankingsTabController>(MainHubController.HubScreens.Rankings).GetComponentInChildren<MainHubTabLockedController>());
+
+            GameHost.Play(ChooseACard);
+            GameHost.RunUntil(() => SettingsManager.Instance.Settings.FTE.Contains("fte_hub_01"));
+            Assert.Equal(10, CardManager.Instance.GetUserCardById("card_fireball").Accumulated);
+            PlayerPrefs.Save();
+
+            // The next start goes on from the next sequence: no welcome, no card choice.
+            GameHost.BootToHub(dir);
+            GameHost.Play("wait 0.5");
+            Assert.True(BELNEZA.FTE.FtueManager.InTutorial);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<BELNEZA.FTE.FteDialogController>());
+            Assert.Null(UnityEngine.Object.FindObjectOfType<BELNEZA.FTE.FteChooseCardController>());
+        }
+
+        [Fact]
+        public void TheTutorialsNotificationStepRegistersForPushAndGivesItsReward()
+        {
+            GameHost.BootToHub();
+            int premium = ClientManager.Instance.UserStat.TotalPremiumCurrency;
+            GameHost.Play(ChooseACard);
+            GameHost.Play("tap btnglobalmenu(Clone)[1]", "wait 1", "tap ButtonHitBox", "wait 1", "tap _EnableButton", "wait 1");
+
+            GameHost.RunUntil(() => ClientManager.Instance.User.PushRewarded);
+            Assert.Equal(ClientManager.Instance.DeviceToken(), ClientManager.Instance.User.PushToken);
+            Assert.Equal(premium + 50, ClientManager.Instance.UserStat.TotalPremiumCurrency);
+            GameHost.Play("wait 1");
+            Assert.False(BELNEZA.FTE.FtueManager.InTutorial);
+        }
     }
 }

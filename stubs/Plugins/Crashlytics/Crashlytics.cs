@@ -1,4 +1,4 @@
-// Plug-in stand-in for Fabric Crashlytics: keeps the key/values it is given and reports nothing.
+// Plug-in stand-in for Fabric Crashlytics: keeps and logs the key/values it is given; reports nothing.
 using System.Collections.Generic;
 
 namespace Fabric.Crashlytics
@@ -10,6 +10,7 @@ namespace Fabric.Crashlytics
         public static void SetKeyValue(string key, string value)
         {
             s_values[key] = value;
+            UnityEngine.Debug.Log("[Crashlytics] " + key + " = " + value);
         }
     }
 }

@@ -1,9 +1,9 @@
-// Plug-in stand-in for the Tune attribution SDK (TuneSDK): measures nothing.
+// Plug-in stand-in for the Tune attribution SDK (TuneSDK): each measurement is a log line; nothing is sent.
 namespace TuneSDK
 {
     public class TuneEvent
     {
-        readonly string m_name;
+        internal readonly string m_name;
 
         public TuneEvent(string name)
         {
@@ -23,14 +23,17 @@ namespace TuneSDK
 
         public static void MeasureSession()
         {
+            UnityEngine.Debug.Log("[Tune] session");
         }
 
         public static void MeasureEvent(string eventName)
         {
+            UnityEngine.Debug.Log("[Tune] event " + eventName);
         }
 
         public static void MeasureEvent(TuneEvent tuneEvent)
         {
+            UnityEngine.Debug.Log("[Tune] event " + tuneEvent.m_name + (tuneEvent.revenue.HasValue ? " " + tuneEvent.revenue + " " + tuneEvent.currencyCode : ""));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Plug-in stand-in for UTNotifications: keeps the local notifications scheduled on it (none is ever shown) and registers for no push.
+// Plug-in stand-in for UTNotifications: registration hands the game this device's push id at once; local notifications scheduled on it are kept and logged (none is ever shown).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,17 +26,19 @@ namespace UTNotifications
             }
         }
 
-        /// <summary>Never raised: there is no push service to hand out an id.</summary>
+        /// <summary>Raised by Initialize with the push service's id for this device.</summary>
         public event OnSendRegistrationIdHandler OnSendRegistrationId;
 
         public bool Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId)
         {
+            if (OnSendRegistrationId != null) OnSendRegistrationId("FCM", "push-" + SystemInfo.deviceUniqueIdentifier.Substring(0, 16));
             return true;
         }
 
         public void ScheduleNotification(int triggerInSeconds, string title, string text, int id, IDictionary<string, string> userData, string notificationProfile)
         {
             m_scheduled[id] = title + ": " + text;
+            Debug.Log("[UTNotifications] local notification " + id + " in " + triggerInSeconds + " s: " + m_scheduled[id]);
         }
 
         public void CancelAllNotifications()

@@ -198,8 +198,15 @@ route('GET', '/user/getDeviceProfile', ctx => {
 
 route('POST', '/user/attribution', ctx => { ctx.user.attribution = body(ctx).attribution || null; return true; });
 
+// The first registration is rewarded once with the hard currency the game data names (push_enable_hc_reward).
 route('POST', '/user/set-push', ctx => {
-  ctx.user.profile.push_token = body(ctx).push_token || null;
+  const p = ctx.user.profile;
+  p.push_token = body(ctx).push_token || null;
+  if (p.push_token && !p.push_reward) {
+    p.push_reward = true;
+    ctx.user.stat.premium += gd.constant('push_enable_hc_reward', 0);
+    ctx.include.stat = true;
+  }
   ctx.include.user = true;
   return null;
 });
@@ -250,8 +257,10 @@ route('POST', '/user/ack', ctx => {
   return ctx.user.pending.delete(id);
 });
 
+// Telemetry events: counted per account and logged as received.
 route('POST', '/analytics', ctx => {
   if (ctx.user) ctx.user.analytics += 1;
+  console.log('ANALYTICS user=' + (ctx.user ? ctx.user.id : '-') + ' ' + JSON.stringify(body(ctx)));
   return null;
 }, { auth: false });
 
