@@ -1,4 +1,4 @@
-// The start's part of the device: the user's typed commands (tap, touch, drag, type, wait, waitfor, list), each played on the loop thread over the frames it takes, as the engine's input would deliver it.
+// The start's part of the device: the user's typed commands (tap, touch, drag, type, wait, waitfor, pause, list), each played on the loop thread over the frames it takes, as the engine's input would deliver it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,12 +46,21 @@ public static class Hand
             case "type": Type(rest); break;
             case "wait": { float until = -1f, seconds = Number(rest); s_steps.Enqueue(() => { if (until < 0f) until = Time.time + seconds; return Time.time >= until; }); break; }
             case "waitfor": s_steps.Enqueue(() => Find(rest, false) != null); break;
+            case "pause": Pause(Number(rest)); break;
             case "list": Then(List); break;
-            default: Print("unknown command: " + verb + " (tap, touch, drag, type, wait, waitfor, list)"); break;
+            default: Print("unknown command: " + verb + " (tap, touch, drag, type, wait, waitfor, pause, list)"); break;
         }
     }
 
     static void Then(Action step) { s_steps.Enqueue(() => { step(); return true; }); }
+
+    // The device's home button: the game goes to the background for that many seconds of real time (no frames run), then comes back.
+    static void Pause(float seconds)
+    {
+        float until = -1f;
+        Then(() => { EngineLoop.Pause(true); until = Time.realtimeSinceStartup + seconds; });
+        s_steps.Enqueue(() => { if (Time.realtimeSinceStartup < until) return false; EngineLoop.Pause(false); return true; });
+    }
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
@@ -68,9 +77,10 @@ public static class Hand
         GameObject go = Find(what, true);
         if (go == null)
         {
+            // On its own frame, so that the next command's tap is not taken for the same OnGUI pass.
             int field = GUI.s_fields.IndexOf(what);
-            if (GUI.s_buttons.Contains(what)) GUI.s_tapped = what;
-            else if (field >= 0) GUI.s_focusedField = field;
+            if (GUI.s_buttons.Contains(what)) Then(() => GUI.s_tapped = what);
+            else if (field >= 0) Then(() => GUI.s_focusedField = field);
             else Print("tap: nothing active named " + what);
             return;
         }
@@ -138,7 +148,7 @@ public static class Hand
         TouchScreenKeyboard keyboard = TouchScreenKeyboard.s_open;
         if (keyboard == null || keyboard.done)
         {
-            if (GUI.s_fields.Count > 0) GUI.s_typed = text;
+            if (GUI.s_fields.Count > 0) Then(() => GUI.s_typed = text);
             else Print("type: no keyboard is open");
             return;
         }
@@ -237,13 +247,15 @@ public static class Hand
         return text != null && text.enabled ? text.text : null;
     }
 
-    // Each shown object that takes a tap, each shown slider's value, and each shown text with what it says; then the IMGUI controls of the last pass.
+    // Each shown object that takes a tap, each shown slider's value, and each shown text with what it says; then the IMGUI controls and labels of the last pass.
     static void List()
     {
         StringBuilder sb = new StringBuilder();
         foreach (Transform root in Roots()) if (Drawn(root)) ListUnder(root, sb);
-        foreach (string b in GUI.s_buttons) sb.Append("  gui button: ").Append(b.Replace("\n", " ")).Append('\n');
+        for (int i = 0; i < GUI.s_buttons.Count; i++)
+            sb.Append("  gui button: ").Append(GUI.s_buttons[i].Replace("\n", " ")).Append(GUI.s_buttonColors[i] == Color.white ? "" : GUI.s_buttonColors[i] == Color.green ? " (green)" : " (" + GUI.s_buttonColors[i] + ")").Append('\n');
         foreach (string f in GUI.s_fields) sb.Append("  gui field: ").Append(f).Append('\n');
+        foreach (string l in GUI.s_labels) if (l.Trim().Length > 0) sb.Append("  gui label: ").Append(l.Replace("\n", " ")).Append('\n');
         Print("list:\n" + sb.ToString().TrimEnd('\n'));
     }
 

@@ -1,4 +1,4 @@
-// The start: plays the engine's part: builds the boot scene's root objects (Setup, BootUI) and runs the player loop at 30 fps, playing the user's typed commands (Hand) from standard input.
+// The start: plays the engine's part: builds the boot scene's root objects (Setup, BootUI), or with --selector the developer menu's scene (SelectorMenu), and runs the player loop at 30 fps, playing the user's typed commands (Hand) from standard input.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -30,7 +30,8 @@ public static class Program
 
         // There is no scene file: when the code loads "Boot" again, its objects are built again.
         SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Boot" && mode == LoadSceneMode.Single) BuildBootScene(); };
-        BuildBootScene();
+        if (Array.IndexOf(args, "--selector") >= 0) BuildSelectorScene();
+        else BuildBootScene();
 
         // The user's commands, one a line; piped from a file, the Player stops once the last has been played.
         bool inputEnded = false;
@@ -84,6 +85,15 @@ public static class Program
         s_boot = boot;
         bootUI.SetActive(true);
         return boot;
+    }
+
+    /// <summary>The developer menu's scene: its camera and the SelectorMenu, whose HAIL button loads the boot scene.</summary>
+    public static SelectorMenu BuildSelectorScene()
+    {
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        return new GameObject("SelectorMenu").AddComponent<SelectorMenu>();
     }
 
     static GameObject Child(GameObject parent, string name)

@@ -5,7 +5,7 @@ const { URL } = require('url');
 const { Server } = require('socket.io');
 const gd = require('./gamedata');
 const state = require('./state');
-const { table } = require('./routes');
+const { table, route } = require('./routes');
 
 require('./routes/user');
 require('./routes/store');
@@ -18,6 +18,32 @@ const HOST = '127.0.0.1';
 const BASE = 'http://' + HOST + ':' + PORT;
 
 gd.load();
+
+// ---------------------------------------------------------------- server errors on demand
+
+// SERVER_ERRORS="/route=code[xN],..." (or POST /debug/errors {route, code, times} while running) makes the
+// server answer that route with that error code, N times (every time when N is not given), as the live server
+// answers an expired token (420), maintenance (430), a forced update (440), an invalid session (450) or an
+// outage (5xx).
+const ERROR_MESSAGES = { 420: 'ID_ERROR_TOKEN_EXPIRED', 430: 'ID_ERROR_MAINTENANCE_MODE', 440: 'ID_ERROR_FORCE_UPDATE', 450: 'ID_ERROR_INVALID_SESSION' };
+const failures = new Map(); // route -> { code, times }
+function setFailure(route, code, times) {
+  if (!code) { failures.delete(route); return; }
+  failures.set(route, { code: Number(code), times: times > 0 ? Number(times) : Infinity });
+  console.log('ERRORS ' + route + ' answers ' + code + (times > 0 ? ' ' + times + ' time(s)' : ''));
+}
+for (const item of String(process.env.SERVER_ERRORS || '').split(',').filter(Boolean)) {
+  const m = /^([^=]+)=(\d+)(?:x(\d+))?$/.exec(item.trim());
+  if (m) setFailure(m[1], m[2], Number(m[3]) || 0);
+}
+route('POST', '/debug/errors', ctx => { setFailure(String(ctx.body.route), ctx.body.code, Number(ctx.body.times) || 0); return true; }, { auth: false });
+function injectedFailure(path) {
+  const f = failures.get(path);
+  if (!f) return;
+  if (--f.times <= 0) failures.delete(path);
+  const outage = f.code >= 500;
+  state.fail(f.code, ERROR_MESSAGES[f.code] || (outage ? 'ID_ERROR_SERVER_UNAVAIL' : 'ID_ERROR_PROCESSING_REQUEST'), outage ? { retriable: true, fatal: true } : undefined);
+}
 
 // ---------------------------------------------------------------- the shared dispatch
 
@@ -62,6 +88,7 @@ function dispatch(ctx, done) {
   let err = null;
   let env = null;
   try {
+    injectedFailure(ctx.path);
     if (!r) state.fail(404, 'ID_ERROR_NOT_FOUND');
     // A missing or unknown session token is answered as an expired token (the client renews it).
     if (r.auth && !ctx.user) state.fail(420, 'ID_ERROR_TOKEN_EXPIRED');
@@ -136,7 +163,7 @@ const server = http.createServer((req, res) => {
     }
     const ctx = { method: req.method, path: path, transport: 'http', headers: lowerKeys(req.headers), body: body == null ? {} : body, socket: null };
     dispatch(ctx, (err, env) => {
-      if (err) sendJson(res, err.statusCode >= 400 && err.statusCode < 500 ? err.statusCode : 400, { error: err, ts: Date.now(), res_id: state.nextId() });
+      if (err) sendJson(res, err.statusCode >= 400 && err.statusCode < 600 ? err.statusCode : 400, { error: err, ts: Date.now(), res_id: state.nextId() });
       else sendJson(res, 200, env);
     });
   });

@@ -124,5 +124,118 @@ namespace Game.Tests
             GameHost.Play("wait 1");
             Assert.False(BELNEZA.FTE.FtueManager.InTutorial);
         }
+
+        // The server stand-in's setting: the route answers with that code the given number of times.
+        static void ServerAnswers(string route, int code, int times)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                string body = "{\"route\":\"" + route + "\",\"code\":" + code + ",\"times\":" + times + "}";
+                http.PostAsync(GameServer.Address + "/debug/errors", new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            }
+        }
+
+        // Saving a changed option: the request the server is set to refuse.
+        static readonly string[] SaveAnOption = { "tap _SettingsButton", "wait 0.5", "drag musicSlider -480 0", "tap _CloseButton", "wait 0.5" };
+
+        [Fact]
+        public void MaintenanceShowsItsPopupAndContinueLogsInAgain()
+        {
+            GameHost.BootToHub();
+            string userId = ClientManager.Instance.User.Id;
+            ServerAnswers("/settings/options", 430, 1);
+            GameHost.Play(SaveAnOption);
+
+            Assert.Equal(LocalizationManager.Instance.Localize("ID_ERROR_MAINTENANCE_MODE"), Popup<AlertController>(UILayer.CRITICAL).Message.text);
+            GameHost.Play("tap GlobalPopup/Button1");
+            GameHost.RunUntil(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.TitleScreenMode);
+            GameHost.RunUntil(() => GameHost.ClientReady() && ClientManager.Instance.User != null && GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode, 60);
+            Assert.False(ClientErrorManager.FatalErrorActive);
+            Assert.Equal(userId, ClientManager.Instance.User.Id);
+        }
+
+        [Fact]
+        public void AnExpiredTokenIsRenewedBySigningInAgainWithoutAPopup()
+        {
+            GameHost.BootToHub();
+            string token = EncryptedPlayerPrefs.GetString(ClientManager.CYCLONE_ACCESS_TOKEN_KEY);
+            ServerAnswers("/settings/options", 420, 1);
+            GameHost.Play(SaveAnOption);
+
+            GameHost.RunUntil(() => GameHost.ClientReady() && EncryptedPlayerPrefs.GetString(ClientManager.CYCLONE_ACCESS_TOKEN_KEY) != token && !string.IsNullOrEmpty(EncryptedPlayerPrefs.GetString(ClientManager.CYCLONE_ACCESS_TOKEN_KEY)), 60);
+            Assert.Null(Popup<AlertController>(UILayer.CRITICAL));
+        }
+
+        [Fact]
+        public void AForcedUpdateSendsThePlayerToTheStore()
+        {
+            GameHost.BootToHub();
+            string opened = null;
+            Application.LogCallback log = (message, stack, type) => { if (message.StartsWith("Application.OpenURL: ")) opened = message.Substring(21); };
+            Application.logMessageReceived += log;
+            try
+            {
+                ServerAnswers("/settings/options", 440, 1);
+                GameHost.Play(SaveAnOption);
+                Assert.Equal(LocalizationManager.Instance.Localize("ID_ERROR_FORCE_UPDATE_MESSAGE"), Popup<AlertController>(UILayer.CRITICAL).Message.text);
+                GameHost.Play("tap GlobalPopup/Button1");
+                Assert.Equal(GamedataManager.Instance.Gamedata.Constants.GetConstantByID("android_store"), opened);
+            }
+            finally { Application.logMessageReceived -= log; }
+        }
+
+        [Fact]
+        public void AnOutageThatOutlastsTheRetriesShowsTheServerUnavailablePopup()
+        {
+            GameHost.BootToHub();
+            ServerAnswers("/settings/options", 503, 3);
+            GameHost.Play(SaveAnOption);
+
+            // Each attempt waits longer before the next (5 s, then 10 s).
+            GameHost.RunUntil(() => ClientErrorManager.FatalErrorActive, 40);
+            Assert.Equal(LocalizationManager.Instance.Localize("ID_ERROR_SERVER_UNAVAIL"), Popup<AlertController>(UILayer.CRITICAL).Message.text);
+        }
+
+        [Fact]
+        public void AButtonTapIsReportedToTheServersAnalyticsWhileTheGameDataHasTelemetry()
+        {
+            GameHost.BootToHub();
+            var sent = new System.Collections.Generic.List<string>();
+            ClientManager.Instance.Client.Middleware.BeforeRequest(req => sent.Add(req.Path));
+            Assert.NotNull(GamedataManager.Instance.Gamedata.Telemetry);
+
+            GameHost.Play("tap _SettingsButton", "wait 0.5", "tap _FaqButton", "wait 0.5");
+            Assert.Contains("/analytics", sent);
+        }
+
+        [Fact]
+        public void TheDeveloperMenusServerChoiceAndTogglesAreKeptAndHailStartsTheGame()
+        {
+            GameServer.Ensure();
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", NewDir());
+            Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> boot = (scene, mode) => { if (scene.name == "Boot") Program.BuildBootScene(); };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += boot;
+            bool fte = Setup.FTEEnabled;
+            try
+            {
+                Program.BuildSelectorScene();
+                GameHost.Play("wait 0.2", "tap LOCAL", "tap FTE", "wait 0.2");
+                Assert.Equal(ClientManager.Servers.LOCAL, ClientManager.GetURI());
+                Assert.Equal(fte ? 0 : 1, PlayerPrefs.GetInt("fte_enabled_pref"));
+
+                GameHost.Play("tap HAIL");
+                GameHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<BootScript>() != null);
+                Assert.Equal(3, PlayerPrefs.GetInt("server_pref"));
+                Assert.True(Setup.LoadHail);
+            }
+            finally
+            {
+                UnityEngine.SceneManagement.SceneManager.sceneLoaded -= boot;
+                Setup.LoadHail = false;
+                Setup.LoadPrototypeOnStart = true;
+                Setup.fromSelector = false;
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace TMPro
 {
     public abstract class TMP_Text : MaskableGraphic
     {
-        string m_text = string.Empty;
+        [SerializeField] string m_text = string.Empty;
         TMP_TextInfo m_textInfo;
 
         public virtual string text

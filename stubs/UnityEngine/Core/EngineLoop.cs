@@ -21,9 +21,22 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Runs one frame of the player loop.</summary>
+        /// <summary>True while the device has the application in the background: no frame runs.</summary>
+        public static bool Paused { get; private set; }
+
+        /// <summary>The device sends the application to the background (true) or brings it back (false): each awake script gets OnApplicationPause.</summary>
+        public static void Pause(bool paused)
+        {
+            if (paused == Paused) return;
+            Paused = paused;
+            foreach (Behaviour b in Behaviours())
+                if (b.m_awoken && !b.m_destroyed && b is MonoBehaviour) Messages.Send(b, "OnApplicationPause", paused);
+        }
+
+        /// <summary>Runs one frame of the player loop (none while paused).</summary>
         public static void Frame(float deltaTime = 1f / 30f)
         {
+            if (Paused) return;
             Time.BeginFrame(deltaTime);
             Input.BeginFrame();
             Application.FlushThreadedLogs();
@@ -62,6 +75,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears all engine state, so a test can start clean.</summary>
         public static void Reset()
         {
+            Paused = false;
             foreach (GameObject go in s_objects.ToArray())
                 if (!go.m_destroyed && go.m_transform.m_parent == null) DestroyNow(go);
             s_objects.Clear();

@@ -54,9 +54,11 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static bool changed { get; set; }
 
-        // What the last OnGUI pass drew: the buttons' labels and the text fields' texts, in order.
-        internal static readonly List<string> s_buttons = new List<string>(), s_fields = new List<string>();
-        static readonly List<string> s_drawingButtons = new List<string>(), s_drawingFields = new List<string>();
+        // What the last OnGUI pass drew: the buttons' labels (and the colour each was drawn in), the text fields' texts and the labels, in order.
+        internal static readonly List<string> s_buttons = new List<string>(), s_fields = new List<string>(), s_labels = new List<string>();
+        internal static readonly List<Color> s_buttonColors = new List<Color>();
+        static readonly List<string> s_drawingButtons = new List<string>(), s_drawingFields = new List<string>(), s_drawingLabels = new List<string>();
+        static readonly List<Color> s_drawingColors = new List<Color>();
         // The Player's tap on a button by its label, and the text typed into the focused field (by its place in the pass).
         internal static string s_tapped;
         internal static int s_focusedField;
@@ -66,11 +68,16 @@ namespace UnityEngine
         {
             s_buttons.Clear(); s_buttons.AddRange(s_drawingButtons); s_drawingButtons.Clear();
             s_fields.Clear(); s_fields.AddRange(s_drawingFields); s_drawingFields.Clear();
+            s_labels.Clear(); s_labels.AddRange(s_drawingLabels); s_drawingLabels.Clear();
+            s_buttonColors.Clear(); s_buttonColors.AddRange(s_drawingColors); s_drawingColors.Clear();
         }
+
+        internal static void Label(string text) { s_drawingLabels.Add(text); }
 
         internal static bool Button(string text)
         {
             s_drawingButtons.Add(text);
+            s_drawingColors.Add(color);
             if (s_tapped == null || s_tapped != text) return false;
             s_tapped = null;
             changed = true;
@@ -107,7 +114,7 @@ namespace UnityEngine
         public static void FlexibleSpace() { }
         public static void Space(float pixels) { }
 
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Label(text); }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(text); }
         public static bool RepeatButton(string text, params GUILayoutOption[] options) { return GUI.Button(text); }
