@@ -97,9 +97,10 @@ namespace Game.Tests
             Assert.Equal("Welcome to the hub!", UnityEngine.Object.FindObjectOfType<BELNEZA.FTE.FteDialogController>().GetComponentsInChildren<TMPro.TextMeshProUGUI>()[1].text);
             Assert.NotNull(hub.GetHubTabController<RankingsTabController>(MainHubController.HubScreens.Rankings).GetComponentInChildren<MainHubTabLockedController>());
 
+            int held = CardManager.Instance.GetUserCardById("card_fireball").Accumulated;
             GameHost.Play(ChooseACard);
             GameHost.RunUntil(() => SettingsManager.Instance.Settings.FTE.Contains("fte_hub_01"));
-            Assert.Equal(10, CardManager.Instance.GetUserCardById("card_fireball").Accumulated);
+            Assert.Equal(held + 10, CardManager.Instance.GetUserCardById("card_fireball").Accumulated);
             PlayerPrefs.Save();
 
             // The next start goes on from the next sequence: no welcome, no card choice.
