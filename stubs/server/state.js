@@ -99,7 +99,7 @@ function createUser(info, extra) {
   const user = {
     id, profile, password: null, guestToken: null,
     stat: startingStat(),
-    inventory: { id: id, gems: [], recipes: [], potions: [], tokens: [] },
+    inventory: { id: id, gems: [], recipes: [], potions: [], tokens: [] },   // recipes: the chests start_chests names
     cards: startingCards(id),
     deck: null,
     settings: { lang: profile.lang, fte: [], rate: false, options: { music: 1, sfx: 1, ambience: 1 } },
@@ -113,6 +113,7 @@ function createUser(info, extra) {
     matchStatus: 0, dailyDonations: 0,
   };
   user.deck = startingDeck(id, user.cards);
+  for (const c of String(gd.constant('start_chests', '')).split(',').filter(Boolean)) addItem(user.inventory.recipes, c.trim(), 1);
   users.set(id, user);
   return user;
 }

@@ -90,5 +90,51 @@ namespace Game.Tests
             Assert.Equal(2, (int)stat.Level);
             Assert.NotNull(WindowsManager.GetLayerComponent<PlayerLevelUpController>(UILayer.POPUP));
         }
+
+        static TreasureRevealController Reveal() { return WindowsManager.GetLayerComponent<TreasureRevealController>(UILayer.POPUP); }
+
+        /// <summary>The chest reveal, tapped through to its end.</summary>
+        static void TapThroughReveal()
+        {
+            Assert.NotNull(Reveal());
+            PlayUntil(() => Reveal() == null, "tap _TapArea", "wait 2.5");
+        }
+
+        [Fact]
+        public void AChestOpensFreeOnceItsTimerRunsOutAndAnotherOpensEarlyForGems()
+        {
+            s_hub = GameHost.BootToHub();
+            // The silver chest's timer (3.6 s) starts, runs out on the server's clock too, and the chest opens.
+            GameHost.Play("wait 0.5", "tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "wait 1");
+            Assert.Equal(ChestSlotController.SlotState.OPENING, s_hub.GetComponentsInChildren<ChestSlotController>()[0].State);
+            System.Threading.Thread.Sleep(4000);
+            GameHost.Play("wait 4", "tap chestslot(Clone)[0]", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("silver_chest_1"));
+            Assert.Equal(1000 + 40, (int)ClientManager.Instance.UserStat.SoftCurrency);
+            Assert.Equal(2 + 3, CardManager.Instance.GetUserCardById("card_knight").Accumulated);
+
+            // The gold chest's timer starts; paying opens it at once, for the share of its price that the time left takes.
+            GameHost.Play("tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "wait 1",
+                "tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("gold_chest_1"));
+            Assert.Equal(100 - 60, ClientManager.Instance.UserStat.TotalPremiumCurrency);
+            Assert.True(CardManager.Instance.IsCardUnlocked("card_dragon"));
+        }
+
+        [Fact]
+        public void TheFreeChestOpensAndItsVideoUpgradeWithNoAdFilledOpensThePlainChest()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("wait 0.5", "tap _FreeChest", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            // After a use the next opening offers the upgrade by video; no ad is filled, and the chest opens as it is.
+            GameHost.Play("tap _FreeChest", "waitfor 2.2.1.1_FreeChestUpgrade", "tap 2.2.1.1_FreeChestUpgrade/_AcceptBtn", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(1000 + 20 + 20, (int)ClientManager.Instance.UserStat.SoftCurrency);
+            Assert.Equal(2 + 2 + 2, CardManager.Instance.GetUserCardById("card_goblins").Accumulated);
+            Assert.Equal(0, ProductsManager.Instance.FilterByCategory(ProductsManager.ProductCategory.FREE_CHEST)[0].Tokens.Total);
+        }
     }
 }

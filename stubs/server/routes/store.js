@@ -369,9 +369,17 @@ route('POST', '/products/buy', ctx => {
   if (p.one_time_only && u.bought[p._id]) state.fail(409, 'ID_ERROR_ALREADY_BOUGHT');
   let receiptId = '';
   let tokens = null;
+  const pvpChest = p.category === 'PVP_CHEST';
+  if (pvpChest && !(p.recipe_name && ownedQty(u, p.recipe_name) > 0)) state.fail(400, 'ID_ERROR_CHEST_NOT_OWNED');
   if (b.free_token) {
     const t = tokensOf(u, p);
-    if (t.inventory > 0) take(u, p.recipe_name, 1);
+    // A held PvP chest opens free once its unlock timer has run out.
+    if (pvpChest) {
+      const tok = u.inventory.tokens.find(x => x.id === chestTokenId() && x.ref_id === p._id);
+      if (!tok || tok.e_at > state.nowSec()) state.fail(400, 'ID_ERROR_CHEST_NOT_READY');
+      u.inventory.tokens.splice(u.inventory.tokens.indexOf(tok), 1);
+      take(u, p.recipe_name, 1);
+    } else if (t.inventory > 0) take(u, p.recipe_name, 1);
     else if (t.c > 0) {
       const st = u.productTokens[p._id];
       st.c -= 1;
@@ -390,6 +398,8 @@ route('POST', '/products/buy', ctx => {
     u.stat.last_iap = state.nowSec();
   } else {
     state.spend(u, p.currencyType, p.price);
+    // Paying for a held PvP chest opens it.
+    if (pvpChest) take(u, p.recipe_name, 1);
   }
   const drops = chooseDrops(p);
   state.applyDrops(u, drops);
@@ -408,7 +418,7 @@ route('POST', '/products/buy', ctx => {
 });
 
 function chestTokenId() { return gd.constant('PVP_CHEST_TIMER_TOKEN_ID', 'pvp_chest_timer'); }
-function chestSeconds(p) { return gd.constant('pvp_chest_timer_seconds', Math.round((p.token_refresh || 3) * 3600)); }
+function chestSeconds(p) { return Math.round((p.token_refresh || 3) * 3600); }
 
 route('POST', '/products/timer/start', ctx => {
   const b = body(ctx);
@@ -429,8 +439,8 @@ route('POST', '/products/timer/start', ctx => {
   return null;
 });
 
-// Opening a timed chest: free once its timer has run out, otherwise premium currency for the
-// time left (one per started ten minutes).
+// Opening a timed chest: free once its timer has run out, otherwise its premium price scaled by
+// the share of the unlock time left, rounded up (as the client shows it).
 route('POST', '/products/chest/timer/buy', ctx => {
   const u = ctx.user;
   const p = gd.products().find(x => x._id === body(ctx).productId);
@@ -439,8 +449,7 @@ route('POST', '/products/chest/timer/buy', ctx => {
   const tid = chestTokenId();
   const tok = u.inventory.tokens.find(t => t.id === tid && t.ref_id === p._id);
   const left = tok ? Math.max(0, tok.e_at - state.nowSec()) : chestSeconds(p);
-  const minutesPerGem = gd.constant('chest_minutes_per_gem', 10);
-  state.spend(u, T.HardCurrency, Math.ceil(left / 60 / minutesPerGem));
+  state.spend(u, T.HardCurrency, Math.min(p.price, Math.ceil(p.price * left / chestSeconds(p))));
   take(u, p.recipe_name, 1);
   if (tok) u.inventory.tokens.splice(u.inventory.tokens.indexOf(tok), 1);
   const drops = chooseDrops(p);
