@@ -136,5 +136,84 @@ namespace Game.Tests
             Assert.Equal(2 + 2 + 2, CardManager.Instance.GetUserCardById("card_goblins").Accumulated);
             Assert.Equal(0, ProductsManager.Instance.FilterByCategory(ProductsManager.ProductCategory.FREE_CHEST)[0].Tokens.Total);
         }
+
+        const string StoreTab = "btnglobalmenu(Clone)[0]";
+        static string Cell(string section) { return "pf_store_display_" + section + "(Clone)/_CellContainer/storelargecellwidget(Clone)/_Button"; }
+        static BELNEZA.Client.Model.UserStat Stat { get { return ClientManager.Instance.UserStat; } }
+        static int Copies(string card) { return CardManager.Instance.GetUserCardById(card).Accumulated; }
+
+        [Fact]
+        public void TheStoreListsItsSectionsAndSellsGoldAndAChestForGems()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap " + StoreTab, "wait 1.5");
+            StoreTabController store = Tab<StoreTabController>(MainHubController.HubScreens.Rewards);
+            Assert.Equal(new[] { "card_shop", "event", "chests", "hardcurrency", "softcurrency" },
+                store.GetComponentsInChildren<StoreDisplayController>().Select(d => d.name.Replace("pf_store_display_", "").Replace("(Clone)", "").Replace("cards", "card_shop")));
+
+            GameHost.Play("tap " + Cell("softcurrency"), "wait 0.5", "tap 4.2.1_CurrencyCheckout/_Button", "wait 2");
+            Assert.Equal(100 - 10, Stat.TotalPremiumCurrency);
+            Assert.Equal(1000 + 1000, (int)Stat.SoftCurrency);
+
+            GameHost.Play("tap " + Cell("chests"), "wait 0.5", "tap 4.2.3_ChestCheckout/_Button", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(100 - 10 - 40, Stat.TotalPremiumCurrency);
+            Assert.Equal(2 + 5, Copies("card_cannon"));
+        }
+
+        [Fact]
+        public void TheCardShopSellsOneCardThenAllTheRest()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap " + StoreTab, "wait 1.5");
+            // An offer of several copies (the shop's cards are picked at random).
+            List<StoreBaseCellController> cells = Tab<StoreTabController>(MainHubController.HubScreens.Rewards).GetComponentInChildren<StoreCardShopDisplayController>().GetComponentsInChildren<StoreBaseCellController>().ToList();
+            BELNEZA.Client.Model.PrismShopItem offer = ProductsManager.Instance.PrismShop.Products.First(p => p.MaxQuantity > 1);
+            int copies = CardManager.Instance.GetUserCardById(offer.Key) == null ? 0 : Copies(offer.Key);
+            string cell = "pf_store_display_cards(Clone)/_CellContainer/storecellwidget(Clone)[" + cells.FindIndex(c => c.GetComponentInChildren<StoreNameLabel>().GetComponentInChildren<TMPro.TextMeshProUGUI>().text == GamedataManager.Instance.Gamedata.Cards.GetCardModelByID(offer.Key).GetLocalizedName()) + "]/_Button";
+            int left = offer.MaxQuantity;
+
+            GameHost.Play("tap " + cell, "wait 0.5", "tap 4.2.2_CardCheckout/_Button", "wait 2");
+            Assert.Equal(1000 - offer.Price, (int)Stat.SoftCurrency);
+            Assert.Equal(copies + 1, Copies(offer.Key));
+
+            GameHost.Play("tap 4.2.2_CardCheckout/_MultiButton", "wait 3");
+            Assert.Equal(1000 - offer.Price * left, (int)Stat.SoftCurrency);
+            Assert.Equal(copies + left, Copies(offer.Key));
+            Assert.Equal(0, ProductsManager.Instance.PrismShop.Products.First(p => p.Key == offer.Key).MaxQuantity);
+        }
+
+        [Fact]
+        public void ABuyWithTooLittleGoldIsRefusedForTheEssenceUpsellThatBuysTheRestWithGems()
+        {
+            s_hub = GameHost.BootToHub();
+            // The event pack costs 1500 gold: the buy is refused and the upsell offers the 500 missing for gems.
+            GameHost.Play("tap " + StoreTab, "wait 1.5", "tap " + Cell("event"), "wait 0.5", "tap 4.2.1_CurrencyCheckout/_Button", "wait 1");
+            Assert.NotNull(WindowsManager.GetLayerComponent<UpsellPopupController>(UILayer.POPUP));
+            Assert.Equal(1000, (int)Stat.SoftCurrency);
+            Assert.Equal(2, Copies("card_skeletons"));
+
+            GameHost.Play("tap UpsellPopup/Button", "wait 2");
+            Assert.Equal(100 - 5, Stat.TotalPremiumCurrency);
+            Assert.Equal(1500, (int)Stat.SoftCurrency);
+            // The checkout comes back, and the buy goes through.
+            GameHost.Play("tap 4.2.1_CurrencyCheckout/_Button", "wait 2");
+            Assert.Equal(0, (int)Stat.SoftCurrency);
+            Assert.Equal(2 + 10, Copies("card_skeletons"));
+        }
+
+        [Fact]
+        public void ARealMoneyPurchaseIsAnsweredUnpaidAndOnlyAPaidReceiptBuysThroughTheServer()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap " + StoreTab, "wait 1.5", "tap " + Cell("hardcurrency"), "wait 1");
+            var alert = WindowsManager.GetLayerComponent<BELNEZA.Keystone.UI.AlertController>(UILayer.POPUP);
+            Assert.Equal("Purchase failed", alert.Title.text);
+            Assert.Equal(100, Stat.TotalPremiumCurrency);
+
+            // This test's own call stands for the store's paid answer: the receipt goes to the server, which grants the gems.
+            ((InAppPurchase_Android)InAppPurchaseManager.Instance).PurchaseCallback("{\"orderId\":\"test-order-1\",\"productId\":\"gems_pack_1\"}");
+            GameHost.RunUntil(() => Stat.TotalPremiumCurrency == 100 + 500);
+        }
     }
 }

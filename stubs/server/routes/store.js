@@ -345,6 +345,8 @@ function prismShopFor(user) {
   return shop;
 }
 
+// The card shop: each offer sells one card (value) for price soft currency, up to max_qty of
+// them; buying them all at once costs price_multi.
 const PRISM_PRICE = [20, 50, 200, 1000];
 const PRISM_QTY = [10, 4, 1, 1];
 function fillPrismShop(shop) {
@@ -354,7 +356,8 @@ function fillPrismShop(shop) {
     const c = pool.splice(crypto.randomInt(pool.length), 1)[0];
     const r = Number(c.rarity) || 0;
     const price = PRISM_PRICE[r] || PRISM_PRICE[0];
-    shop.products.push({ type: T.Card, key: c.id, value: PRISM_QTY[r] || 1, bonus: 0, _uid: shop.products.length + 1, price: price, bought: false, max_qty: 1, price_multi: price, multi: false });
+    const qty = PRISM_QTY[r] || 1;
+    shop.products.push({ type: T.Card, key: c.id, value: 1, bonus: 0, _uid: shop.products.length + 1, price: price, bought: false, max_qty: qty, price_multi: price * qty, multi: false });
   }
 }
 
@@ -508,10 +511,13 @@ route('POST', '/products/prism/item/buy', ctx => {
   const shop = prismShopFor(ctx.user);
   const it = shop.products.find(x => x._uid === Number(b._uid));
   if (!it) state.fail(404, 'ID_ERROR_INVALID_PRODUCT');
-  if (it.bought) state.fail(409, 'ID_ERROR_ALREADY_BOUGHT');
-  state.spend(ctx.user, T.PrismCurrency, b.multi ? it.price_multi : it.price);
-  state.applyDrops(ctx.user, [{ type: it.type, key: it.key, value: it.value * (b.multi ? it.max_qty : 1) }]);
-  it.bought = true;
+  if (it.bought || it.max_qty <= 0) state.fail(409, 'ID_ERROR_ALREADY_BOUGHT');
+  const count = b.multi ? it.max_qty : 1;
+  state.spend(ctx.user, T.SoftCurrency, b.multi ? it.price_multi : it.price);
+  state.applyDrops(ctx.user, [{ type: it.type, key: it.key, value: it.value * count }]);
+  it.max_qty -= count;
+  it.price_multi = it.price * it.max_qty;
+  it.bought = it.max_qty <= 0;
   ctx.include.stat = true;
   return shop;
 });
