@@ -215,5 +215,26 @@ namespace Game.Tests
             ((InAppPurchase_Android)InAppPurchaseManager.Instance).PurchaseCallback("{\"orderId\":\"test-order-1\",\"productId\":\"gems_pack_1\"}");
             GameHost.RunUntil(() => Stat.TotalPremiumCurrency == 100 + 500);
         }
+
+        [Fact]
+        public void AQuestCompletedByAPushedUpdateIsClaimedForItsReward()
+        {
+            s_hub = GameHost.BootToHub();
+            // The login's achievement list gives the day's first quest.
+            Hail.QuestManager quests = Hail.QuestManager.Instance;
+            Assert.Equal("daily_open_chest", quests.GetActiveQuest().ID);
+            Assert.False(quests.GetActiveQuest().Completed);
+
+            // Opening a chest completes it: the server pushes the news (achievementReceived, achievementUpdate).
+            GameHost.Play("wait 0.5", "tap _FreeChest", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            GameHost.RunUntil(() => quests.GetActiveQuest().Completed);
+            Assert.Equal(1, BELNEZA.Events.NotificationsManager.Instance.GetNotificationsCountForID(BELNEZA.Events.NotificationType.DAILY_QUESTS, "daily_open_chest"));
+
+            GameHost.Play("tap _QuestGroup", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(2 + 5, Copies("card_knight"));
+            Assert.Equal("daily_upgrade_card", quests.GetActiveQuest().ID);
+        }
     }
 }

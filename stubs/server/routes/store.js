@@ -414,7 +414,7 @@ route('POST', '/products/buy', ctx => {
     sub.next = state.nowSec();
     next = sub.next;
   }
-  state.countEvent(u, 'product_buy');
+  state.countEvent(u, /CHEST/.test(p.category) ? 'chest_open' : 'product_buy');
   checkAchievements(u);
   ctx.include.stat = true;
   return { drops: drops, tokens: tokens, next_claim: next, receipt_id: receiptId };
