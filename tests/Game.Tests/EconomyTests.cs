@@ -90,5 +90,151 @@ namespace Game.Tests
             Assert.Equal(2, (int)stat.Level);
             Assert.NotNull(WindowsManager.GetLayerComponent<PlayerLevelUpController>(UILayer.POPUP));
         }
+
+        static TreasureRevealController Reveal() { return WindowsManager.GetLayerComponent<TreasureRevealController>(UILayer.POPUP); }
+
+        /// <summary>The chest reveal, tapped through to its end.</summary>
+        static void TapThroughReveal()
+        {
+            Assert.NotNull(Reveal());
+            PlayUntil(() => Reveal() == null, "tap _TapArea", "wait 2.5");
+        }
+
+        [Fact]
+        public void AChestOpensFreeOnceItsTimerRunsOutAndAnotherOpensEarlyForGems()
+        {
+            s_hub = GameHost.BootToHub();
+            // The silver chest's timer (3.6 s) starts, runs out on the server's clock too, and the chest opens.
+            GameHost.Play("wait 0.5", "tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "wait 1");
+            Assert.Equal(ChestSlotController.SlotState.OPENING, s_hub.GetComponentsInChildren<ChestSlotController>()[0].State);
+            System.Threading.Thread.Sleep(4000);
+            GameHost.Play("wait 4", "tap chestslot(Clone)[0]", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("silver_chest_1"));
+            Assert.Equal(1000 + 40, (int)ClientManager.Instance.UserStat.SoftCurrency);
+            Assert.Equal(2 + 3, CardManager.Instance.GetUserCardById("card_knight").Accumulated);
+
+            // The gold chest's timer starts; paying opens it at once, for the share of its price that the time left takes.
+            GameHost.Play("tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "wait 1",
+                "tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("gold_chest_1"));
+            Assert.Equal(100 - 60, ClientManager.Instance.UserStat.TotalPremiumCurrency);
+            Assert.True(CardManager.Instance.IsCardUnlocked("card_dragon"));
+        }
+
+        [Fact]
+        public void TheFreeChestOpensAndItsVideoUpgradeWithNoAdFilledOpensThePlainChest()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("wait 0.5", "tap _FreeChest", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            // After a use the next opening offers the upgrade by video; no ad is filled, and the chest opens as it is.
+            GameHost.Play("tap _FreeChest", "waitfor 2.2.1.1_FreeChestUpgrade", "tap 2.2.1.1_FreeChestUpgrade/_AcceptBtn", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(1000 + 20 + 20, (int)ClientManager.Instance.UserStat.SoftCurrency);
+            Assert.Equal(2 + 2 + 2, CardManager.Instance.GetUserCardById("card_goblins").Accumulated);
+            Assert.Equal(0, ProductsManager.Instance.FilterByCategory(ProductsManager.ProductCategory.FREE_CHEST)[0].Tokens.Total);
+        }
+
+        const string StoreTab = "btnglobalmenu(Clone)[0]";
+        static string Cell(string section) { return "pf_store_display_" + section + "(Clone)/_CellContainer/storelargecellwidget(Clone)/_Button"; }
+        static BELNEZA.Client.Model.UserStat Stat { get { return ClientManager.Instance.UserStat; } }
+        static int Copies(string card) { return CardManager.Instance.GetUserCardById(card).Accumulated; }
+
+        [Fact]
+        public void TheStoreListsItsSectionsAndSellsGoldAndAChestForGems()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap " + StoreTab, "wait 1.5");
+            StoreTabController store = Tab<StoreTabController>(MainHubController.HubScreens.Rewards);
+            Assert.Equal(new[] { "card_shop", "event", "chests", "hardcurrency", "softcurrency" },
+                store.GetComponentsInChildren<StoreDisplayController>().Select(d => d.name.Replace("pf_store_display_", "").Replace("(Clone)", "").Replace("cards", "card_shop")));
+
+            GameHost.Play("tap " + Cell("softcurrency"), "wait 0.5", "tap 4.2.1_CurrencyCheckout/_Button", "wait 2");
+            Assert.Equal(100 - 10, Stat.TotalPremiumCurrency);
+            Assert.Equal(1000 + 1000, (int)Stat.SoftCurrency);
+
+            GameHost.Play("tap " + Cell("chests"), "wait 0.5", "tap 4.2.3_ChestCheckout/_Button", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(100 - 10 - 40, Stat.TotalPremiumCurrency);
+            Assert.Equal(2 + 5, Copies("card_cannon"));
+        }
+
+        [Fact]
+        public void TheCardShopSellsOneCardThenAllTheRest()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap " + StoreTab, "wait 1.5");
+            // An offer of several copies (the shop's cards are picked at random).
+            List<StoreBaseCellController> cells = Tab<StoreTabController>(MainHubController.HubScreens.Rewards).GetComponentInChildren<StoreCardShopDisplayController>().GetComponentsInChildren<StoreBaseCellController>().ToList();
+            BELNEZA.Client.Model.PrismShopItem offer = ProductsManager.Instance.PrismShop.Products.First(p => p.MaxQuantity > 1);
+            int copies = CardManager.Instance.GetUserCardById(offer.Key) == null ? 0 : Copies(offer.Key);
+            string cell = "pf_store_display_cards(Clone)/_CellContainer/storecellwidget(Clone)[" + cells.FindIndex(c => c.GetComponentInChildren<StoreNameLabel>().GetComponentInChildren<TMPro.TextMeshProUGUI>().text == GamedataManager.Instance.Gamedata.Cards.GetCardModelByID(offer.Key).GetLocalizedName()) + "]/_Button";
+            int left = offer.MaxQuantity;
+
+            GameHost.Play("tap " + cell, "wait 0.5", "tap 4.2.2_CardCheckout/_Button", "wait 2");
+            Assert.Equal(1000 - offer.Price, (int)Stat.SoftCurrency);
+            Assert.Equal(copies + 1, Copies(offer.Key));
+
+            GameHost.Play("tap 4.2.2_CardCheckout/_MultiButton", "wait 3");
+            Assert.Equal(1000 - offer.Price * left, (int)Stat.SoftCurrency);
+            Assert.Equal(copies + left, Copies(offer.Key));
+            Assert.Equal(0, ProductsManager.Instance.PrismShop.Products.First(p => p.Key == offer.Key).MaxQuantity);
+        }
+
+        [Fact]
+        public void ABuyWithTooLittleGoldIsRefusedForTheEssenceUpsellThatBuysTheRestWithGems()
+        {
+            s_hub = GameHost.BootToHub();
+            // The event pack costs 1500 gold: the buy is refused and the upsell offers the 500 missing for gems.
+            GameHost.Play("tap " + StoreTab, "wait 1.5", "tap " + Cell("event"), "wait 0.5", "tap 4.2.1_CurrencyCheckout/_Button", "wait 1");
+            Assert.NotNull(WindowsManager.GetLayerComponent<UpsellPopupController>(UILayer.POPUP));
+            Assert.Equal(1000, (int)Stat.SoftCurrency);
+            Assert.Equal(2, Copies("card_skeletons"));
+
+            GameHost.Play("tap UpsellPopup/Button", "wait 2");
+            Assert.Equal(100 - 5, Stat.TotalPremiumCurrency);
+            Assert.Equal(1500, (int)Stat.SoftCurrency);
+            // The checkout comes back, and the buy goes through.
+            GameHost.Play("tap 4.2.1_CurrencyCheckout/_Button", "wait 2");
+            Assert.Equal(0, (int)Stat.SoftCurrency);
+            Assert.Equal(2 + 10, Copies("card_skeletons"));
+        }
+
+        [Fact]
+        public void ARealMoneyPurchaseIsAnsweredUnpaidAndOnlyAPaidReceiptBuysThroughTheServer()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap " + StoreTab, "wait 1.5", "tap " + Cell("hardcurrency"), "wait 1");
+            var alert = WindowsManager.GetLayerComponent<BELNEZA.Keystone.UI.AlertController>(UILayer.POPUP);
+            Assert.Equal("Purchase failed", alert.Title.text);
+            Assert.Equal(100, Stat.TotalPremiumCurrency);
+
+            // This test's own call stands for the store's paid answer: the receipt goes to the server, which grants the gems.
+            ((InAppPurchase_Android)InAppPurchaseManager.Instance).PurchaseCallback("{\"orderId\":\"test-order-1\",\"productId\":\"gems_pack_1\"}");
+            GameHost.RunUntil(() => Stat.TotalPremiumCurrency == 100 + 500);
+        }
+
+        [Fact]
+        public void AQuestCompletedByAPushedUpdateIsClaimedForItsReward()
+        {
+            s_hub = GameHost.BootToHub();
+            // The login's achievement list gives the day's first quest.
+            Hail.QuestManager quests = Hail.QuestManager.Instance;
+            Assert.Equal("daily_open_chest", quests.GetActiveQuest().ID);
+            Assert.False(quests.GetActiveQuest().Completed);
+
+            // Opening a chest completes it: the server pushes the news (achievementReceived, achievementUpdate).
+            GameHost.Play("wait 0.5", "tap _FreeChest", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            GameHost.RunUntil(() => quests.GetActiveQuest().Completed);
+            Assert.Equal(1, BELNEZA.Events.NotificationsManager.Instance.GetNotificationsCountForID(BELNEZA.Events.NotificationType.DAILY_QUESTS, "daily_open_chest"));
+
+            GameHost.Play("tap _QuestGroup", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(2 + 5, Copies("card_knight"));
+            Assert.Equal("daily_upgrade_card", quests.GetActiveQuest().ID);
+        }
     }
 }

@@ -345,6 +345,8 @@ function prismShopFor(user) {
   return shop;
 }
 
+// The card shop: each offer sells one card (value) for price soft currency, up to max_qty of
+// them; buying them all at once costs price_multi.
 const PRISM_PRICE = [20, 50, 200, 1000];
 const PRISM_QTY = [10, 4, 1, 1];
 function fillPrismShop(shop) {
@@ -354,7 +356,8 @@ function fillPrismShop(shop) {
     const c = pool.splice(crypto.randomInt(pool.length), 1)[0];
     const r = Number(c.rarity) || 0;
     const price = PRISM_PRICE[r] || PRISM_PRICE[0];
-    shop.products.push({ type: T.Card, key: c.id, value: PRISM_QTY[r] || 1, bonus: 0, _uid: shop.products.length + 1, price: price, bought: false, max_qty: 1, price_multi: price, multi: false });
+    const qty = PRISM_QTY[r] || 1;
+    shop.products.push({ type: T.Card, key: c.id, value: 1, bonus: 0, _uid: shop.products.length + 1, price: price, bought: false, max_qty: qty, price_multi: price * qty, multi: false });
   }
 }
 
@@ -369,9 +372,17 @@ route('POST', '/products/buy', ctx => {
   if (p.one_time_only && u.bought[p._id]) state.fail(409, 'ID_ERROR_ALREADY_BOUGHT');
   let receiptId = '';
   let tokens = null;
+  const pvpChest = p.category === 'PVP_CHEST';
+  if (pvpChest && !(p.recipe_name && ownedQty(u, p.recipe_name) > 0)) state.fail(400, 'ID_ERROR_CHEST_NOT_OWNED');
   if (b.free_token) {
     const t = tokensOf(u, p);
-    if (t.inventory > 0) take(u, p.recipe_name, 1);
+    // A held PvP chest opens free once its unlock timer has run out.
+    if (pvpChest) {
+      const tok = u.inventory.tokens.find(x => x.id === chestTokenId() && x.ref_id === p._id);
+      if (!tok || tok.e_at > state.nowSec()) state.fail(400, 'ID_ERROR_CHEST_NOT_READY');
+      u.inventory.tokens.splice(u.inventory.tokens.indexOf(tok), 1);
+      take(u, p.recipe_name, 1);
+    } else if (t.inventory > 0) take(u, p.recipe_name, 1);
     else if (t.c > 0) {
       const st = u.productTokens[p._id];
       st.c -= 1;
@@ -390,6 +401,8 @@ route('POST', '/products/buy', ctx => {
     u.stat.last_iap = state.nowSec();
   } else {
     state.spend(u, p.currencyType, p.price);
+    // Paying for a held PvP chest opens it.
+    if (pvpChest) take(u, p.recipe_name, 1);
   }
   const drops = chooseDrops(p);
   state.applyDrops(u, drops);
@@ -401,14 +414,14 @@ route('POST', '/products/buy', ctx => {
     sub.next = state.nowSec();
     next = sub.next;
   }
-  state.countEvent(u, 'product_buy');
+  state.countEvent(u, /CHEST/.test(p.category) ? 'chest_open' : 'product_buy');
   checkAchievements(u);
   ctx.include.stat = true;
   return { drops: drops, tokens: tokens, next_claim: next, receipt_id: receiptId };
 });
 
 function chestTokenId() { return gd.constant('PVP_CHEST_TIMER_TOKEN_ID', 'pvp_chest_timer'); }
-function chestSeconds(p) { return gd.constant('pvp_chest_timer_seconds', Math.round((p.token_refresh || 3) * 3600)); }
+function chestSeconds(p) { return Math.round((p.token_refresh || 3) * 3600); }
 
 route('POST', '/products/timer/start', ctx => {
   const b = body(ctx);
@@ -429,8 +442,8 @@ route('POST', '/products/timer/start', ctx => {
   return null;
 });
 
-// Opening a timed chest: free once its timer has run out, otherwise premium currency for the
-// time left (one per started ten minutes).
+// Opening a timed chest: free once its timer has run out, otherwise its premium price scaled by
+// the share of the unlock time left, rounded up (as the client shows it).
 route('POST', '/products/chest/timer/buy', ctx => {
   const u = ctx.user;
   const p = gd.products().find(x => x._id === body(ctx).productId);
@@ -439,8 +452,7 @@ route('POST', '/products/chest/timer/buy', ctx => {
   const tid = chestTokenId();
   const tok = u.inventory.tokens.find(t => t.id === tid && t.ref_id === p._id);
   const left = tok ? Math.max(0, tok.e_at - state.nowSec()) : chestSeconds(p);
-  const minutesPerGem = gd.constant('chest_minutes_per_gem', 10);
-  state.spend(u, T.HardCurrency, Math.ceil(left / 60 / minutesPerGem));
+  state.spend(u, T.HardCurrency, Math.min(p.price, Math.ceil(p.price * left / chestSeconds(p))));
   take(u, p.recipe_name, 1);
   if (tok) u.inventory.tokens.splice(u.inventory.tokens.indexOf(tok), 1);
   const drops = chooseDrops(p);
@@ -499,10 +511,13 @@ route('POST', '/products/prism/item/buy', ctx => {
   const shop = prismShopFor(ctx.user);
   const it = shop.products.find(x => x._uid === Number(b._uid));
   if (!it) state.fail(404, 'ID_ERROR_INVALID_PRODUCT');
-  if (it.bought) state.fail(409, 'ID_ERROR_ALREADY_BOUGHT');
-  state.spend(ctx.user, T.PrismCurrency, b.multi ? it.price_multi : it.price);
-  state.applyDrops(ctx.user, [{ type: it.type, key: it.key, value: it.value * (b.multi ? it.max_qty : 1) }]);
-  it.bought = true;
+  if (it.bought || it.max_qty <= 0) state.fail(409, 'ID_ERROR_ALREADY_BOUGHT');
+  const count = b.multi ? it.max_qty : 1;
+  state.spend(ctx.user, T.SoftCurrency, b.multi ? it.price_multi : it.price);
+  state.applyDrops(ctx.user, [{ type: it.type, key: it.key, value: it.value * count }]);
+  it.max_qty -= count;
+  it.price_multi = it.price * it.max_qty;
+  it.bought = it.max_qty <= 0;
   ctx.include.stat = true;
   return shop;
 });
