@@ -80,9 +80,9 @@ function createUser(info, extra) {
   const id = rid('u');
   const shash = crypto.createHash('sha1').update(id).digest('hex').slice(0, 8);
   info = info || {};
-  // A new account is named "Guest#<code>" until the player picks a name (the client splits names at '#').
+  // A new account is named "Guest<id>#<code>" until the player picks a name (the client splits names at '#').
   const profile = {
-    _id: id, name: info.name || null, nickname: 'Guest#' + shash.toUpperCase(), sel_chr: null, email: info.email || null,
+    _id: id, name: info.name || null, nickname: 'Guest' + shash.slice(0, 4).toUpperCase() + '#' + shash.slice(4).toUpperCase(), sel_chr: null, email: info.email || null,
     tz: Number(info.tz) || 0, platform: info.platform || null, push_token: info.push_token || null,
     lang: info.lang || 'en', country: info.country || null, tags: [],
     facebook: null, gamecenter: null, google: null, device_config: info.device_config || null,

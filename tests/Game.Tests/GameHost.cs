@@ -79,12 +79,12 @@ namespace Game.Tests
             RunUntil(() => { Hand.Step(); return Hand.Idle; }, 60);
         }
 
-        /// <summary>A first start up to the main hub with its tabs made.</summary>
-        public static Hail.UI.MainHubController BootToHub()
+        /// <summary>A first start (or a later one, with the data folder given) up to the main hub with its tabs made.</summary>
+        public static Hail.UI.MainHubController BootToHub(string dataDir = null)
         {
             BootUntil(() => GameModeManager.Instance != null && GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode
                 && Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN) != null
-                && Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN).GetHubTabController<BELNEZA.Keystone.UI.TabViewCell>(Hail.UI.MainHubController.HubScreens.Rankings) != null);
+                && Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN).GetHubTabController<BELNEZA.Keystone.UI.TabViewCell>(Hail.UI.MainHubController.HubScreens.Rankings) != null, dataDir);
             return Hail.UI.WindowsManager.GetLayerComponent<Hail.UI.MainHubController>(Hail.UI.UILayer.SCREEN);
         }
 

@@ -82,12 +82,13 @@ namespace Hail.UI
          // Show something otherwise at first so it doesnt look blank
          if (CurrentGuild == null)
          {
-            UIPrefabsManager.Load("Hail/2.0_MainHub/Guilds/MainHubTab_NoGuilds");
+            _guildViewObject = UIPrefabsManager.Load("Hail/2.0_MainHub/Guilds/MainHubTab_NoGuilds");
          }
          else
          {
-            UIPrefabsManager.Load("Hail/2.0_MainHub/Guilds/MainHubTab_Guilds");
+            _guildViewObject = UIPrefabsManager.Load("Hail/2.0_MainHub/Guilds/MainHubTab_Guilds");
          }
+         _guildViewObject.transform.SetParent(transform, false);
       }
 
       public override void OnTabWillBecomeActive ()
