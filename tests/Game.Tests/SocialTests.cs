@@ -70,6 +70,17 @@ namespace Game.Tests
             public List<JsonElement> Chat() { return Call("POST", "/chat/connect").GetProperty("last_msgs").EnumerateArray().ToList(); }
 
             public JsonElement Stat() { return Call("GET", "/user/loadout", new { nickname = Nickname }).GetProperty("stat"); }
+
+            /// <summary>A socket.io connection that carries one request: the server counts the account online.</summary>
+            public void GoOnline()
+            {
+                SocketIOClient.SocketIO socket = new SocketIOClient.SocketIO(new Uri(GameServer.Address), new SocketIOClient.SocketIOOptions { Path = "/socket.io", Reconnection = false });
+                socket.ConnectAsync().Wait();
+                System.Threading.Tasks.TaskCompletionSource<bool> answered = new System.Threading.Tasks.TaskCompletionSource<bool>();
+                object request = new { headers = new Dictionary<string, string> { { "belneza-token", _token } }, body = new { } };
+                socket.EmitAsync("/user/heartbeat", new object[] { request }, ack => { answered.TrySetResult(true); return System.Threading.Tasks.Task.CompletedTask; }).Wait();
+                answered.Task.Wait(10000);
+            }
         }
 
         static string UniqueName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 6); }
@@ -318,28 +329,30 @@ namespace Game.Tests
         // ---------------------------------------------------------------- friendly battles
 
         [Fact]
-        public void AFriendlyBattleRequestedInTheChatIsCancelledThenAcceptedIntoAMatch()
+        public void AFriendlyBattleIsRequestedAndCancelledInTheChatAndAMembersRequestAcceptedIntoAMatch()
         {
             string guildId = BootAndCreateGuild(UniqueName("Duel"));
             Peer member = Peer.SignIn();
             PeerJoinsAndTheChatReloads(member, guildId);
             GameObject pending = UnityEngine.Object.FindObjectOfType<GuildChatController>().transform.Find("_FriendlyBattleGroup").gameObject;
+            Func<JsonElement> lastRequest = () => member.Chat().LastOrDefault(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.FRIENDLY_BATTLE);
 
-            GameHost.Play("tap Chat/_FriendlyBattleButton", "wait 1", "tap 6.1.2.1_FriendlyBattlePopup/_FightButton", "wait 1");
+            GameHost.Play("tap Chat/_FriendlyBattleButton", "wait 1", "tap 6.1.2.1_FriendlyBattlePopup/_FightButton");
             Assert.True(pending.activeSelf);
-            JsonElement first = member.Chat().Last(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.FRIENDLY_BATTLE);
-            GameHost.Play("tap Chat/_FriendlyBattleGroup/_CancelButton", "wait 1");
+            Assert.True(Eventually(() => lastRequest().ValueKind != JsonValueKind.Undefined));
+            GameHost.Play("wait 1", "tap Chat/_FriendlyBattleGroup/_CancelButton");
             Assert.False(pending.activeSelf);
-            Assert.Equal(-1, member.Chat().First(m => m.GetProperty("_t").GetInt64() == first.GetProperty("_t").GetInt64()).GetProperty("_c").GetInt32());
+            Assert.True(Eventually(() => lastRequest().GetProperty("_c").GetInt32() == -1));
 
-            GameHost.Play("tap Chat/_FriendlyBattleButton", "wait 1", "tap 6.1.2.1_FriendlyBattlePopup/_FightButton", "wait 1");
-            long request = member.Chat().Last(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.FRIENDLY_BATTLE).GetProperty("_t").GetInt64();
-            member.Call("POST", "/guild/friendly/accept", new { messageId = request, chr_id = "" });
+            // The other member's request (they are online), accepted from its chat cell: the match found is the one the hub
+            // hands to the battle.
+            member.GoOnline();
+            long request = member.Call("POST", "/guild/friendly/request", new { chr_id = "" }).GetProperty("message").GetProperty("_t").GetInt64();
+            Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.Timestamp == request)));
+            GameHost.Play("wait 0.5", "tap chatfriendlybattlerequest(Clone)[0]/_FightButton");
             Assert.True(Eventually(() => ClientManager.Instance.HailPVPService.CurrentMatch != null));
-
-            // The match found is the one the hub hands to the battle.
             Assert.Equal(member.Nickname, ClientManager.Instance.HailPVPService.CurrentMatch.opponent.Nickname);
-            Assert.Contains(ChatManager.Instance.Messages, m => m.Timestamp == request && m.StatusCounter == 1 && m.Payload.TargetId == member.Nickname);
+            Assert.Equal(1, lastRequest().GetProperty("_c").GetInt32());
         }
 
         // ---------------------------------------------------------------- leaderboards and profiles
