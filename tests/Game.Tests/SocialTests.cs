@@ -302,9 +302,11 @@ namespace Game.Tests
             ClientManager.Instance.UserSettingsService.FTEChooseCard("card_archers", err => chosen = err == null);
             GameHost.RunUntil(() => chosen);
             int mine = CardManager.Instance.GetUserCardById("card_archers").Accumulated;
+            Func<int> membersCopies = () => member.Call("GET", "/user/cards").GetProperty("cards").EnumerateArray().First(c => c.GetProperty("id").GetString() == "card_archers").GetProperty("acc").GetInt32();
+            int membersBefore = membersCopies();
             GameHost.Play("tap chatdonationrequest(Clone)/_DonateButton");
             Assert.True(Eventually(() => member.Chat().Last(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.ASK_DONATION).GetProperty("_c").GetInt32() == 1));
-            Assert.Equal(1, member.Call("GET", "/user/cards").GetProperty("cards").EnumerateArray().First(c => c.GetProperty("id").GetString() == "card_archers").GetProperty("acc").GetInt32());
+            Assert.Equal(membersBefore + 1, membersCopies());
 
             // The player's own request, from the request window's first card.
             GameHost.Play("tap Chat/_RequestCardButton", "wait 1", "tap cardrow(Clone)[1]/Slot0/charactercardslot(Clone)", "wait 1", "tap _RequestButton");
