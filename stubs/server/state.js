@@ -88,7 +88,7 @@ function createUser(info, extra) {
   const shash = crypto.createHash('sha1').update(id).digest('hex').slice(0, 8);
   info = info || {};
   const profile = {
-    _id: id, name: info.name || null, nickname: null, sel_chr: null, email: info.email || null,
+    _id: id, name: info.name || null, nickname: 'Guest' + shash.slice(0, 4).toUpperCase() + '#' + shash.slice(4).toUpperCase(), sel_chr: null, email: info.email || null,
     tz: Number(info.tz) || 0, platform: info.platform || null, push_token: info.push_token || null,
     lang: info.lang || 'en', country: info.country || null, tags: [],
     facebook: null, gamecenter: null, google: null, device_config: info.device_config || null,
@@ -157,7 +157,7 @@ function countLogin(user) {
   user.profile.monthly_logins = sameMonth ? user.profile.monthly_logins + 1 : 1;
   const row = gd.table('dailyrewardcalender').find(r => Number(r.day) === user.profile.monthly_logins);
   if (row) {
-    const items = rewardList(row.rewards || row.reward || (row.k ? [{ k: row.k, v: row.v }] : []));
+    const items = rewardList(row.daily_reward || row.rewards || row.reward || (row.k ? [{ k: row.k, v: row.v }] : []));
     if (items.length) addGift(user, { subject: 'ID_DAILY_REWARD_SUBJECT', from: 'ID_DAILY_REWARD_FROM', message: 'ID_DAILY_REWARD_MESSAGE', type: 'daily_reward', items: items, args: [String(user.profile.monthly_logins)] });
   }
   return true;

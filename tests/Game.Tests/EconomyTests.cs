@@ -55,7 +55,7 @@ namespace Game.Tests
                 "tap cardrow(Clone)[2]/Slot0/charactercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
                 "tap _TopRowContainer/Slot[0]/charactercardslot(Clone)", "wait 1.5",
                 // The arena tower and the special through their pickers.
-                "tap towerequipslot(Clone)[0]/_ChangeButton", "wait 0.5", "tap towercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
+                "tap towerequipslot(Clone)[0]/_ChangeButton", "wait 0.5", "tap cardrow(Clone)[1]/Slot0/towercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
                 "tap towerequipslot(Clone)[1]/_ChangeButton", "wait 0.5", "tap towercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
                 // A new name, typed.
                 "tap _DeckNameButton", "wait 0.5", "tap _TextInputField/_InputField", "type Rush", "wait 0.3", "tap _ConfirmButton", "wait 1",
@@ -235,6 +235,57 @@ namespace Game.Tests
             TapThroughReveal();
             Assert.Equal(2 + 5, Copies("card_knight"));
             Assert.Equal("daily_upgrade_card", quests.GetActiveQuest().ID);
+        }
+
+        [Fact]
+        public void TheNewsTabShowsItsPostsAndTheInboxGiftIsClaimed()
+        {
+            s_hub = GameHost.BootToHub();
+            // The news tab lists the posts; one opens to be read.
+            GameHost.Play("wait 0.5", "tap _NewsButton", "wait 1", "tap motd_newswidget(Clone)", "wait 0.5");
+            Assert.Equal("Welcome to the League", WindowsManager.GetLayerComponent<MessagingPopupController>(UILayer.POPUP).GetComponentInChildren<NewsViewController>().GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.name == "_Title").text);
+
+            // The inbox holds the first day's login gift.
+            GameHost.Play("tap _BackButton", "tap _TabButtons/Inbox", "wait 0.5");
+            Assert.Single(ClientManager.Instance.GiftService.Gifts);
+            GameHost.Play("tap _ClaimButton", "wait 1.5");
+            Assert.Empty(ClientManager.Instance.GiftService.Gifts);
+            Assert.Equal(2 + 2, Copies("card_giant"));
+
+            // The server no longer holds it.
+            BELNEZA.Client.Model.GetGiftsResponse again = null;
+            ClientManager.Instance.GiftService.GetGiftsAndNews((err, res) => again = res);
+            GameHost.RunUntil(() => again != null);
+            Assert.Empty(again.Gifts);
+        }
+
+        [Fact]
+        public void TheLeagueListShowsEachLeaguesUnlocksAndItsInfo()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("wait 0.5", "tap _CurrentLeagueGroup", "waitfor 2.3.1_SearchArenaList", "wait 1");
+            List<ArenaListCellController> leagues = WindowsManager.GetLayerComponent<ArenaListPopupController>(UILayer.POPUP).GetComponentsInChildren<ArenaListCellController>().ToList();
+            Assert.Equal(3, leagues.Count);
+            // The second league unlocks the dragon and a new arena tower.
+            ArenaListCellController second = leagues.Single(c => c.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.text == "League 2"));
+            Assert.Equal(new[] { "card_dragon", "card_tower_cannon" }, second.GetComponentsInChildren<UICharacterCardController>().Select(c => c.Card.ID).OrderBy(x => x));
+
+            GameHost.Play("tap arenalistcell(Clone)[" + leagues.IndexOf(second) + "]/InfoButtonGroup", "waitfor 2.3.2_ArenaInfo");
+            Assert.Equal("Card requests every 8h", WindowsManager.GetLayerComponent<ArenaInfoPopupController>(UILayer.POPUP).GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.name == "_RequestsTitleText").text);
+        }
+
+        [Fact]
+        public void ANicknameTypedInTheNameWindowIsSetOnTheServer()
+        {
+            s_hub = GameHost.BootToHub();
+            Assert.StartsWith("Guest", ClientManager.Instance.User.Nickname);
+            // The tutorial step that asks for a name opens the window by its path, as this test does.
+            WindowsManager.Open("Hail/0.0_Global/EditAccountName", UILayer.POPUP, false);
+            // Names are unique on the server: this one carries a number of its own.
+            string name = "Rookie" + (System.DateTime.UtcNow.Ticks % 1000000);
+            GameHost.Play("wait 0.5", "tap _UsernameInputField/_InputField", "type " + name, "wait 0.3", "tap _ConfirmButton", "wait 0.5", "tap GlobalPopup/Button1", "wait 1.5");
+            Assert.Equal(name, ClientManager.Instance.User.Nickname);
+            Assert.Null(WindowsManager.GetLayerComponent<EditAccountNameController>(UILayer.POPUP));
         }
     }
 }
