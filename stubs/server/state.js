@@ -158,7 +158,7 @@ function countLogin(user) {
   user.profile.monthly_logins = sameMonth ? user.profile.monthly_logins + 1 : 1;
   const row = gd.table('dailyrewardcalender').find(r => Number(r.day) === user.profile.monthly_logins);
   if (row) {
-    const items = rewardList(row.rewards || row.reward || (row.k ? [{ k: row.k, v: row.v }] : []));
+    const items = rewardList(row.daily_reward || row.rewards || row.reward || (row.k ? [{ k: row.k, v: row.v }] : []));
     if (items.length) addGift(user, { subject: 'ID_DAILY_REWARD_SUBJECT', from: 'ID_DAILY_REWARD_FROM', message: 'ID_DAILY_REWARD_MESSAGE', type: 'daily_reward', items: items, args: [String(user.profile.monthly_logins)] });
   }
   return true;
