@@ -1124,8 +1124,8 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
                 break;
 
             case AIEvent.AIEventTypes.DEATH:
-                // The victim is the owner of the agent that died. An agent in team 0 belongs to
-                // the opponent, and any other team belongs to the player.
+                // The side that scores is the other side of the agent that died: an agent in team 0
+                // (the local player's) scores for the opponent, any other for the player.
                 PlayerTags playerTag = BELNEZA.Simulation.AISystem.SlotToTeam( e.Agent.Registers.Slot) == 0 ? PlayerTags.OPPONENT : PlayerTags.PLAYER;
                 HailPlayer victim = GetPlayerByTag(playerTag);
 
@@ -1134,11 +1134,11 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
 
                 if (agent.Registers.Objective == (int)DataMatchupObjectives.King)
                 {
-                    // Destroying the king sets the victim's score to 3 directly, whatever it was
-                    // before, and ends the match for the other side.
+                    // Destroying the king sets the scorer's score to 3 directly, whatever it was
+                    // before, and the scorer wins.
                     victim.Score = (SafeInt)3;
                     Hail.EventManager.Instance.Post(new Hail.HailGameEvent(Hail.HailGameEvent.EventTypes.SCORE, victim));
-                    GameResult = (playerTag == PlayerTags.OPPONENT) ? GameResults.PLAYER_WIN : GameResults.OPPONENT_WIN;
+                    GameResult = (playerTag == PlayerTags.PLAYER) ? GameResults.PLAYER_WIN : GameResults.OPPONENT_WIN;
                     EndMatch(GameResult);
                 }
                 else if (agent.Registers.Objective > 0)
@@ -1166,7 +1166,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
                     // During sudden death the first non-king tower kill ends the match.
                     if (InSuddenDeath)
                     {
-                        GameResult = (playerTag == PlayerTags.OPPONENT) ? GameResults.PLAYER_WIN : GameResults.OPPONENT_WIN;
+                        GameResult = (playerTag == PlayerTags.PLAYER) ? GameResults.PLAYER_WIN : GameResults.OPPONENT_WIN;
                         EndMatch(GameResult);
                     }
                 }

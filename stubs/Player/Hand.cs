@@ -41,7 +41,7 @@ public static class Hand
         switch (verb)
         {
             case "tap": Tap(rest); break;
-            case "touch": { string[] p = rest.Split(' '); Vector2 at = new Vector2(Number(p[0]), Number(p[1])); Then(() => Input.Press(at)); Then(Input.Release); break; }
+            case "touch": { string[] p = rest.Split(' '); Touch(new Vector2(Number(p[0]), Number(p[1]))); break; }
             case "drag": Drag(rest); break;
             case "type": Type(rest); break;
             case "wait": { float until = -1f, seconds = Number(rest); s_steps.Enqueue(() => { if (until < 0f) until = Time.time + seconds; return Time.time >= until; }); break; }
@@ -60,7 +60,19 @@ public static class Hand
     // ---- taps and drags through the event system ----
     static PointerEventData Pointer(Vector2 at) { return new PointerEventData(EventSystem.current) { position = at }; }
 
-    static Vector2 ScreenPoint(GameObject go) { return RectTransformUtility.WorldToScreenPoint(null, go.transform.position); }
+    static Vector2 ScreenPoint(GameObject go) { return ToScreen(go.transform.position, go.transform); }
+
+    // A UI object's point on the screen: its root canvas covers the screen.
+    static Vector2 ToScreen(Vector3 world, Transform t)
+    {
+        RectTransform root = t.root as RectTransform;
+        if (root == null) return RectTransformUtility.WorldToScreenPoint(null, world);
+        Vector3[] c = new Vector3[4];
+        root.GetWorldCorners(c);
+        float w = c[2].x - c[0].x, h = c[2].y - c[0].y;
+        if (w <= 0f || h <= 0f) return new Vector2(world.x, world.y);
+        return new Vector2((world.x - c[0].x) / w * Screen.width, (world.y - c[0].y) / h * Screen.height);
+    }
 
     // The pointer down, up and click that the event system delivers to the object (or the nearest ancestor that takes each); an IMGUI button or text field by its label.
     static void Tap(string what)
@@ -86,6 +98,53 @@ public static class Hand
             if (ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) == null) Print("tap: " + Path(go) + " takes no tap");
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
         });
+    }
+
+    // The finger down and up at a screen point: Input reports it, and the event system delivers the pointer down, up and click
+    // to the topmost shown UI object under the point that takes them (a later sibling, or a later layer, draws over an earlier one).
+    static void Touch(Vector2 at)
+    {
+        PointerEventData data = Pointer(at);
+        GameObject hit = null;
+        Then(() =>
+        {
+            Input.Press(at);
+            foreach (Transform root in Roots()) if (Drawn(root)) Under(root, at, ref hit);
+            ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerDownHandler);
+        });
+        Then(() =>
+        {
+            Input.Release();
+            ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerExitHandler);
+        });
+    }
+
+    static void Under(Transform t, Vector2 at, ref GameObject hit)
+    {
+        CanvasGroup g = t.GetComponent<CanvasGroup>();
+        if (g != null && (g.alpha <= 0f || !g.blocksRaycasts)) return;
+        RectTransform rt = t as RectTransform;
+        if (rt != null && TakesPointer(t.gameObject))
+        {
+            Vector3[] c = new Vector3[4];
+            rt.GetWorldCorners(c);
+            Vector2 min = ToScreen(c[0], t), max = ToScreen(c[2], t);
+            if (at.x >= min.x && at.x <= max.x && at.y >= min.y && at.y <= max.y) hit = t.gameObject;
+        }
+        foreach (Transform child in Children(t)) Under(child, at, ref hit);
+    }
+
+    static bool TakesPointer(GameObject go)
+    {
+        foreach (Component c in go.GetComponents<Component>())
+        {
+            Behaviour b = c as Behaviour;
+            if ((c is IPointerClickHandler || c is IPointerDownHandler || c is IPointerUpHandler) && b != null && b.isActiveAndEnabled) return true;
+        }
+        return false;
     }
 
     // Press on the object, move to the screen point over a few frames, release there; the finger (Input) follows the same path.

@@ -50,7 +50,7 @@ namespace Hail.UI
         {
             base.UpdateMana(config);
 
-            if (config.owner == HailGame.PlayerTags.PLAYER && _ManaBarController != null)
+            if (config != null && config.owner == HailGame.PlayerTags.PLAYER && _ManaBarController != null)
                 _ManaBarController.UpdateManaBar(config);
         }
 

@@ -1,4 +1,5 @@
 // Engine stand-in: UnityEngine.EventSystems (UIBehaviour, event data, handler interfaces, EventSystem, ExecuteEvents). Raycasts and input modules are not modelled: events reach handlers through ExecuteEvents, called by the code or by the Player's typed taps and drags.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -148,7 +149,10 @@ namespace UnityEngine.EventSystems
                 if (b != null && !b.isActiveAndEnabled) continue;
                 handlers.Add((T)(object)c);
             }
-            foreach (T h in handlers) functor(h, eventData);
+            // As the engine does, a handler's exception is logged and the others still run.
+            foreach (T h in handlers)
+                try { functor(h, eventData); }
+                catch (Exception e) { Debug.LogException(e); }
             return handlers.Count > 0;
         }
     }

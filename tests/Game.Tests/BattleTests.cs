@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+using BELNEZA.Client;
+using BELNEZA.Simulation;
+using Hail.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The battle from the main hub, played with the Player's typed commands.</summary>
+    public class BattleTests
+    {
+        // A point of the arena as the battle camera shows it: the right lane in the player's half, short of the river.
+        const string Lane = "1085 500";
+
+        static bool Running()
+        {
+            return HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.RUNNING && BattleHudManager.Instance != null && BattleHudManager.Instance.IntroFinished;
+        }
+
+        static T Open<T>(UILayer layer) where T : WindowController { return WindowsManager.GetLayerComponent<T>(layer); }
+
+        static BattleHudLoadoutController Tray() { return UnityEngine.Object.FindObjectOfType<BattleHudLoadoutController>(); }
+
+        // The hand's slot (as the Player names it) holding the first card of the given type that the mana pays for, or -1.
+        static int Slot(GameplayCommon.CardTypes type, int mana)
+        {
+            var slots = Tray().TrayCards;
+            for (int i = 0; i < slots.Count; i++)
+                if (slots[i].cardData != null && slots[i].cardData.Model.CardType == type && slots[i].cardData.Model.Cost <= mana) return i;
+            return -1;
+        }
+
+        static int Mana() { return HailGame.Instance.Player.ManaControl.Mana; }
+
+        // Frames at the device's pace (as the Player runs them): the battle's clock is the real one, and the search's
+        // own timeout must not outrun the server's wait for an opponent.
+        static void RunPaced(Func<bool> done, double seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            long frame = 0;
+            GameHost.RunUntil(() =>
+            {
+                global::Hand.Step();
+                if (done()) return true;
+                double ahead = ++frame / 30.0 - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                return false;
+            }, seconds);
+        }
+
+        // The Player's typed commands, played at the device's pace.
+        static void Play(params string[] commands)
+        {
+            foreach (string c in commands) global::Hand.Enqueue(c);
+            RunPaced(() => global::Hand.Idle, 60);
+        }
+
+        // Troops dragged to the lane whenever the mana pays for one, until the condition holds.
+        static void PlayTroopsUntil(Func<bool> done, double seconds)
+        {
+            float next = 0f;
+            RunPaced(() =>
+            {
+                if (global::Hand.Idle && Running() && Time.time >= next)
+                {
+                    int slot = Slot(GameplayCommon.CardTypes.TROOP, Mana());
+                    if (slot >= 0) { global::Hand.Enqueue("drag loadoutslot(Clone)[" + slot + "] " + Lane); next = Time.time + 1f; }
+                }
+                return done();
+            }, seconds);
+        }
+
+        [Fact]
+        public void TheFirstFightIsTheTutorialBattlePlayedToItsEndAndItsResultComesBackToTheHub()
+        {
+            GameHost.BootToHub();
+            Assert.True(BELNEZA.FTE.FtueManager.InFteBattles());
+
+            // A tutorial battle goes straight to the search: no confirmation.
+            Play("wait 0.5", "tap _FightButton");
+            Assert.Null(Open<BattleConfirmPopupController>(UILayer.POPUP));
+            Assert.NotNull(Open<SearchOpponentController>(UILayer.POPUP));
+            RunPaced(Running, 60);
+            Assert.Equal(HailGame.GameTypes.PVE, HailGame.Instance.GameType);
+            Assert.NotNull(Open<BattleModeHudController>(UILayer.BATTLE));
+            Assert.Equal(4, Tray().TrayCards.Count);
+
+            // The match plays to its end as the simulation decides; the result screen shows it.
+            PlayTroopsUntil(() => Open<PostBattleScreenController>(UILayer.SCREEN) != null, 240);
+            bool won = HailGame.Instance.GameResult == HailGame.GameResults.PLAYER_WIN;
+            Play("wait 1");
+            var post = Open<PostBattleScreenController>(UILayer.SCREEN).transform;
+            Assert.Equal(won, post.Find("_PlayerWins").gameObject.activeSelf);
+            Assert.Equal(HailGame.Instance.GameResult == HailGame.GameResults.OPPONENT_WIN, post.Find("_OpponentWins").gameObject.activeSelf);
+            // A win brings 30 trophies; from none, a loss or a draw takes none (the trophies are hidden).
+            Assert.Equal(won, post.Find("_TrophiesGroup").gameObject.activeSelf);
+            if (won) Assert.Equal("+30", post.Find("_TrophiesGroup/_Trophies").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            // Continue leaves the match room and the battle; the hub shows the trophies the server counted.
+            Play("tap _ContinueButton");
+            RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode && Open<MainHubController>(UILayer.SCREEN) != null, 30);
+            Play("wait 1");
+            Assert.Equal(won ? 30 : 0, (int)ClientManager.Instance.UserStat.Trophies);
+            Assert.Equal(won ? 1 : 0, (int)ClientManager.Instance.UserStat.TotalWins);
+            Assert.Equal(won ? "30" : "0", UnityEngine.Object.FindObjectOfType<PlayerLeagueInfoController>().transform.Find("_TrophiesText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void PastTheTutorialAFightAsksFirstThenTheRankedRequestFindsTheBotAfterItsWait()
+        {
+            GameHost.BootToHub();
+            // The tutorial battles switched off, as the developer menu's switch does.
+            Setup.FTEEnabled = false;
+            try
+            {
+                Play("wait 0.5", "tap _FightButton", "wait 0.5");
+                Assert.NotNull(Open<BattleConfirmPopupController>(UILayer.POPUP));
+                Assert.Null(Open<SearchOpponentController>(UILayer.POPUP));
+                Play("tap 2.1.1_BattleConfirm/_FightButton", "wait 0.5");
+                Assert.Null(Open<BattleConfirmPopupController>(UILayer.POPUP));
+                var search = Open<SearchOpponentController>(UILayer.POPUP);
+                Assert.Equal("Estimated wait: 8s", search.transform.Find("_WaitTime").GetComponent<TMPro.TextMeshProUGUI>().text);
+                RunPaced(Running, 60);
+                Assert.Equal(HailGame.GameTypes.PVE, HailGame.Instance.GameType);
+            }
+            finally { Setup.FTEEnabled = true; }
+        }
+
+        [Fact]
+        public void ACardThePlayersManaCannotPayForIsRefusedWithTheCodesCallout()
+        {
+            GameHost.BootToHub();
+            Play("wait 0.5", "tap _FightButton");
+            RunPaced(Running, 60);
+
+            // The cheapest card tapped in the hand and placed with a touch on the arena: it comes into play.
+            int slot = Tray().TrayCards.Select((s, i) => new { s, i }).OrderBy(x => x.s.cardData.Model.Cost).First().i;
+            string card = Tray().TrayCards[slot].cardData.Model.ID;
+            Play("tap loadoutslot(Clone)[" + slot + "]", "touch " + Lane);
+
+            // At once the dearest card, more than the mana left: the spawn controller refuses it with its callout, and
+            // only the first card comes into play.
+            var dear = Tray().TrayCards.Select((s, i) => new { s, i }).OrderByDescending(x => x.s.cardData.Model.Cost).First();
+            Play("tap loadoutslot(Clone)[" + dear.i + "]", "touch " + Lane);
+            Assert.Equal("Not enough mana!", GlobalCalloutsController.CurrentCallout.Text);
+            Play("wait 1.5");
+            // It lands where the camera's ray from the touched point meets the ground: the right lane, short of the river.
+            var placed = AISystem.Instance.Agents.Values.Where(a => a.Registers.Data.CardID == card && AISystem.SlotToTeam(a.Registers.Slot) == 0).ToList();
+            Assert.NotEmpty(placed);
+            Assert.All(placed, a => Assert.InRange(a.Registers.PosX, 12000, 15500));
+            Assert.All(placed, a => Assert.InRange(a.Registers.PosY, 12000, 16500));
+            Assert.DoesNotContain(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == dear.s.cardData.Model.ID);
+            Assert.Same(dear.s.cardData, Tray().TrayCards[dear.i].cardData);
+        }
+    }
+}
