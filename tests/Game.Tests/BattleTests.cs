@@ -105,6 +105,8 @@ namespace Game.Tests
             Assert.Equal(won ? 30 : 0, (int)ClientManager.Instance.UserStat.Trophies);
             Assert.Equal(won ? 1 : 0, (int)ClientManager.Instance.UserStat.TotalWins);
             Assert.Equal(won ? "30" : "0", UnityEngine.Object.FindObjectOfType<PlayerLeagueInfoController>().transform.Find("_TrophiesText").GetComponent<TMPro.TextMeshProUGUI>().text);
+            // A win's chest waits, locked, in a slot of the hub.
+            Assert.Equal(won ? 1 : 0, UnityEngine.Object.FindObjectsOfType<ChestSlotController>().Count(c => c.State == ChestSlotController.SlotState.LOCKED));
         }
 
         [Fact]
