@@ -156,5 +156,45 @@ namespace Game.Tests
             Assert.DoesNotContain(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == dear.s.cardData.Model.ID);
             Assert.Same(dear.s.cardData, Tray().TrayCards[dear.i].cardData);
         }
+
+        static string Says(string path)
+        {
+            var t = UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().FirstOrDefault(x => x.gameObject.activeInHierarchy && (x.transform.parent.name + "/" + x.name).EndsWith(path));
+            return t != null ? t.text : null;
+        }
+
+        [Fact]
+        public void TrainingFromTheLoadoutTabIsPlayedWithoutTrophiesAndItsQuitButtonLeavesForTheLoadoutTab()
+        {
+            MainHubController hub = GameHost.BootToHub();
+            Play("wait 0.5", "tap btnglobalmenu(Clone)[1]", "wait 2", "tap _TrainingButton", "wait 0.5");
+            Assert.Equal("Practise against the bot: no trophies, no chests.", Says("GlobalPopup/Message"));
+            Play("tap Button1");
+            RunPaced(Running, 60);
+            Assert.True(ClientManager.Instance.HailPVPService.IsTraining);
+            Play("drag loadoutslot(Clone)[0] " + Lane, "wait 0.5");
+
+            // Only a training (or replay) battle offers the quit button; it asks first.
+            Play("tap HailHUD/_quitButton", "wait 0.5");
+            Assert.Equal("Leave the battle", Says("GlobalPopup/Title"));
+            Play("tap Button1");
+            RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode && Open<MainHubController>(UILayer.SCREEN) != null, 30);
+            Play("wait 1");
+            Assert.Equal(MainHubController.HubScreens.Loadout, Open<MainHubController>(UILayer.SCREEN).GetCurrentTabType());
+            Assert.Equal(0, (int)ClientManager.Instance.UserStat.Trophies);
+        }
+
+        [Fact]
+        public void AnEmotePickedInTheBattleShowsAndTheBotAnswersWithOneOfItsOwn()
+        {
+            GameHost.BootToHub();
+            Play("wait 0.5", "tap _FightButton");
+            RunPaced(Running, 60);
+            Play("tap HailHUD/_EmoteButton", "wait 0.5", "tap _TextRow1/btnemotetext(Clone)[1]", "wait 0.2");
+            Assert.Equal("Well played!", Says("_PlayerEmote/_Text"));
+            Assert.True(string.IsNullOrEmpty(Says("_OpponentEmote/_Text")));
+            Play("wait 3");
+            Assert.Contains(Says("_OpponentEmote/_Text"), new[] { "Hello!", "Well played!", "Thanks!", "Oops!" });
+        }
     }
 }
