@@ -196,5 +196,28 @@ namespace Game.Tests
             Play("wait 3");
             Assert.Contains(Says("_OpponentEmote/_Text"), new[] { "Hello!", "Well played!", "Thanks!", "Oops!" });
         }
+
+        [Fact]
+        public void AFinishedMatchIsInTheHistoryAndItsReplayReachesTheSameEnd()
+        {
+            GameHost.BootToHub();
+            Play("wait 0.5", "tap _FightButton");
+            RunPaced(Running, 60);
+            PlayTroopsUntil(() => Open<PostBattleScreenController>(UILayer.SCREEN) != null, 240);
+            var result = HailGame.Instance.GameResult;
+            int player = (int)HailGame.Instance.Player.Score, opponent = (int)HailGame.Instance.Opponent.Score, agents = AISystem.Instance.Agents.Count;
+            Play("wait 1", "tap _ContinueButton");
+            RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode && Open<MainHubController>(UILayer.SCREEN) != null, 30);
+
+            // The history lists the match with its outcome; its watch button replays the stored commands.
+            Play("wait 1", "tap _HistoryButton", "wait 1");
+            Assert.Equal(result == HailGame.GameResults.PLAYER_WIN ? "Victory" : result == HailGame.GameResults.DRAW ? "Draw" : "Defeat", Says("historycell(Clone)/_OutcomeText"));
+            Play("tap historycell(Clone)/_WatchButton");
+            GameHost.RunUntil(() => HailGame.Instance != null && HailGame.Instance.GameType == HailGame.GameTypes.REPLAY && Open<PostBattleScreenController>(UILayer.SCREEN) != null, 120);
+            Assert.Equal(result, HailGame.Instance.GameResult);
+            Assert.Equal(player, (int)HailGame.Instance.Player.Score);
+            Assert.Equal(opponent, (int)HailGame.Instance.Opponent.Score);
+            Assert.Equal(agents, AISystem.Instance.Agents.Count);
+        }
     }
 }

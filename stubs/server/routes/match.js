@@ -414,10 +414,21 @@ function replayMatch(ctx) {
   return { m: m, owner: owner };
 }
 
+// The commands a replay runs: those the side's client recorded in its game data (every tower and
+// card of both sides, bots included), else the towers and actions the match relayed.
+function replayCommands(m, gameData) {
+  try {
+    const cmds = JSON.parse(gameData).SerializedCommands;
+    if (Array.isArray(cmds) && cmds.length) return cmds;
+  } catch (e) { /* no game data */ }
+  return m.towers.concat(m.uses);
+}
+
 route('POST', '/match/replay', ctx => {
   const { m, owner } = replayMatch(ctx);
   const side = body(ctx).opponent_team ? m.players.find(p => p !== owner) : owner;
-  return { game_data: side.gameData || owner.gameData || '', commands: m.uses };
+  const gameData = side.gameData || owner.gameData || '';
+  return { game_data: gameData, commands: replayCommands(m, gameData) };
 });
 
 function simResult(m) {
