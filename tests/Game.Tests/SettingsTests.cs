@@ -22,7 +22,7 @@ namespace Game.Tests
             GameHost.BootToHub(dir);
 
             // A slider's rect spans the popup: its left quarter is a quarter of the range.
-            GameHost.Play("tap _SettingsButton", "wait 0.5", "drag musicSlider -480 0", "drag qualitySlider -960 0", "tap _CloseButton", "wait 1");
+            GameHost.Play("tap _SettingsButton", "wait 0.5", "drag musicSlider 480 540", "drag qualitySlider 0 540", "tap _CloseButton", "wait 1");
 
             Assert.Equal(0.25f, AudioManager.Instance.GetVolume(AudioManager.AudioType.MUSIC), 2);
             Assert.StartsWith("Lowest", RenderProfileManager.Instance.ActiveProfile._id);
@@ -137,7 +137,7 @@ namespace Game.Tests
         }
 
         // Saving a changed option: the request the server is set to refuse.
-        static readonly string[] SaveAnOption = { "tap _SettingsButton", "wait 0.5", "drag musicSlider -480 0", "tap _CloseButton", "wait 0.5" };
+        static readonly string[] SaveAnOption = { "tap _SettingsButton", "wait 0.5", "drag musicSlider 480 540", "tap _CloseButton", "wait 0.5" };
 
         [Fact]
         public void MaintenanceShowsItsPopupAndContinueLogsInAgain()

@@ -20,6 +20,12 @@ namespace UnityEngine
 
         // A screen-space canvas covers the whole screen.
         public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
+
+        // A root canvas sits with its lower left corner at the screen's origin, so that a UI object's world position is its point on the screen.
+        void OnEnable()
+        {
+            if (transform.parent == null && transform is RectTransform) transform.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        }
     }
 
     public sealed class CanvasGroup : Behaviour
