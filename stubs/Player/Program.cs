@@ -47,6 +47,7 @@ public static class Program
         {
             if (inputEnded && Console.IsInputRedirected && Hand.Idle) break;
             Hand.Step();
+            Trace();   // what a tap opened at once, before its frame runs
             EngineLoop.Frame((float)FrameSeconds);
             Trace();
             TapPermissionInfo();
@@ -110,7 +111,7 @@ public static class Program
         ExecuteEvents.Execute(s_boot.popupPermissions, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
-    // A line for each game script that appears in the scene and each boot popup shown, so every boot step shows in the output.
+    // A line for each game script that appears in the scene (an alert's or a callout's text with it) and each boot popup shown, so every boot step shows in the output.
     static void Trace()
     {
         foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
@@ -122,6 +123,9 @@ public static class Program
             // An alert popup's text, as the player would read it.
             BELNEZA.Keystone.UI.AlertController alert = mb as BELNEZA.Keystone.UI.AlertController;
             if (alert != null && alert.Title != null) Console.WriteLine("[Player] t=" + Time.time.ToString("0.0") + " popup: " + alert.Title.text + ": " + alert.Message.text);
+            // A callout's text: it shows only for a moment.
+            Hail.UI.BaseCalloutController callout = mb as Hail.UI.BaseCalloutController;
+            if (callout != null && !string.IsNullOrEmpty(callout.Text)) Console.WriteLine("[Player] t=" + Time.time.ToString("0.0") + " callout: " + callout.Text);
         }
         if (s_boot == null) return;
         foreach (GameObject popup in new[] { s_boot.popupPermissions, s_boot.popupNoConnection, s_boot.popupMediaRequired, s_boot.popupDialog })

@@ -7,6 +7,7 @@ using System.Text.Json;
 using BELNEZA.Client;
 using BELNEZA.Client.Model;
 using BELNEZA.Client.Service;
+using Hail;
 using Hail.UI;
 using UnityEngine;
 using Xunit;
@@ -61,7 +62,7 @@ namespace Game.Tests
 
             public string CreateGuild(string name, int type = 0)
             {
-                return Call("POST", "/guild", new { name = name, g_type = type }).GetProperty("guild").GetProperty("_id").GetString();
+                return Call("POST", "/guild", new { name = name, g_type = type, region = "CA" }).GetProperty("guild").GetProperty("_id").GetString();
             }
 
             public void Join(string guildId) { Call("POST", "/guild/join", new { guild = guildId, msg = "hello" }); }
@@ -109,14 +110,28 @@ namespace Game.Tests
             catch (TimeoutException) { return false; }
         }
 
+        /// <summary>How many objects of that script are shown.</summary>
+        static int Shown<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().Count(c => c.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>The typed commands, once what they tap is there (a reply or a push brings it).</summary>
+        static void PlayWhen(Func<bool> ready, params string[] commands)
+        {
+            Assert.True(Eventually(ready), "not shown for: " + string.Join(", ", commands));
+            GameHost.Play(commands);
+        }
+
         /// <summary>A first start to the hub, a guild created from the chat tab with the name typed; the game's player leads it.</summary>
         static string BootAndCreateGuild(string name, bool askToJoin = false)
         {
             GameHost.BootToHub();
-            List<string> commands = new List<string> { "tap btnglobalmenu(Clone)[3]", "wait 2", "tap Create/_GuildName/_InputField", "type " + name };
+            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2");
+            List<string> commands = new List<string> { "tap Create/_GuildName/_InputField", "type " + name };
             if (askToJoin) commands.Add("tap Create/_GuildType/_NextButton");
             commands.Add("tap Create/_CreateButton");
-            GameHost.Play(commands.ToArray());
+            PlayWhen(() => Shown<GuildCreateController>() == 1, commands.ToArray());
             Assert.True(Eventually(() => GuildTabController.CurrentGuild != null && GuildTabController.CurrentGuild.Name == name && ChatManager.Instance.Messages.Count > 0));
             return Stat.GuildId;
         }
@@ -136,11 +151,19 @@ namespace Game.Tests
             return id;
         }
 
+        /// <summary>The chat tab's guild search by the typed name (with more criteria set first), and the guild found opened.</summary>
+        static void SearchAndOpen(string name, params string[] criteria)
+        {
+            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2");
+            PlayWhen(() => Shown<GuildSearchController>() == 1, new[] { "tap Search/_GuildNameInput/_InputField", "type " + name }.Concat(criteria).Concat(new[] { "tap Search/_SearchButton" }).ToArray());
+            PlayWhen(() => Shown<GuildCellController>() == 1 && ShownSays<GuildCellController>(name), "tap guildcell(Clone)");
+            Assert.True(Eventually(() => Shown<GuildInfoPopupController>() == 1));
+        }
+
         static void PeerJoinsAndTheChatReloads(Peer peer, string guildId)
         {
             peer.Join(guildId);
             Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.MessageType == GuildMessageTypes.JOINED_GUILD && m.From == peer.Nickname)));
-            GameHost.Play("wait 0.5");
         }
 
         // ---------------------------------------------------------------- guilds
@@ -152,11 +175,10 @@ namespace Game.Tests
             long softBefore = Stat.SoftCurrency;
             string name = UniqueName("Knights");
 
-            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2",
-                "tap Create/_GuildName/_InputField", "type " + name,
-                "tap Create/_ChangeBadgeButton", "wait 1", "tap guildbadgecell(Clone)[1]",
-                "tap Create/_LocationButton", "wait 1", "tap guildlocationcell(Clone)[0]",
-                "tap Create/_CreateButton");
+            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2");
+            PlayWhen(() => Shown<GuildCreateController>() == 1, "tap Create/_GuildName/_InputField", "type " + name, "tap Create/_ChangeBadgeButton");
+            PlayWhen(() => Shown<GuildBadgeCell>() > 1, "tap guildbadgecell(Clone)[1]", "tap Create/_LocationButton");
+            PlayWhen(() => Shown<GuildLocationCell>() > 1, "tap guildlocationcell(Clone)[0]", "tap Create/_CreateButton");
 
             Assert.True(Eventually(() => GuildTabController.CurrentGuild != null));
             Guild guild = GuildTabController.CurrentGuild;
@@ -167,8 +189,8 @@ namespace Game.Tests
             Assert.Equal(softBefore - 100, Stat.SoftCurrency);
             Assert.Contains(name, Texts());
 
-            GameHost.Play("tap GuildInfoGroup/_SettingsButton", "wait 1",
-                "tap 6.6.1_GuildSettings/_GuildType/_NextButton",
+            GameHost.Play("tap GuildInfoGroup/_SettingsButton");
+            PlayWhen(() => Shown<GuildSettingsController>() == 1, "tap 6.6.1_GuildSettings/_GuildType/_NextButton",
                 "tap 6.6.1_GuildSettings/_GuildDescription/_InputField", "type Only the brave",
                 "tap 6.6.1_GuildSettings/_UpdateButton");
 
@@ -184,16 +206,16 @@ namespace Game.Tests
             string guildId = leader.CreateGuild(name);
             GameHost.BootToHub();
 
-            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2",
-                "tap Search/_GuildNameInput/_InputField", "type " + name, "tap Search/_SearchButton", "wait 1",
-                "tap guildcell(Clone)", "wait 1", "tap 6.6_GuildInfo/_JoinButton");
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
 
             Assert.True(Eventually(() => GuildTabController.CurrentGuild != null));
             Assert.Equal(guildId, Stat.GuildId);
             Assert.Equal(GuildUserStatus.MEMBER, Stat.GuildUserStatus);
             Assert.Equal(2, GuildTabController.CurrentGuild.TotalUsers);
 
-            GameHost.Play("tap GuildInfoGroup/_LeaveButton", "wait 1", "tap GlobalPopup/Button1");
+            GameHost.Play("tap GuildInfoGroup/_LeaveButton");
+            PlayWhen(() => Shown<BELNEZA.Keystone.UI.AlertController>() == 1, "tap GlobalPopup/Button1");
 
             Assert.True(Eventually(() => GuildTabController.CurrentGuild == null));
             Assert.True(string.IsNullOrEmpty(Stat.GuildId));
@@ -210,9 +232,8 @@ namespace Game.Tests
             GameHost.BootToHub();
 
             // A full guild is found with "can join" set to no.
-            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2",
-                "tap Search/_GuildNameInput/_InputField", "type " + name, "tap Search/_CanJoin/_NextButton",
-                "tap Search/_SearchButton", "wait 1", "tap guildcell(Clone)", "wait 1");
+            SearchAndOpen(name, "tap Search/_CanJoin/_NextButton");
+            Assert.True(Eventually(() => Texts().Contains("50/50")));
             GuildInfoPopupController info = WindowsManager.GetLayerComponent<GuildInfoPopupController>(UILayer.POPUP);
             Assert.Contains("50/50", Texts());
 
@@ -237,25 +258,31 @@ namespace Game.Tests
             Peer refused = Peer.SignIn();
 
             member.Join(guildId);
-            GameHost.Play("wait 1", "tap chatjoinrequest(Clone)/_AcceptButton", "wait 2");
+            PlayWhen(() => Shown<GuildChatJoinRequestController>() == 1, "tap chatjoinrequest(Clone)/_AcceptButton");
             Assert.True(Eventually(() => member.Stat().GetProperty("guild_id").ToString() == guildId));
             Assert.Equal(4, member.Stat().GetProperty("guild_status").GetInt32());
 
             refused.Join(guildId);
-            GameHost.Play("wait 1", "tap chatjoinrequest(Clone)/_RejectButton");
+            PlayWhen(() => Shown<GuildChatJoinRequestController>() == 1 && ShownSays<GuildChatJoinRequestController>(User.GetDisplayName(refused.Nickname)),
+                "tap chatjoinrequest(Clone)/_RejectButton");
             Assert.True(Eventually(() => !member.Chat().Any(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.ASK_TO_JOIN && m.GetProperty("_c").GetInt32() == 0)));
             Assert.Equal(JsonValueKind.Null, refused.Stat().GetProperty("guild_id").ValueKind);
 
             // The member's cell (the leader's is listed after it) opens its profile with the management buttons.
-            string[] manage = { "tap playercell(Clone)[0]", "wait 1" };
+            Action<string> manage = button =>
+            {
+                PlayWhen(() => Shown<PlayerCellController>() == 2 && WindowsManager.GetLayerComponent<PlayerInfoController>(UILayer.POPUP) == null, "tap playercell(Clone)[0]");
+                Func<PlayerInfoController> info = () => WindowsManager.GetLayerComponent<PlayerInfoController>(UILayer.POPUP);
+                PlayWhen(() => info() != null && info().transform.Find(button).gameObject.activeInHierarchy, "tap 6.7_PlayerInfo/" + button, "tap GlobalPopup/Button1");
+            };
             Func<int> rank = () => member.Stat().GetProperty("guild_status").GetInt32();
-            GameHost.Play(manage.Concat(new[] { "tap 6.7_PlayerInfo/_PromoteButton", "tap GlobalPopup/Button1" }).ToArray());
+            manage("_PromoteButton");
             Assert.True(Eventually(() => rank() == 3));
-            GameHost.Play(manage.Concat(new[] { "tap 6.7_PlayerInfo/_PromoteButton", "tap GlobalPopup/Button1" }).ToArray());
+            manage("_PromoteButton");
             Assert.True(Eventually(() => rank() == 2));
-            GameHost.Play(manage.Concat(new[] { "tap 6.7_PlayerInfo/_DemoteButton", "tap GlobalPopup/Button1" }).ToArray());
+            manage("_DemoteButton");
             Assert.True(Eventually(() => rank() == 3));
-            GameHost.Play(manage.Concat(new[] { "tap 6.7_PlayerInfo/_KickButton", "tap GlobalPopup/Button1" }).ToArray());
+            manage("_KickButton");
             Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.MessageType == GuildMessageTypes.USER_KICKED && m.Payload.TargetId == member.Nickname)));
             Assert.Equal(JsonValueKind.Null, member.Stat().GetProperty("guild_id").ValueKind);
         }
@@ -291,23 +318,24 @@ namespace Game.Tests
             member.Call("POST", "/guild/donation/ask", new { itemId = "card_archers" });
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             GameHost.BootToHub(dir);
-            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2",
-                "tap Search/_GuildNameInput/_InputField", "type " + name, "tap Search/_SearchButton", "wait 1",
-                "tap guildcell(Clone)", "wait 1", "tap 6.6_GuildInfo/_JoinButton");
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
             Assert.True(Eventually(() => Stat.GuildId == guildId && ChatManager.Instance.Messages.Count > 0));
-            GameHost.Play("wait 0.5");
 
             // The player's copies come from the first-time card choice, through the game's own service.
             bool chosen = false;
             ClientManager.Instance.UserSettingsService.FTEChooseCard("card_archers", err => chosen = err == null);
             GameHost.RunUntil(() => chosen);
             int mine = CardManager.Instance.GetUserCardById("card_archers").Accumulated;
-            GameHost.Play("tap chatdonationrequest(Clone)/_DonateButton");
+            PlayWhen(() => Shown<GuildChatCardRequestController>() == 1, "tap chatdonationrequest(Clone)/_DonateButton");
             Assert.True(Eventually(() => member.Chat().Last(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.ASK_DONATION).GetProperty("_c").GetInt32() == 1));
             Assert.Equal(1, member.Call("GET", "/user/cards").GetProperty("cards").EnumerateArray().First(c => c.GetProperty("id").GetString() == "card_archers").GetProperty("acc").GetInt32());
 
             // The player's own request, from the request window's first card.
-            GameHost.Play("tap Chat/_RequestCardButton", "wait 1", "tap cardrow(Clone)[1]/Slot0/charactercardslot(Clone)", "wait 1", "tap _RequestButton");
+            GameHost.Play("tap Chat/_RequestCardButton");
+            Func<GuildRequestCardController> window = () => UnityEngine.Object.FindObjectOfType<GuildRequestCardController>();
+            PlayWhen(() => window() != null && window().GetComponentsInChildren<LoadoutSlotController>().Length > 1, "tap cardrow(Clone)[1]/Slot0/charactercardslot(Clone)");
+            PlayWhen(() => window().GetComponentsInChildren<CardMenuController>().Any(m => m.gameObject.activeInHierarchy), "tap _RequestButton");
             Func<ChatMessage> own = () => ChatManager.Instance.Messages.LastOrDefault(m => m.MessageType == GuildMessageTypes.ASK_DONATION && m.From == ClientManager.Instance.User.Nickname);
             Assert.True(Eventually(() => own() != null));
             ChatMessage ask = own();
@@ -317,8 +345,7 @@ namespace Game.Tests
             member.Call("POST", "/guild/donation/send", new { messageId = ask.Timestamp });
             member.Call("POST", "/guild/donation/send", new { messageId = ask.Timestamp });
             Assert.True(Eventually(() => CardManager.Instance.GetUserCardById(asked).Accumulated == before + 2));
-            GameHost.Play("wait 0.5");
-            Assert.Contains("2/" + ask.Payload.DonationMax, Texts());
+            Assert.True(Eventually(() => Texts().Contains("2/" + ask.Payload.DonationMax)));
             PlayerPrefs.Save();
 
             // The next start tells who gave what.
@@ -337,10 +364,12 @@ namespace Game.Tests
             GameObject pending = UnityEngine.Object.FindObjectOfType<GuildChatController>().transform.Find("_FriendlyBattleGroup").gameObject;
             Func<JsonElement> lastRequest = () => member.Chat().LastOrDefault(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.FRIENDLY_BATTLE);
 
-            GameHost.Play("tap Chat/_FriendlyBattleButton", "wait 1", "tap 6.1.2.1_FriendlyBattlePopup/_FightButton");
+            GameHost.Play("tap Chat/_FriendlyBattleButton");
+            PlayWhen(() => Shown<FriendlyBattlePopupController>() == 1, "tap 6.1.2.1_FriendlyBattlePopup/_FightButton");
             Assert.True(pending.activeSelf);
-            Assert.True(Eventually(() => lastRequest().ValueKind != JsonValueKind.Undefined));
-            GameHost.Play("wait 1", "tap Chat/_FriendlyBattleGroup/_CancelButton");
+            // The request's reply names the message a cancel refers to.
+            Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.MessageType == GuildMessageTypes.FRIENDLY_BATTLE && m.From == ClientManager.Instance.User.Nickname)));
+            GameHost.Play("tap Chat/_FriendlyBattleGroup/_CancelButton");
             Assert.False(pending.activeSelf);
             Assert.True(Eventually(() => lastRequest().GetProperty("_c").GetInt32() == -1));
 
@@ -349,7 +378,7 @@ namespace Game.Tests
             member.GoOnline();
             long request = member.Call("POST", "/guild/friendly/request", new { chr_id = "" }).GetProperty("message").GetProperty("_t").GetInt64();
             Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.Timestamp == request)));
-            GameHost.Play("wait 0.5", "tap chatfriendlybattlerequest(Clone)[0]/_FightButton");
+            PlayWhen(() => Shown<GuildChatFriendlyBattleController>() == 2, "tap chatfriendlybattlerequest(Clone)[0]/_FightButton");
             Assert.True(Eventually(() => ClientManager.Instance.HailPVPService.CurrentMatch != null));
             Assert.Equal(member.Nickname, ClientManager.Instance.HailPVPService.CurrentMatch.opponent.Nickname);
             Assert.Equal(1, lastRequest().GetProperty("_c").GetInt32());
@@ -364,6 +393,7 @@ namespace Game.Tests
             BootAndCreateGuild(name);
             // A win brings the guild trophies, which put it first on the guilds' board.
             FinishAMatch(true);
+            Assert.True(Eventually(() => QuestManager.Instance.GetUpdatedQuest(true) != null));
             string me = User.GetDisplayName(ClientManager.Instance.User.Nickname);
 
             GameHost.Play("tap btnglobalmenu(Clone)[4]");
@@ -389,7 +419,7 @@ namespace Game.Tests
             string guildId = BootAndCreateGuild(name);
             Peer member = Peer.SignIn();
             PeerJoinsAndTheChatReloads(member, guildId);
-            GameHost.Play("tap playercell(Clone)[0]");
+            PlayWhen(() => Shown<PlayerCellController>() == 2, "tap playercell(Clone)[0]");
 
             string[] parts = member.Nickname.Split('#');
             Assert.True(Eventually(() => Texts().Contains("#" + parts[1])));
@@ -415,8 +445,9 @@ namespace Game.Tests
 
             // One of the player's own finished matches, shared from the battle tab's match history.
             string mine = FinishAMatch(false);
-            GameHost.Play("tap btnglobalmenu(Clone)[2]", "wait 1", "tap _HistoryButton", "wait 2",
-                "tap historycell(Clone)/_ShareButton", "wait 1", "tap 9.1_ShareMessage/_Message/_InputField", "type Watch this",
+            GameHost.Play("tap btnglobalmenu(Clone)[2]", "tap _HistoryButton");
+            PlayWhen(() => Shown<MatchHistoryCellController>() == 1, "tap historycell(Clone)/_ShareButton");
+            PlayWhen(() => Shown<InputMessagePopupController>() == 1, "tap 9.1_ShareMessage/_Message/_InputField", "type Watch this",
                 "tap 9.1_ShareMessage/_ConfirmButton", "tap 9.0_History/_CloseButton", "tap btnglobalmenu(Clone)[3]");
             Func<JsonElement> lastShared = () => member.Chat().LastOrDefault(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.SHARE_REPLAY);
             Assert.True(Eventually(() => lastShared().ValueKind != JsonValueKind.Undefined));
@@ -431,7 +462,7 @@ namespace Game.Tests
             member.Call("POST", "/match/complete", new { match_id = theirs, result = 1, stars = 2, game_data = "{}" });
             member.Call("POST", "/guild/share-replay", new { message = "Look", match_data = member.Call("GET", "/match/history").GetProperty("matches")[0] });
             Assert.True(Eventually(() => ChatManager.Instance.Messages.Count(m => m.MessageType == GuildMessageTypes.SHARE_REPLAY) == 2));
-            GameHost.Play("wait 0.5", "tap chatshare(Clone)[0]/_WatchButton");
+            PlayWhen(() => Shown<GuildChatShareReplayController>() == 2, "tap chatshare(Clone)[0]/_WatchButton");
             Assert.True(Eventually(() => lastShared().GetProperty("payload").GetProperty("replay_views").GetInt32() == 1));
         }
     }
