@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BELNEZA.Client;
 using BELNEZA.Simulation;
@@ -218,6 +219,106 @@ namespace Game.Tests
             Assert.Equal(player, (int)HailGame.Instance.Player.Score);
             Assert.Equal(opponent, (int)HailGame.Instance.Opponent.Score);
             Assert.Equal(agents, AISystem.Instance.Agents.Count);
+        }
+
+        /// <summary>The other side of a live match: a second account on the server stand-in, speaking its socket.io protocol as a client does.</summary>
+        sealed class Opponent : IDisposable
+        {
+            readonly SocketIOClient.SocketIO _socket;
+            readonly string _token;
+            public readonly System.Collections.Concurrent.ConcurrentQueue<(string Event, Newtonsoft.Json.Linq.JObject Payload)> Pushes = new System.Collections.Concurrent.ConcurrentQueue<(string, Newtonsoft.Json.Linq.JObject)>();
+
+            public Opponent()
+            {
+                using var http = new System.Net.Http.HttpClient();
+                string guest = (string)Post(http, "/user/guest", null)["result"]["token"];
+                _token = (string)Post(http, "/user/login/guest", guest)["headers"]["token"];
+                _socket = new SocketIOClient.SocketIO(new Uri(GameServer.Address), new SocketIOClient.SocketIOOptions { Path = "/socket.io", Transport = SocketIOClient.Common.TransportProtocol.WebSocket });
+                _socket.OnAny((name, ctx) =>
+                {
+                    var args = Newtonsoft.Json.Linq.JArray.Parse(ctx.RawText);
+                    var push = args.OfType<Newtonsoft.Json.Linq.JObject>().FirstOrDefault();
+                    Pushes.Enqueue((name, push != null ? push["payload"] as Newtonsoft.Json.Linq.JObject : null));
+                    return System.Threading.Tasks.Task.CompletedTask;
+                });
+                _socket.ConnectAsync().Wait(10000);
+            }
+
+            static Newtonsoft.Json.Linq.JObject Post(System.Net.Http.HttpClient http, string path, string guestToken)
+            {
+                var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, GameServer.Address + path) { Content = new System.Net.Http.StringContent("{}") };
+                if (guestToken != null) req.Headers.Add("belneza-guest-token", guestToken);
+                return Newtonsoft.Json.Linq.JObject.Parse(http.Send(req).Content.ReadAsStringAsync().Result);
+            }
+
+            /// <summary>A request on the socket, as the client's RequestBuilder sends it; the reply's result.</summary>
+            public Newtonsoft.Json.Linq.JToken Emit(string path, object body)
+            {
+                var reply = new System.Threading.Tasks.TaskCompletionSource<string>();
+                string payload = Newtonsoft.Json.JsonConvert.SerializeObject(new { headers = new Dictionary<string, string> { { "belneza-token", _token } }, body = body });
+                _socket.EmitAsync(path, new object[] { payload }, ack => { reply.TrySetResult(ack.RawText); return System.Threading.Tasks.Task.CompletedTask; }).Wait(10000);
+                Assert.True(reply.Task.Wait(10000));
+                var args = Newtonsoft.Json.Linq.JArray.Parse(reply.Task.Result);
+                Assert.True(args[0].Type == Newtonsoft.Json.Linq.JTokenType.Null, args[0].ToString());
+                return args[1]["result"];
+            }
+
+            public Newtonsoft.Json.Linq.JObject Wait(string evt)
+            {
+                Newtonsoft.Json.Linq.JObject found = null;
+                RunPaced(() => Pushes.TryDequeue(out var p) && p.Event == evt && (found = p.Payload) != null, 30);
+                return found;
+            }
+
+            public void Dispose() { _socket.DisconnectAsync().Wait(5000); _socket.Dispose(); }
+        }
+
+        [Fact]
+        public void TwoPlayersMatchedPlayLiveTheirCardsAndEmotesReachTheOtherSideAndADisconnectIsShown()
+        {
+            GameHost.BootToHub();
+            Setup.FTEEnabled = false;
+            try
+            {
+                using var opponent = new Opponent();
+                Play("wait 0.5", "tap _FightButton", "wait 0.5", "tap 2.1.1_BattleConfirm/_FightButton", "wait 0.5");
+                opponent.Emit("/match/request", new { });
+                var found = opponent.Wait("matchFound");
+                string match = (string)found["match_id"];
+                Assert.False((bool)found["match_async"]);
+
+                // Both ready: the server starts the match; the game runs it live.
+                RunPaced(() => HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.INTRO, 60);
+                opponent.Emit("/match/ready", new { match_id = match });
+                long start = (long)opponent.Wait("startGame")["start_timestamp_ms"];
+                RunPaced(Running, 60);
+                Assert.Equal(HailGame.GameTypes.PVP, HailGame.Instance.GameType);
+                Assert.Equal(match, ClientManager.Instance.HailPVPService.CurrentMatch.match_id);
+
+                // The game's card goes to the server as an action and comes back to the other side.
+                Play("drag loadoutslot(Clone)[0] " + Lane);
+                var action = opponent.Wait("pvpAction");
+                Assert.Equal(match, (string)action["match_id"]);
+                string mine = (string)action["command"]["card_id"];
+
+                // The other side's card arrives as a pvpAction and comes into play on its own side.
+                int tick = (int)((DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - start) * 30 / 1000) + 30;
+                string theirs = Tray().TrayCards.First(c => c.cardData.Model.CardType == GameplayCommon.CardTypes.TROOP).cardData.Model.ID;
+                opponent.Emit("/match/act", new { match_id = match, command = new Dictionary<string, object> {
+                    { "type_name", "BELNEZA.Simulation.UseCardAISystemCommand" }, { "slot", 1 }, { "tick", tick }, { "card_id", theirs }, { "card_level", 1 },
+                    { "spawn_tick", tick }, { "spawn_delay", 30 }, { "pos_x", 4500 }, { "pos_y", 10000 } } });
+                Play("wait 3");
+                Assert.Contains(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == mine && AISystem.SlotToTeam(a.Registers.Slot) == 0);
+                Assert.Contains(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == theirs && AISystem.SlotToTeam(a.Registers.Slot) == 1 && a.Registers.PosY > 16000);
+
+                // Its emote is shown as the opponent's; then it drops out, and the game says so.
+                opponent.Emit("/match/emote", new { match_id = match, slot = 1, emote_id = "emote_thanks", type = 0 });
+                Play("wait 0.5");
+                Assert.Equal("Thanks!", Says("_OpponentEmote/_Text"));
+                opponent.Dispose();
+                RunPaced(() => GlobalCalloutsController.CurrentCallout != null && GlobalCalloutsController.CurrentCallout.Text == "Your opponent has disconnected", 10);
+            }
+            finally { Setup.FTEEnabled = true; }
         }
     }
 }
