@@ -263,11 +263,24 @@ namespace Game.Tests
                 return args[1]["result"];
             }
 
-            public Newtonsoft.Json.Linq.JObject Wait(string evt)
+            public Newtonsoft.Json.Linq.JObject Wait(string evt, Func<Newtonsoft.Json.Linq.JObject, bool> which = null)
             {
                 Newtonsoft.Json.Linq.JObject found = null;
-                RunPaced(() => Pushes.TryDequeue(out var p) && p.Event == evt && (found = p.Payload) != null, 30);
+                RunPaced(() => Pushes.TryDequeue(out var p) && p.Event == evt && p.Payload != null && (which == null || which(p.Payload)) && (found = p.Payload) != null, 240);
                 return found;
+            }
+
+            /// <summary>The game paired with this account for a live match, both ready and running; the match id and its start.</summary>
+            public (string Match, long Start) Meet()
+            {
+                Play("wait 0.5", "tap _FightButton", "wait 0.5", "tap 2.1.1_BattleConfirm/_FightButton", "wait 0.5");
+                Emit("/match/request", new { });
+                string match = (string)Wait("matchFound")["match_id"];
+                RunPaced(() => HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.INTRO, 60);
+                Emit("/match/ready", new { match_id = match });
+                long start = (long)Wait("startGame")["start_timestamp_ms"];
+                RunPaced(Running, 60);
+                return (match, start);
             }
 
             public void Dispose() { _socket.DisconnectAsync().Wait(5000); _socket.Dispose(); }
@@ -281,18 +294,10 @@ namespace Game.Tests
             try
             {
                 using var opponent = new Opponent();
-                Play("wait 0.5", "tap _FightButton", "wait 0.5", "tap 2.1.1_BattleConfirm/_FightButton", "wait 0.5");
-                opponent.Emit("/match/request", new { });
-                var found = opponent.Wait("matchFound");
-                string match = (string)found["match_id"];
-                Assert.False((bool)found["match_async"]);
-
-                // Both ready: the server starts the match; the game runs it live.
-                RunPaced(() => HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.INTRO, 60);
-                opponent.Emit("/match/ready", new { match_id = match });
-                long start = (long)opponent.Wait("startGame")["start_timestamp_ms"];
-                RunPaced(Running, 60);
+                // Paired by the ranked queue; both ready, the server starts the match, and the game runs it live.
+                var (match, start) = opponent.Meet();
                 Assert.Equal(HailGame.GameTypes.PVP, HailGame.Instance.GameType);
+                Assert.False(HailGame.Instance.GameData.IsAsync);
                 Assert.Equal(match, ClientManager.Instance.HailPVPService.CurrentMatch.match_id);
 
                 // The game's card goes to the server as an action and comes back to the other side.

@@ -448,7 +448,8 @@ route('POST', '/match/revenge', ctx => {
   const opp = others(m, ctx.user)[0];
   if (!opp) state.fail(404, 'ID_ERROR_OPPONENT_NOT_FOUND');
   const msg = { match_id: m.id, message: String(b.message || ''), match_code: b.match_code || '' };
-  ctx.after.push(() => state.push(state.users.get(opp.userId), 'revengeMessage', msg));
+  // The match's room hears it: both players, the sender too (each client counts its own start).
+  ctx.after.push(() => { for (const p of m.players) if (p.userId) state.push(state.users.get(p.userId), 'revengeMessage', msg); });
   return null;
 });
 
@@ -488,7 +489,9 @@ route('POST', '/match/direct/accept', ctx => {
 });
 
 route('GET', '/match/spectate', ctx => {
-  const target = state.byNickname(body(ctx).nickname);
+  // The client names the player to watch by id under "nickname"; a nickname is taken as well.
+  const who = body(ctx).nickname;
+  const target = state.users.get(who) || state.byNickname(who);
   const m = target && activeMatchOf(target);
   if (!m) state.fail(404, 'ID_ERROR_MATCH_NOT_FOUND');
   if (!ctx.socket) state.fail(400, 'ID_ERROR_SOCKET_REQUIRED');
