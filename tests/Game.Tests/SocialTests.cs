@@ -384,6 +384,14 @@ namespace Game.Tests
             Assert.True(Eventually(() => ClientManager.Instance.HailPVPService.CurrentMatch != null));
             Assert.Equal(member.Nickname, ClientManager.Instance.HailPVPService.CurrentMatch.opponent.Nickname);
             Assert.Equal(1, lastRequest().GetProperty("_c").GetInt32());
+
+            // The battle loads and, once the other member's client is ready too, starts against them.
+            string match = ClientManager.Instance.HailPVPService.CurrentMatch.match_id;
+            Assert.True(Eventually(() => HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.INTRO));
+            Assert.Equal(HailGame.GameTypes.PVP, HailGame.Instance.GameType);
+            member.Call("POST", "/match/ready", new { match_id = match });
+            Assert.True(Eventually(() => HailGame.Instance.GameState == HailGame.GameStates.RUNNING));
+            Assert.Equal(member.Nickname, HailGame.Instance.GameData.Opponent.Nickname);
         }
 
         // ---------------------------------------------------------------- leaderboards and profiles
@@ -458,14 +466,27 @@ namespace Game.Tests
             Assert.Equal(mine, shared.GetProperty("payload").GetProperty("match_data").GetProperty("id").GetString());
 
             // The other member shares one of theirs; watching it from the chat (the newest cell is listed first) loads
-            // the replay, which counts a view.
+            // the replay, which counts a view, and plays it in the battle.
             JsonElement cards = member.Call("GET", "/user/decks").GetProperty("decks")[0].GetProperty("cards");
-            string theirs = member.Call("POST", "/match/request/train", cards).GetProperty("match_id").GetString();
-            member.Call("POST", "/match/complete", new { match_id = theirs, result = 1, stars = 2, game_data = "{}" });
+            JsonElement found = member.Call("POST", "/match/request/train", cards);
+            string theirs = found.GetProperty("match_id").GetString();
+            member.Call("POST", "/match/complete", new { match_id = theirs, result = 1, stars = 2, game_data = RecordedGameData(found) });
             member.Call("POST", "/guild/share-replay", new { message = "Look", match_data = member.Call("GET", "/match/history").GetProperty("matches")[0] });
             Assert.True(Eventually(() => ChatManager.Instance.Messages.Count(m => m.MessageType == GuildMessageTypes.SHARE_REPLAY) == 2));
             PlayWhen(() => Shown<GuildChatShareReplayController>() == 2, "tap chatshare(Clone)[0]/_WatchButton");
             Assert.True(Eventually(() => lastShared().GetProperty("payload").GetProperty("replay_views").GetInt32() == 1));
+            Assert.True(Eventually(() => HailGame.Instance != null && HailGame.Instance.GameType == HailGame.GameTypes.REPLAY && HailGame.Instance.GameState == HailGame.GameStates.RUNNING, 60));
+            Assert.Equal(theirs, HailGame.Instance.GameData.MatchId);
+        }
+
+        /// <summary>The game data a client records of its match (HailGame.GetHailGameData): the battle's data as the game builds
+        /// it for the match found, as a replay; no commands, since this second account plays no battle.</summary>
+        static string RecordedGameData(JsonElement found)
+        {
+            HailMode.HailData data = HailMode.BuildDataFromResponse(Newtonsoft.Json.JsonConvert.DeserializeObject<HailMatchFoundResponse>(found.GetRawText()));
+            data.GameType = HailGame.GameTypes.REPLAY;
+            data.SerializedCommands = new List<BELNEZA.Simulation.BaseAISystemCommand>();
+            return Newtonsoft.Json.JsonConvert.SerializeObject(data);
         }
     }
 }
