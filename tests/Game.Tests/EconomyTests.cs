@@ -238,6 +238,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGuildsWeeklyQuestIsClaimedFromTheGuildView()
+        {
+            s_hub = GameHost.BootToHub();
+            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2", "tap Create/_GuildName/_InputField", "type Quest" + (System.DateTime.UtcNow.Ticks % 1000000), "tap Create/_CreateButton");
+            GameHost.RunUntil(() => GuildTabController.CurrentGuild != null && Hail.QuestManager.Instance.GetActiveQuest(true) != null);
+            Assert.False(Hail.QuestManager.Instance.GetActiveQuest(true).Completed);
+
+            // The guild's ranked wins (the player's, through the game's client) complete the week's quest, as the guild view
+            // shows when the tab is opened again after its minute between calls.
+            int total = Hail.QuestManager.Instance.GetActiveQuest(true).Total;
+            for (int i = 0; i < total; i++)
+            {
+                string id = null;
+                ClientManager.Instance.Client.At("/match/request").Body(CardManager.Instance.SelectedDeck.Cards)
+                    .Post<OZResponseWrapper<Dictionary<string, object>>>((err, res) => id = (string)res.result["match_id"]);
+                GameHost.RunUntil(() => id != null);
+                bool done = false;
+                ClientManager.Instance.Client.At("/match/complete").Body(new Dictionary<string, object> { { "match_id", id }, { "result", 1 }, { "stars", 1 } })
+                    .Post<BaseResponseWrapper>((err, res) => done = err == null);
+                GameHost.RunUntil(() => done);
+            }
+            GameHost.Play("tap btnglobalmenu(Clone)[2]", "wait 61", "tap btnglobalmenu(Clone)[3]", "wait 2");
+            GameHost.RunUntil(() => Hail.QuestManager.Instance.GetActiveQuest(true).Completed);
+
+            int knights = Copies("card_knight");
+            GameHost.Play("tap _GuildQuestGroup", "waitfor 2.2.2_ChestOpening");
+            TapThroughReveal();
+            Assert.Equal(knights + 4, Copies("card_knight"));
+            // The next guild quest follows.
+            GameHost.RunUntil(() => Hail.QuestManager.Instance.GetActiveQuest(true).ID == "guild_donations");
+        }
+
+        [Fact]
         public void TheNewsTabShowsItsPostsAndTheInboxGiftIsClaimed()
         {
             s_hub = GameHost.BootToHub();
