@@ -308,17 +308,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ANicknameTypedInTheNameWindowIsSetOnTheServer()
+        public void ANicknameTypedInTheTutorialsNameStepIsSetOnTheServer()
         {
-            s_hub = GameHost.BootToHub();
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            s_hub = GameHost.BootToHub(dir);
             Assert.StartsWith("Guest", ClientManager.Instance.User.Nickname);
-            // The tutorial step that asks for a name opens the window by its path, as this test does.
-            WindowsManager.Open("Hail/0.0_Global/EditAccountName", UILayer.POPUP, false);
+            // The hub tutorial to its final step (dialogs, card choice, loadout, notifications); the name step, which follows
+            // the loadout's, comes when the hub opens again.
+            GameHost.Play("wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap Card1/Button", "tap _ConfirmButton", "wait 0.5",
+                "tap GlobalPopup/Button1", "wait 1", "tap btnglobalmenu(Clone)[1]", "wait 1", "tap ButtonHitBox", "wait 1", "tap _EnableButton", "wait 1");
+            Assert.False(BELNEZA.FTE.FtueManager.InTutorial);
+            Assert.Null(WindowsManager.GetLayerComponent<EditAccountNameController>(UILayer.POPUP));
+            PlayerPrefs.Save();
+
+            s_hub = GameHost.BootToHub(dir);
             // Names are unique on the server: this one carries a number of its own.
             string name = "Rookie" + (System.DateTime.UtcNow.Ticks % 1000000);
-            GameHost.Play("wait 0.5", "tap _UsernameInputField/_InputField", "type " + name, "wait 0.3", "tap _ConfirmButton", "wait 0.5", "tap GlobalPopup/Button1", "wait 1.5");
+            GameHost.Play("waitfor EditAccountName", "wait 0.5", "tap _UsernameInputField/_InputField", "type " + name, "wait 0.3", "tap _ConfirmButton", "wait 0.5", "tap GlobalPopup/Button1", "wait 1.5");
             Assert.Equal(name, ClientManager.Instance.User.Nickname);
             Assert.Null(WindowsManager.GetLayerComponent<EditAccountNameController>(UILayer.POPUP));
+            Assert.Contains("fte_hub_03", SettingsManager.Instance.Settings.FTE);
         }
     }
 }
