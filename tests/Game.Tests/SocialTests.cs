@@ -438,6 +438,8 @@ namespace Game.Tests
             Assert.Contains("#" + parts[1], shown);
             Assert.Contains(name, shown);
             Assert.Contains("Member", shown);
+            // The tower's stats, named.
+            Assert.Contains("Hitpoints", shown);
             // The deck's cards, its second tower and its first special, as the deck display orders them.
             JsonElement deck = member.Call("GET", "/user/decks").GetProperty("decks")[0];
             int shownCards = deck.GetProperty("cards").GetArrayLength() + (deck.GetProperty("towers").GetArrayLength() > 0 ? 1 : 0) + (deck.GetProperty("specials").GetArrayLength() > 0 ? 1 : 0);
