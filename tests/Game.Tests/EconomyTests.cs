@@ -88,7 +88,13 @@ namespace Game.Tests
             Assert.Equal(1000 - 5, (int)stat.SoftCurrency);
             // The upgrade's experience reaches the next player level: its popup shows.
             Assert.Equal(2, (int)stat.Level);
-            Assert.NotNull(WindowsManager.GetLayerComponent<PlayerLevelUpController>(UILayer.POPUP));
+            PlayerLevelUpController popup = WindowsManager.GetLayerComponent<PlayerLevelUpController>(UILayer.POPUP);
+            Assert.NotNull(popup);
+            // It opens on the old level; its intro turns it to the new one.
+            TMPro.TextMeshProUGUI level = popup.transform.Find("_LevelText").GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.Equal("1", level.text);
+            GameHost.Play("wait 1.5");
+            Assert.Equal("2", level.text);
         }
 
         static TreasureRevealController Reveal() { return WindowsManager.GetLayerComponent<TreasureRevealController>(UILayer.POPUP); }

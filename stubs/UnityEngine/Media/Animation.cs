@@ -1,4 +1,5 @@
-// Engine stand-in: legacy Animation and Animator (they keep their parameters and states and move nothing; clips are zero-length, so a state plays for the frame it started in only, unless it loops).
+// Engine stand-in: legacy Animation and Animator (they keep their parameters and states and move nothing; a clip is zero-length, so a state plays for the frame it started in only, unless it loops, or has the length and events that prefabs.json gives it: it then plays for that time and sends its events to the object's scripts).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -11,9 +12,17 @@ namespace UnityEngine
 
     public class Motion : Object { }
 
+    // A function a clip calls on the scripts of the object that plays it, at its time.
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+
     public class AnimationClip : Motion
     {
         internal AnimationClip() { }
+        internal List<AnimationEvent> m_events = new List<AnimationEvent>();
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
         // Samples nothing: a placeholder clip has no curves.
@@ -25,7 +34,7 @@ namespace UnityEngine
         internal bool m_playing;
         internal int m_frame = -1;
         // A zero-length clip is still playing in the frame it was started in: the animation system evaluates it after that frame's scripts, as the engine does.
-        internal bool Playing { get { return m_playing && (Loops || m_frame == Time.frameCount); } }
+        internal bool Playing { get { return m_playing && (Loops || time < length || m_frame == Time.frameCount); } }
         public AnimationClip clip { get; internal set; }
         public string name { get; set; }
         public float time { get; set; }
@@ -44,13 +53,37 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
+        // The clips an authored component holds, in order, as prefabs.json describes them.
+        [Serializable] sealed class AuthoredClip
+        {
+            public string name;
+            public float length;
+            public WrapMode wrapMode;
+            public List<AnimationEvent> events = new List<AnimationEvent>();
+        }
+
+        [SerializeField] List<AuthoredClip> m_Animations = new List<AuthoredClip>();
         readonly List<AnimationState> m_states = new List<AnimationState>();
         AnimationClip m_clip;
+        bool m_clipsMade;
+
+        // The authored clips become this component's states, the first being its default clip.
+        void MakeClips()
+        {
+            if (m_clipsMade) return;
+            m_clipsMade = true;
+            foreach (AuthoredClip a in m_Animations)
+            {
+                AnimationClip c = new AnimationClip { name = a.name, length = a.length, wrapMode = a.wrapMode, m_events = a.events ?? new List<AnimationEvent>() };
+                if (m_clip == null) m_clip = c;
+                m_states.Add(new AnimationState { name = a.name, clip = c, wrapMode = wrapMode });
+            }
+        }
 
         // An authored component has a default clip; a placeholder gets a blank one.
         public AnimationClip clip
         {
-            get { if (m_clip == null) m_clip = new AnimationClip { name = "Default" }; return m_clip; }
+            get { MakeClips(); if (m_clip == null) m_clip = new AnimationClip { name = "Default" }; return m_clip; }
             set { m_clip = value; }
         }
         public bool playAutomatically { get; set; } = true;
@@ -59,6 +92,7 @@ namespace UnityEngine
 
         AnimationState Find(string name)
         {
+            MakeClips();
             foreach (AnimationState s in m_states) if (s.name == name) return s;
             return null;
         }
@@ -80,7 +114,7 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { return State(name); } }
         public AnimationClip GetClip(string name) { AnimationState s = State(name); return s != null ? s.clip : null; }
-        public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
+        public IEnumerator GetEnumerator() { MakeClips(); return new List<AnimationState>(m_states).GetEnumerator(); }
 
         public bool isPlaying { get { foreach (AnimationState s in m_states) if (s.Playing) return true; return false; } }
         public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.Playing; }
@@ -93,10 +127,27 @@ namespace UnityEngine
             foreach (AnimationState o in m_states) if (o != s) { o.m_playing = false; o.enabled = false; }
             s.enabled = true;
             s.weight = 1f;
-            s.time = s.Loops ? 0f : s.length;
+            s.time = s.Loops || s.length > 0f ? 0f : s.length;
             s.m_playing = true;
             s.m_frame = Time.frameCount;
             return true;
+        }
+
+        // After the frame's scripts: a playing clip of some length goes on by the frame's time, calling the events it
+        // passes (from where it was up to where it is now) on the object's scripts, and stops at its end unless it loops.
+        void Update()
+        {
+            foreach (AnimationState s in m_states.ToArray())
+            {
+                if (!s.m_playing || s.length <= 0f) continue;
+                float from = s.time, to = from + Time.deltaTime * s.speed;
+                bool ends = !s.Loops && to >= s.length;
+                foreach (AnimationEvent e in s.clip.m_events.ToArray())
+                    if (e.time >= from && (e.time < to || (ends && e.time <= s.length)) && s.m_playing)
+                        Messages.Send(gameObject, e.functionName, null);
+                s.time = s.Loops ? to % s.length : Mathf.Min(to, s.length);
+                if (ends) s.m_playing = false;
+            }
         }
         public AnimationState PlayQueued(string animation)
         {
