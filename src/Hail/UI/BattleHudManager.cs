@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using BELNEZA.Client.Model;
 using BELNEZA.Events;
 using BELNEZA.Simulation;
@@ -38,7 +39,9 @@ namespace Hail.UI
 			AIEventManager.Instance.RegisterForAllEvents(this);
 			GameEventsManager.Instance.RegisterListener("EMOTE_MESSAGE", OnEmote);
 
-			BattleHudController = WindowsManager.Open<BattleHudController>(Constants.BATTLE_HUD_SCREEN_PREFAB, UILayer.BATTLE);
+			// A spectator watches on the spectate HUD, which reveals both sides' cards as they are played.
+			string hud = HailGame.Instance.GameType == HailGame.GameTypes.SPECTATE ? Constants.BATTLE_HUD_SCREEN_PREFAB + "Spectate" : Constants.BATTLE_HUD_SCREEN_PREFAB;
+			BattleHudController = WindowsManager.Open<BattleHudController>(hud, UILayer.BATTLE);
 			if (BattleHudController != null)
 			{
 				// The HUD's own intro waits for the intro screens instead of playing when it opens.
@@ -93,7 +96,14 @@ namespace Hail.UI
 				return;
 			}
 
-			// Updates posted while the battle loads are covered by the setup's start values.
+			// Mana reaches the HUD from its opening (its Refresh re-applies the last update, also while the battle
+			// loads a replay's or a watched match's cards); other updates posted while the battle loads are covered
+			// by the setup's start values.
+			if (e.EventType == BattleHudEvent.EventTypes.MANA_UPDATE && BattleHudController != null)
+			{
+				BattleHudController.UpdateMana(e.Config as BattleHudManaBarController.UpdateConfig);
+				return;
+			}
 			if (!_hudSetUp || BattleHudController == null)
 			{
 				return;
@@ -101,9 +111,6 @@ namespace Hail.UI
 
 			switch (e.EventType)
 			{
-				case BattleHudEvent.EventTypes.MANA_UPDATE:
-					BattleHudController.UpdateMana(e.Config as BattleHudManaBarController.UpdateConfig);
-					break;
 
 				case BattleHudEvent.EventTypes.QUEUE_NEXT_CARD:
 					HailGame.CardCooldownConfig cooldown = (HailGame.CardCooldownConfig)e.Config;
@@ -155,6 +162,18 @@ namespace Hail.UI
 			setup.PlayerAbilityCard = game.Player.Loadout.SpecialCard;
 			setup.OpponentAbilityCard = game.Opponent.Loadout.SpecialCard;
 			BattleHudController.Init(setup);
+
+			// The cards of a watched match played before the spectator came were loaded with the battle: the spectate
+			// HUD reveals them at once, each on its side.
+			BattleSpectateHudController spectateHud = BattleHudController as BattleSpectateHudController;
+			if (spectateHud != null && game.GameData.SerializedCommands != null)
+			{
+				foreach (HailGame.PlayerTags tag in new[] { HailGame.PlayerTags.PLAYER, HailGame.PlayerTags.OPPONENT })
+				{
+					spectateHud.UpdateCardsRevealed(tag, game.GameData.SerializedCommands.OfType<UseCardAISystemCommand>()
+						.Where(c => AISystem.SlotToTeam(c.Slot) == (int)tag).Select(c => c.CardId).ToList());
+				}
+			}
 
 			if (!playIntro)
 			{

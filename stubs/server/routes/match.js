@@ -214,13 +214,14 @@ function start(m) {
   for (const p of m.players) if (p.userId) state.push(state.users.get(p.userId), 'startGame', { match_id: m.id, start_timestamp_ms: m.startedAt });
 }
 
-// Ready: tower creation commands are kept for spectators; the match starts when every player is
-// ready (or after pvp_ready_timeout_seconds), announced by startGame.
+// Ready: the tower creation commands (each client records both sides' towers) are kept once, from
+// the first player ready, for spectators; the match starts when every player is ready (or after
+// pvp_ready_timeout_seconds), announced by startGame.
 route('POST', '/match/ready', ctx => {
   const m = findMatch(ctx);
   const p = playerOf(m, ctx.user);
   const cmds = body(ctx).serialized_commands;
-  if (Array.isArray(cmds) && !p.ready) for (const c of cmds) m.towers.push(c);
+  if (Array.isArray(cmds) && !m.towers.length) for (const c of cmds) m.towers.push(c);
   p.ready = true;
   if (m.players.every(x => x.ready)) ctx.after.push(() => start(m));
   else if (!m.startTimer) m.startTimer = setTimeout(() => start(m), gd.constant('pvp_ready_timeout_seconds', 15) * 1000);

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BELNEZA.Client;
+using BELNEZA.Simulation;
+using Hail.UI;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Watching a guild member's live match from the guild tab's member list.</summary>
+    public class SpectateTests
+    {
+        /// <summary>Another device's account on the server stand-in, speaking its socket.io protocol as a client does.</summary>
+        sealed class Peer : IDisposable
+        {
+            readonly SocketIOClient.SocketIO _socket;
+            readonly string _token;
+            readonly System.Collections.Concurrent.ConcurrentQueue<(string Event, JObject Payload)> _pushes = new System.Collections.Concurrent.ConcurrentQueue<(string, JObject)>();
+
+            public Peer()
+            {
+                using var http = new System.Net.Http.HttpClient();
+                string guest = (string)Post(http, "/user/guest", null)["result"]["token"];
+                _token = (string)Post(http, "/user/login/guest", guest)["headers"]["token"];
+                _socket = new SocketIOClient.SocketIO(new Uri(GameServer.Address), new SocketIOClient.SocketIOOptions { Path = "/socket.io", Transport = SocketIOClient.Common.TransportProtocol.WebSocket });
+                _socket.OnAny((name, ctx) =>
+                {
+                    JObject push = JArray.Parse(ctx.RawText).OfType<JObject>().FirstOrDefault();
+                    _pushes.Enqueue((name, push != null ? push["payload"] as JObject : null));
+                    return System.Threading.Tasks.Task.CompletedTask;
+                });
+                _socket.ConnectAsync().Wait(10000);
+            }
+
+            static JObject Post(System.Net.Http.HttpClient http, string path, string guestToken)
+            {
+                var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, GameServer.Address + path) { Content = new System.Net.Http.StringContent("{}") };
+                if (guestToken != null) req.Headers.Add("belneza-guest-token", guestToken);
+                return JObject.Parse(http.Send(req).Content.ReadAsStringAsync().Result);
+            }
+
+            /// <summary>A request on the socket, as the client's RequestBuilder sends it; the reply's result.</summary>
+            public JToken Emit(string path, object body)
+            {
+                var reply = new System.Threading.Tasks.TaskCompletionSource<string>();
+                string payload = Newtonsoft.Json.JsonConvert.SerializeObject(new { headers = new Dictionary<string, string> { { "belneza-token", _token } }, body = body });
+                _socket.EmitAsync(path, new object[] { payload }, ack => { reply.TrySetResult(ack.RawText); return System.Threading.Tasks.Task.CompletedTask; }).Wait(10000);
+                Assert.True(reply.Task.Wait(10000));
+                JArray args = JArray.Parse(reply.Task.Result);
+                Assert.True(args[0].Type == JTokenType.Null, args[0].ToString());
+                return args[1]["result"];
+            }
+
+            /// <summary>The next push of that event (frames run meanwhile).</summary>
+            public JObject Wait(string evt, Func<JObject, bool> which = null)
+            {
+                JObject found = null;
+                RunPaced(() => _pushes.TryDequeue(out var p) && p.Event == evt && p.Payload != null && (which == null || which(p.Payload)) && (found = p.Payload) != null, 30);
+                return found;
+            }
+
+            public void Dispose() { _socket.DisconnectAsync().Wait(5000); _socket.Dispose(); }
+        }
+
+        static JObject Tower(int slot, string id, int objective)
+        {
+            return new JObject { ["type_name"] = "BELNEZA.Simulation.CreateTowerAISystemCommand", ["slot"] = slot, ["tick"] = 0, ["card_id"] = id, ["tower_level"] = 1, ["objective_index"] = objective };
+        }
+
+        /// <summary>Both sides' towers, slot 0 first, as each client's simulation records them before it is ready.</summary>
+        static JArray Towers(JObject found)
+        {
+            var bySlot = new[] { found["playerData"], found["opponent"] }.OrderBy(p => (int)p["slot"]);
+            var commands = new JArray();
+            foreach (JToken p in bySlot)
+            {
+                var ids = p["towers"].Select(t => (string)t["id"]).ToList();
+                commands.Add(Tower((int)p["slot"], ids[0], 4));
+                commands.Add(Tower((int)p["slot"], ids[1], 2));
+                commands.Add(Tower((int)p["slot"], ids[ids.Count > 2 ? 2 : 1], 1));
+            }
+            return commands;
+        }
+
+        // Frames at the device's pace, as the Player runs them: a live match's clock is the real one.
+        static void RunPaced(Func<bool> done, double seconds = 30)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            long frame = 0;
+            GameHost.RunUntil(() =>
+            {
+                global::Hand.Step();
+                if (done()) return true;
+                double ahead = ++frame / 30.0 - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                return false;
+            }, seconds);
+        }
+
+        static void Play(params string[] commands)
+        {
+            foreach (string c in commands) global::Hand.Enqueue(c);
+            RunPaced(() => global::Hand.Idle, 60);
+        }
+
+        static T Shown<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>A card played by the peer's client at the match's current time: it spawns after its delay.</summary>
+        static void PlayCard(Peer peer, string match, long start, int slot, string card)
+        {
+            int tick = (int)((DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - start) * 30 / 1000);
+            peer.Emit("/match/act", new { match_id = match, command = new Dictionary<string, object> {
+                { "type_name", "BELNEZA.Simulation.UseCardAISystemCommand" }, { "slot", slot }, { "tick", tick + 30 }, { "card_id", card }, { "card_level", 1 },
+                { "spawn_tick", tick }, { "spawn_delay", 30 }, { "pos_x", 4500 }, { "pos_y", 10000 } } });
+        }
+
+        [Fact]
+        public void AGuildMembersLiveMatchIsWatchedFromTheMemberListWithItsCardsRevealedAndLeftBackToTheHub()
+        {
+            GameHost.BootToHub();
+            string guild = "Watch" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2", "tap Create/_GuildName/_InputField", "type " + guild, "tap Create/_CreateButton");
+            GameHost.RunUntil(() => GuildTabController.CurrentGuild != null && GuildTabController.CurrentGuild.Name == guild);
+
+            // A member of the guild plays a live match against another account.
+            using var member = new Peer();
+            using var rival = new Peer();
+            member.Emit("/guild/join", new { guild = GuildTabController.CurrentGuild.ID, msg = "hi" });
+            member.Emit("/match/request", new { });
+            rival.Emit("/match/request", new { });
+            JObject found = member.Wait("matchFound");
+            rival.Wait("matchFound");
+            string match = (string)found["match_id"];
+            int slot = (int)found["playerData"]["slot"];
+            member.Emit("/match/ready", new { match_id = match, serialized_commands = Towers(found) });
+            rival.Emit("/match/ready", new { match_id = match, serialized_commands = Towers(found) });
+            long start = (long)member.Wait("startGame")["start_timestamp_ms"];
+            // A troop of the member's played before anyone watches.
+            List<string> troops = found["playerData"]["cards"].Select(c => (string)c["id"]).Where(id => GamedataManager.Instance.Gamedata.Cards.GetCardModelByID(id).CardType == GameplayCommon.CardTypes.TROOP).ToList();
+            string card = troops[0], later = troops[1];
+            RunPaced(() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() > start + 1000);
+            PlayCard(member, match, start, slot, card);
+
+            // The member's cell offers the match; its icon opens it for watching.
+            RunPaced(() => Shown<PlayerCellController>() != null && UnityEngine.Object.FindObjectsOfType<PlayerCellController>().Any(c => c.transform.Find("_InMatchIcon").gameObject.activeInHierarchy));
+            Transform watched = UnityEngine.Object.FindObjectsOfType<PlayerCellController>().First(c => c.transform.Find("_InMatchIcon").gameObject.activeInHierarchy).transform;
+            int cell = Enumerable.Range(0, watched.parent.childCount).Select(watched.parent.GetChild).Where(t => t.name == watched.name).ToList().IndexOf(watched);
+            Play("tap playercell(Clone)[" + cell + "]/_InMatchIcon");
+            RunPaced(() => HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.RUNNING, 60);
+            Assert.Equal(HailGame.GameTypes.SPECTATE, HailGame.Instance.GameType);
+            // The match as it stands: both sides' towers once and the card already played, on the spectate HUD with the member on the
+            // near side; the players hear of the watcher.
+            Assert.Equal(slot, AISystem.Instance.LocalPriority);
+            Assert.Equal(6, AISystem.Instance.Agents.Values.Count(a => a.Registers.Data.CardID.StartsWith("card_tower")));
+            var hud = Shown<BattleSpectateHudController>();
+            Assert.NotNull(hud);
+            Assert.Equal(1, (int)member.Wait("/match/message")["spectators"]);
+
+            Play("wait 1");
+            var slots = hud.transform.Find("_PlayerHud").GetComponentsInChildren<BattleSpectateCardSlotController>();
+            Assert.Equal(8, slots.Length);
+            Assert.Equal(card, slots[0].cardData.GetID());
+            Assert.All(slots.Skip(1), s => Assert.Null(s.cardData));
+            Assert.Contains(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == card && a.Registers.Slot == slot);
+
+            // The member plays another: the action reaches the watcher, comes into play on the member's side and is revealed next.
+            PlayCard(member, match, start, slot, later);
+            Play("wait 3");
+            Assert.Contains(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == later && a.Registers.Slot == slot);
+            Assert.Equal(later, slots[1].cardData.GetID());
+            Assert.Null(slots[2].cardData);
+
+            // Its close button asks, then leaves the match for the hub's guild tab; the players hear the watcher has gone.
+            Play("tap _ViewControls/_QuitButton", "wait 0.5", "tap Button1");
+            RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode && WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN) != null, 30);
+            Assert.Equal(0, (int)member.Wait("/match/message")["spectators"]);
+            Play("wait 1");
+            Assert.Equal(MainHubController.HubScreens.Chat, WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN).GetCurrentTabType());
+        }
+    }
+}
