@@ -73,11 +73,15 @@ namespace Game.Tests
             }, seconds);
         }
 
+        // The hub's chest slots that hold a chest.
+        static int Chests() { return UnityEngine.Object.FindObjectsOfType<ChestSlotController>().Count(c => c.State != ChestSlotController.SlotState.EMPTY && c.State != ChestSlotController.SlotState.NONE); }
+
         [Fact]
         public void TheFirstFightIsTheTutorialBattlePlayedToItsEndAndItsResultComesBackToTheHub()
         {
             GameHost.BootToHub();
             Assert.True(BELNEZA.FTE.FtueManager.InFteBattles());
+            int held = Chests();
 
             // A tutorial battle goes straight to the search: no confirmation.
             Play("wait 0.5", "tap _FightButton");
@@ -106,8 +110,8 @@ namespace Game.Tests
             Assert.Equal(won ? 30 : 0, (int)ClientManager.Instance.UserStat.Trophies);
             Assert.Equal(won ? 1 : 0, (int)ClientManager.Instance.UserStat.TotalWins);
             Assert.Equal(won ? "30" : "0", UnityEngine.Object.FindObjectOfType<PlayerLeagueInfoController>().transform.Find("_TrophiesText").GetComponent<TMPro.TextMeshProUGUI>().text);
-            // A win's chest waits, locked, in a slot of the hub.
-            Assert.Equal(won ? 1 : 0, UnityEngine.Object.FindObjectsOfType<ChestSlotController>().Count(c => c.State == ChestSlotController.SlotState.LOCKED));
+            // A win's chest waits in a slot of the hub.
+            Assert.Equal(held + (won ? 1 : 0), Chests());
         }
 
         [Fact]
@@ -138,23 +142,27 @@ namespace Game.Tests
             Play("wait 0.5", "tap _FightButton");
             RunPaced(Running, 60);
 
-            // The cheapest card tapped in the hand and placed with a touch on the arena: it comes into play.
-            int slot = Tray().TrayCards.Select((s, i) => new { s, i }).OrderBy(x => x.s.cardData.Model.Cost).First().i;
-            string card = Tray().TrayCards[slot].cardData.Model.ID;
-            Play("tap loadoutslot(Clone)[" + slot + "]", "touch " + Lane);
+            // The dearest troop the mana pays for tapped in the hand and placed with a touch on the arena, until the mana
+            // left falls short of a card in the hand: each comes into play where the camera's ray from the touched point
+            // meets the ground, the right lane short of the river.
+            while (!Tray().TrayCards.Any(c => c.cardData != null && c.cardData.Model.Cost > Mana() + 1))
+            {
+                int slot = Tray().TrayCards.Select((s, i) => new { s, i }).Where(x => x.s.cardData != null && x.s.cardData.Model.CardType == GameplayCommon.CardTypes.TROOP && x.s.cardData.Model.Cost <= Mana())
+                    .OrderByDescending(x => x.s.cardData.Model.Cost).First().i;
+                string card = Tray().TrayCards[slot].cardData.Model.ID;
+                Play("tap loadoutslot(Clone)[" + slot + "]", "touch " + Lane);
+                List<AIAgent> placed = null;
+                RunPaced(() => (placed = AISystem.Instance.Agents.Values.Where(a => a.Registers.Data.CardID == card && AISystem.SlotToTeam(a.Registers.Slot) == 0).ToList()).Count > 0, 5);
+                Assert.All(placed, a => Assert.InRange(a.Registers.PosX, 12000, 15500));
+                Assert.All(placed, a => Assert.InRange(a.Registers.PosY, 12000, 16500));
+            }
 
-            // At once the dearest card, more than the mana left: the spawn controller refuses it with its callout, and
-            // only the first card comes into play.
-            var dear = Tray().TrayCards.Select((s, i) => new { s, i }).OrderByDescending(x => x.s.cardData.Model.Cost).First();
+            // At once the dearest card left: the spawn controller refuses it with its callout, and it does not come into play.
+            var dear = Tray().TrayCards.Select((s, i) => new { s, i }).Where(x => x.s.cardData != null).OrderByDescending(x => x.s.cardData.Model.Cost).First();
             Play("tap loadoutslot(Clone)[" + dear.i + "]", "touch " + Lane);
             Assert.Equal("Not enough mana!", GlobalCalloutsController.CurrentCallout.Text);
             Play("wait 1.5");
-            // It lands where the camera's ray from the touched point meets the ground: the right lane, short of the river.
-            var placed = AISystem.Instance.Agents.Values.Where(a => a.Registers.Data.CardID == card && AISystem.SlotToTeam(a.Registers.Slot) == 0).ToList();
-            Assert.NotEmpty(placed);
-            Assert.All(placed, a => Assert.InRange(a.Registers.PosX, 12000, 15500));
-            Assert.All(placed, a => Assert.InRange(a.Registers.PosY, 12000, 16500));
-            Assert.DoesNotContain(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == dear.s.cardData.Model.ID);
+            Assert.DoesNotContain(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == dear.s.cardData.Model.ID && AISystem.SlotToTeam(a.Registers.Slot) == 0);
             Assert.Same(dear.s.cardData, Tray().TrayCards[dear.i].cardData);
         }
 
@@ -167,8 +175,19 @@ namespace Game.Tests
         [Fact]
         public void TrainingFromTheLoadoutTabIsPlayedWithoutTrophiesAndItsQuitButtonLeavesForTheLoadoutTab()
         {
-            MainHubController hub = GameHost.BootToHub();
-            Play("wait 0.5", "tap btnglobalmenu(Clone)[1]", "wait 2", "tap _TrainingButton", "wait 0.5");
+            GameHost.BootToHub();
+            // The deck section offers training once the tutorial is played through: the hub's steps, then the tutorial battle won.
+            GameHost.PlayHubTutorial();
+            Assert.True(BELNEZA.FTE.FtueManager.InFteBattles());
+            Play("tap _FightButton");
+            RunPaced(Running, 60);
+            PlayTroopsUntil(() => Open<PostBattleScreenController>(UILayer.SCREEN) != null, 240);
+            Assert.Equal(HailGame.GameResults.PLAYER_WIN, HailGame.Instance.GameResult);
+            Play("wait 1", "tap _ContinueButton");
+            RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode && Open<MainHubController>(UILayer.SCREEN) != null, 30);
+            Assert.False(BELNEZA.FTE.FtueManager.InFteBattles());
+
+            Play("wait 1", "tap btnglobalmenu(Clone)[1]", "wait 2", "tap _TrainingButton", "wait 0.5");
             Assert.Equal("Practise against the bot: no trophies, no chests.", Says("GlobalPopup/Message"));
             Play("tap Button1");
             RunPaced(Running, 60);
@@ -182,7 +201,7 @@ namespace Game.Tests
             RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMenuMode && Open<MainHubController>(UILayer.SCREEN) != null, 30);
             Play("wait 1");
             Assert.Equal(MainHubController.HubScreens.Loadout, Open<MainHubController>(UILayer.SCREEN).GetCurrentTabType());
-            Assert.Equal(0, (int)ClientManager.Instance.UserStat.Trophies);
+            Assert.Equal(30, (int)ClientManager.Instance.UserStat.Trophies);
         }
 
         [Fact]

@@ -117,5 +117,13 @@ namespace Game.Tests
             byte[] h = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text));
             return Convert.ToHexString(h).ToLowerInvariant();
         }
+
+        /// <summary>A new account's hub tutorial played through with taps, as its player would: the two dialogs and the card choice, the loadout tab's
+        /// step and its dialog, the notifications step; then back on the battle tab.</summary>
+        public static void PlayHubTutorial()
+        {
+            Play("wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap Card1/Button", "tap _ConfirmButton", "wait 0.5", "tap GlobalPopup/Button1", "wait 1",
+                "tap btnglobalmenu(Clone)[1]", "wait 1", "tap ButtonHitBox", "wait 1", "tap _EnableButton", "wait 1", "tap btnglobalmenu(Clone)[2]", "wait 1");
+        }
     }
 }

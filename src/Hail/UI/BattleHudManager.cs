@@ -125,6 +125,12 @@ namespace Hail.UI
 			{
 				BattleHudController.SetTimer((int)e.Arg);
 			}
+			// A card of the player's that comes into play ends its placement, so it can be placed again when it is back in the hand.
+			AIConfig_UseCard used = e.EventType == AIEvent.AIEventTypes.CARD_USED ? e.Arg as AIConfig_UseCard : null;
+			if (used != null && used.Team == 0 && BattleHudController != null)
+			{
+				BattleHudController.CleanUpSpawn(used.CardId);
+			}
 		}
 
 		private void OnEmote(object emoteObject)
