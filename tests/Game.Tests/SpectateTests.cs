@@ -183,5 +183,91 @@ namespace Game.Tests
             Play("wait 1");
             Assert.Equal(MainHubController.HubScreens.Chat, WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN).GetCurrentTabType());
         }
+
+        // ---------------------------------------------------------------- the determinism tools the developer screen (HailScreen) holds
+
+        static HailScreen DeveloperScreen()
+        {
+            GameHost.BootToHub();
+            return new GameObject("HailScreen").AddComponent<HailScreen>();
+        }
+
+        /// <summary>A match as its client records it (the replay's game data): both sides' towers, slot 0 first, then the cards played.</summary>
+        static HailMode.HailData Recording(int clientSlot)
+        {
+            var data = new HailMode.HailData { MatchId = "m-determinism", ClientSlot = clientSlot, SerializedCommands = new List<BaseAISystemCommand>() };
+            foreach (int slot in new[] { 0, 1 })
+                foreach (var (card, objective) in new[] { ("card_tower_king", 4), ("card_tower_arena", 2), ("card_tower_arena", 1) })
+                    data.SerializedCommands.Add(new CreateTowerAISystemCommand { Slot = slot, Tick = 0, CardId = card, Level = 1, ObjectiveIndex = objective });
+            foreach (var (slot, card, tick, x, y) in new[] { (0, "card_archers", 30, 3500, 12000), (1, "card_knight", 45, 14500, 13000), (0, "card_giant", 200, 14500, 11000), (1, "card_archers", 240, 4500, 12500) })
+                data.SerializedCommands.Add(new UseCardAISystemCommand { Slot = slot, Tick = tick + 30, CardId = card, Level = 1, SpawnTick = tick, SpawnDelay = 30, PositionX = x, PositionY = y });
+            return data;
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+        }
+
+        [Fact]
+        public void TheTwoPlayersRecordingsOfAMatchSimulateToTheSameMirroredState()
+        {
+            HailScreen screen = DeveloperScreen();
+            // The match as slot 0's client and as slot 1's client recorded it, over its first 600 ticks: the second run's board,
+            // mirrored, must match the first tick by tick (the tool keeps its verdict in its desync flag).
+            var simulator = new HailMatchSimulator();
+            simulator.SimulateMatch(screen, Recording(0), Recording(1), 1, 600);
+            GameHost.RunUntil(() => Field<int>(simulator, "simulations") == 2, 120);
+            Assert.False(Field<bool>(simulator, "_endMatch"));
+        }
+
+        [Fact]
+        public void EachTroopsMirroredMatchStaysInStepToItsEnd()
+        {
+            HailScreen screen = DeveloperScreen();
+            int troops = GamedataManager.Instance.Gamedata.Cards.Items.Count(c => c.CardType == GameplayCommon.CardTypes.TROOP && c.AvailableDate == 0);
+            // Each released troop in mirrored pairs on both sides: the tool stops at the first tick the pairs differ, so it reaches
+            // the end of the last troop's match only when every pair stays in step.
+            new HailMatchTester().BeginMatchTests(screen);
+            var matches = new List<AISystem>();
+            GameHost.RunUntil(() =>
+            {
+                if (!matches.Contains(AISystem.Instance)) matches.Add(AISystem.Instance);
+                return matches.Count == troops && AISystem.Instance.MatchOver;
+            }, 60);
+        }
+
+        /// <summary>The server's side of the check: its run of the recording, one state hash a tick.</summary>
+        sealed class ServerRun : AISystem.IAISystemProfiler
+        {
+            public readonly Dictionary<int, string> Hashes = new Dictionary<int, string>();
+            public bool ShouldTakeSnapshot(int totalTicks) { return true; }
+            public void PublishSnapshot(AISystem.AISystemSnapshotDescription description, int tick) { Hashes[tick] = description.snapshotMD5; }
+            public void CommandAdded(BaseAISystemCommand command) { }
+        }
+
+        [Fact]
+        public void AReplayCheckedAgainstTheServersHashesRunsToItsEndAndAnAlteredHashIsReportedAtItsTick()
+        {
+            HailScreen screen = DeveloperScreen();
+            var server = new ServerRun();
+            var run = new AISystem(new AISystemClientGameDataProvider(), false, false, "m-determinism") { LocalPriority = 0 };
+            run.LoadSerializedCommands(Recording(0).SerializedCommands);
+            run.RegisterProfiler(server);
+            while (!run.MatchOver) run.Tick();
+
+            // The client's run of the same recording agrees tick by tick and reaches the same end; an altered hash is reported with its tick.
+            int reported = -1;
+            new HailMatchSimulator().SimulateWithServerData(screen, Recording(0), server.Hashes, (tick, snapshot) => reported = tick);
+            GameHost.RunUntil(() => AISystem.Instance != run && AISystem.Instance.MatchOver, 120);
+            Assert.Equal(run.TotalTicks, AISystem.Instance.TotalTicks);
+            GameHost.Play("wait 0.5");
+            Assert.Equal(-1, reported);
+
+            server.Hashes[300] = server.Hashes[300].Replace(";", ",");
+            new HailMatchSimulator().SimulateWithServerData(screen, Recording(0), server.Hashes, (tick, snapshot) => reported = tick);
+            GameHost.RunUntil(() => reported >= 0, 60);
+            Assert.Equal(300, reported);
+        }
     }
 }

@@ -639,6 +639,7 @@ namespace BELNEZA.Simulation
             RunTransformConfig();
 
             AIEventManager.Instance.Post(new AIEvent(null, AIEvent.AIEventTypes.TICK, 0));
+            SnapshotAISystemProfile();
             _totalFixedUpdateCount++;
         }
 
@@ -852,8 +853,11 @@ namespace BELNEZA.Simulation
             {
                 if (_totalFixedUpdateCount >= _damageOrders[i].Tick && !_damageOrders[i].WasExecuted)
                 {
-                    _damageOrders[i].WasExecuted = true;
-                    _damageOrders[i].ApplyDamage();
+                    AIDamageOrder order = _damageOrders[i];
+                    order.WasExecuted = true;
+                    order.ApplyDamage();
+                    // A kill drops the victim's pending orders from the list: go on after this one.
+                    i = _damageOrders.IndexOf(order);
                 }
             }
         }

@@ -39,11 +39,12 @@ namespace BELNEZA.Simulation
         }
 
         /// <summary>
-        /// The whole part, rounded toward negative infinity.
+        /// The whole part, truncated toward zero, so a value and its negation (a move and its mirror
+        /// on the other side of the board) give the same size.
         /// </summary>
         public int IntValue
         {
-            get { return (int)(RawValue >> SHIFT_AMOUNT); }
+            get { return (int)(RawValue / One); }
         }
 
         /// <summary>
@@ -74,9 +75,12 @@ namespace BELNEZA.Simulation
             return FInt.Create(-a.RawValue, false);
         }
 
+        /// <summary>
+        /// The product, truncated toward zero as the division is.
+        /// </summary>
         public static FInt operator *(FInt a, FInt b)
         {
-            return FInt.Create((a.RawValue * b.RawValue) >> SHIFT_AMOUNT, false);
+            return FInt.Create((a.RawValue * b.RawValue) / One, false);
         }
 
         /// <summary>
