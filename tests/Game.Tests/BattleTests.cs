@@ -102,6 +102,8 @@ namespace Game.Tests
             // A win brings 30 trophies; from none, a loss or a draw takes none (the trophies are hidden).
             Assert.Equal(won, post.Find("_TrophiesGroup").gameObject.activeSelf);
             if (won) Assert.Equal("+30", post.Find("_TrophiesGroup/_Trophies").GetComponent<TMPro.TextMeshProUGUI>().text);
+            // A win's rewards show its chest.
+            Assert.Equal(won ? 1 : 0, post.Find("_RewardsGroup").GetComponentsInChildren<RewardWidgetController>().Length);
 
             // Continue leaves the match room and the battle; the hub shows the trophies the server counted.
             Play("tap _ContinueButton");
@@ -341,6 +343,50 @@ namespace Game.Tests
                 Assert.Equal("Thanks!", Says("_OpponentEmote/_Text"));
                 opponent.Dispose();
                 RunPaced(() => GlobalCalloutsController.CurrentCallout != null && GlobalCalloutsController.CurrentCallout.Text == "Your opponent has disconnected", 10);
+            }
+            finally { Setup.FTEEnabled = true; }
+        }
+
+        [Fact]
+        public void ALiveMatchEndsDecisivelyAndTheLosersRevengeAcceptedStartsADirectRematchAfterTheCountdown()
+        {
+            GameHost.BootToHub();
+            Setup.FTEEnabled = false;
+            try
+            {
+                using var opponent = new Opponent();
+                var (match, start) = opponent.Meet();
+
+                // The game's troops take the other side's towers: a decisive result, reported by both sides.
+                PlayTroopsUntil(() => Open<PostBattleScreenController>(UILayer.SCREEN) != null, 240);
+                Assert.Equal(HailGame.GameResults.PLAYER_WIN, HailGame.Instance.GameResult);
+                Assert.Equal(3, (int)HailGame.Instance.Player.Score);
+                opponent.Emit("/match/complete", new { match_id = match, result = 0, stars = (int)HailGame.Instance.Opponent.Score });
+
+                // The loser asks for revenge in the match's room; the winner's screen asks, and accepting opens the deck
+                // confirmation with its countdown.
+                opponent.Emit("/match/revenge", new { match_id = match, message = "REQUEST_REVENGE" });
+                RunPaced(() => Open<RevengeRequestPopupController>(UILayer.POPUP) != null, 10);
+                Play("tap _AcceptButton", "wait 1");
+                opponent.Wait("revengeMessage", m => (string)m["message"] == "RESPONSE_REVENGE_ACCEPT");
+                var confirm = Open<BattleConfirmPopupController>(UILayer.POPUP);
+                Assert.NotNull(confirm);
+                Assert.Matches("^[0-9]s$", confirm.transform.Find("_Timer").GetComponent<UI.TimerWidgetController>().TimeLabel.text);
+
+                // The loser makes the direct match and starts with its code; the winner starts when the countdown runs out
+                // and joins it by the code: the rematch, a new live match between the two, through the transition.
+                string code = (string)opponent.Emit("/match/direct/request", new { selected_deck = 1 })["match_code"];
+                opponent.Emit("/match/revenge", new { match_id = match, message = "START_REVENGE", match_code = code });
+                opponent.Wait("revengeMessage", m => (string)m["message"] == "START_REVENGE" && string.IsNullOrEmpty((string)m["match_code"]));
+                string rematch = (string)opponent.Wait("matchFound")["match_id"];
+                Assert.NotEqual(match, rematch);
+                RunPaced(() => GameModeManager.Instance.CurrentModeType == GameModeManager.GameModeType.HailMode && HailGame.Instance != null && HailGame.Instance.GameState == HailGame.GameStates.INTRO, 60);
+                Assert.Equal(rematch, ClientManager.Instance.HailPVPService.CurrentMatch.match_id);
+                Assert.True(ClientManager.Instance.HailPVPService.IsRevenge);
+                opponent.Emit("/match/ready", new { match_id = rematch });
+                opponent.Wait("startGame");
+                RunPaced(Running, 60);
+                Assert.Equal(HailGame.GameTypes.PVP, HailGame.Instance.GameType);
             }
             finally { Setup.FTEEnabled = true; }
         }
