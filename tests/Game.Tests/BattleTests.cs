@@ -291,6 +291,14 @@ namespace Game.Tests
                 return found;
             }
 
+            /// <summary>A push of that event, waited for without running the game's frames.</summary>
+            public Newtonsoft.Json.Linq.JObject Heard(string evt)
+            {
+                for (var clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 10; System.Threading.Thread.Sleep(10))
+                    if (Pushes.TryDequeue(out var p) && p.Event == evt && p.Payload != null) return p.Payload;
+                throw new TimeoutException(evt);
+            }
+
             /// <summary>The game paired with this account for a live match, both ready and running; the match id and its start.</summary>
             public (string Match, long Start) Meet()
             {
@@ -308,7 +316,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TwoPlayersMatchedPlayLiveTheirCardsAndEmotesReachTheOtherSideAndADisconnectIsShown()
+        public void TwoPlayersMatchedPlayLiveTheirCardsRunInTheServersOrderOnBothSidesEmotesReachTheOtherSideAndADisconnectIsShown()
         {
             GameHost.BootToHub();
             Setup.FTEEnabled = false;
@@ -316,26 +324,31 @@ namespace Game.Tests
             {
                 using var opponent = new Opponent();
                 // Paired by the ranked queue; both ready, the server starts the match, and the game runs it live.
-                var (match, start) = opponent.Meet();
+                var (match, _) = opponent.Meet();
                 Assert.Equal(HailGame.GameTypes.PVP, HailGame.Instance.GameType);
                 Assert.False(HailGame.Instance.GameData.IsAsync);
                 Assert.Equal(match, ClientManager.Instance.HailPVPService.CurrentMatch.match_id);
 
-                // The game's card goes to the server as an action and comes back to the other side.
-                Play("drag loadoutslot(Clone)[0] " + Lane);
-                var action = opponent.Wait("pvpAction");
+                // The game's card goes to the server as an action and comes back to the other side. The game runs no frame
+                // from the moment the other side hears it until the other side's card for the same tick has followed it.
+                global::Hand.Enqueue("drag loadoutslot(Clone)[0] " + Lane);
+                GameHost.RunUntil(() => { global::Hand.Step(); return System.Threading.SpinWait.SpinUntil(() => opponent.Pushes.Any(p => p.Event == "pvpAction"), 40); }, 10);
+                var action = opponent.Heard("pvpAction");
                 Assert.Equal(match, (string)action["match_id"]);
                 string mine = (string)action["command"]["card_id"];
 
-                // The other side's card arrives as a pvpAction and comes into play on its own side.
-                int tick = (int)((DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - start) * 30 / 1000) + 30;
-                string theirs = Tray().TrayCards.First(c => c.cardData.Model.CardType == GameplayCommon.CardTypes.TROOP).cardData.Model.ID;
-                opponent.Emit("/match/act", new { match_id = match, command = new Dictionary<string, object> {
+                // The other side's card arrives as a pvpAction and comes into play on its own side; the two cards of one tick
+                // run in the server's order, as on the other side.
+                int tick = (int)action["command"]["spawn_tick"], delay = (int)action["command"]["spawn_delay"];
+                string theirs = Tray().TrayCards.First(c => c.cardData != null && c.cardData.Model.CardType == GameplayCommon.CardTypes.TROOP).cardData.Model.ID;
+                string next = (string)opponent.Emit("/match/act", new { match_id = match, command = new Dictionary<string, object> {
                     { "type_name", "BELNEZA.Simulation.UseCardAISystemCommand" }, { "slot", 1 }, { "tick", tick }, { "card_id", theirs }, { "card_level", 1 },
-                    { "spawn_tick", tick }, { "spawn_delay", 30 }, { "pos_x", 4500 }, { "pos_y", 10000 } } });
+                    { "spawn_tick", tick }, { "spawn_delay", delay }, { "pos_x", 4500 }, { "pos_y", 10000 } } })["action_id"];
+                System.Threading.Thread.Sleep(500);
                 Play("wait 3");
                 Assert.Contains(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == mine && AISystem.SlotToTeam(a.Registers.Slot) == 0);
                 Assert.Contains(AISystem.Instance.Agents.Values, a => a.Registers.Data.CardID == theirs && AISystem.SlotToTeam(a.Registers.Slot) == 1 && a.Registers.PosY > 16000);
+                Assert.Equal(new[] { (string)action["action_id"], next }, AISystem.Instance.GetSerializedCommands().OfType<UseCardAISystemCommand>().Select(c => c.ActionID));
 
                 // Its emote is shown as the opponent's; then it drops out, and the game says so.
                 opponent.Emit("/match/emote", new { match_id = match, slot = 1, emote_id = "emote_thanks", type = 0 });
@@ -355,7 +368,7 @@ namespace Game.Tests
             try
             {
                 using var opponent = new Opponent();
-                var (match, start) = opponent.Meet();
+                var (match, _) = opponent.Meet();
 
                 // The game's troops take the other side's towers: a decisive result, reported by both sides.
                 PlayTroopsUntil(() => Open<PostBattleScreenController>(UILayer.SCREEN) != null, 240);

@@ -228,7 +228,7 @@ route('POST', '/match/ready', ctx => {
 });
 
 // Actions get a server id and the id of the one before, go back to the sender in the reply and
-// to the opponent and spectators as pushes.
+// to both players and the spectators as pushes.
 route('POST', '/match/act', ctx => {
   const m = findMatch(ctx);
   const b = body(ctx);
@@ -239,10 +239,10 @@ route('POST', '/match/act', ctx => {
     m.uses.push(Object.assign({}, b.command, { action_id: action.action_id, last_action_id: action.last_action_id }));
     if (b.command.card_id) state.countEvent(ctx.user, 'card:' + b.command.card_id);
   }
-  ctx.after.push(() => {
-    for (const o of others(m, ctx.user)) state.push(state.users.get(o.userId), 'pvpAction', action);
-    for (const s of m.spectators) state.pushSocket(s, '/spectate/match-action', action);
-  });
+  // Both players hear each action at once, in the server's order, the sender too (before its reply): each client
+  // runs the actions of one tick in the order it heard them.
+  for (const p of m.players) if (p.userId) state.push(state.users.get(p.userId), 'pvpAction', action);
+  ctx.after.push(() => { for (const s of m.spectators) state.pushSocket(s, '/spectate/match-action', action); });
   return action;
 });
 
