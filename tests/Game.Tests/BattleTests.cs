@@ -147,8 +147,11 @@ namespace Game.Tests
             // The dearest troop the mana pays for tapped in the hand and placed with a touch on the arena, until the mana
             // left falls short of a card in the hand: each comes into play where the camera's ray from the touched point
             // meets the ground, the right lane short of the river.
-            while (!Tray().TrayCards.Any(c => c.cardData != null && c.cardData.Model.Cost > Mana() + 1))
+            while (true)
             {
+                // The hand full again (a placed card's slot is refilled when it comes into play), as the slots are named.
+                RunPaced(() => Tray().TrayCards.All(c => c.cardData != null && c.gameObject.activeInHierarchy), 10);
+                if (Tray().TrayCards.Any(c => c.cardData.Model.Cost > Mana() + 1)) break;
                 int slot = Tray().TrayCards.Select((s, i) => new { s, i }).Where(x => x.s.cardData != null && x.s.cardData.Model.CardType == GameplayCommon.CardTypes.TROOP && x.s.cardData.Model.Cost <= Mana())
                     .OrderByDescending(x => x.s.cardData.Model.Cost).First().i;
                 string card = Tray().TrayCards[slot].cardData.Model.ID;
