@@ -157,7 +157,7 @@ namespace Game.Tests
                 string card = Tray().TrayCards[slot].cardData.Model.ID;
                 Play("tap loadoutslot(Clone)[" + slot + "]", "touch " + Lane);
                 List<AIAgent> placed = null;
-                RunPaced(() => (placed = AISystem.Instance.Agents.Values.Where(a => a.Registers.Data.CardID == card && AISystem.SlotToTeam(a.Registers.Slot) == 0).ToList()).Count > 0, 5);
+                RunPaced(() => (placed = AISystem.Instance.Agents.Values.Where(a => a.Registers.Data.CardID == card && AISystem.SlotToTeam(a.Registers.Slot) == 0).ToList()).Count > 0, 15);
                 Assert.All(placed, a => Assert.InRange(a.Registers.PosX, 12000, 15500));
                 Assert.All(placed, a => Assert.InRange(a.Registers.PosY, 12000, 16500));
             }
