@@ -112,7 +112,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTutorialsNotificationStepRegistersForPushAndGivesItsReward()
+        public void TheTutorialsNotificationStepRegistersForPushAndGivesItsRewardAndAPauseSchedulesTheChestReminder()
         {
             GameHost.BootToHub();
             int premium = ClientManager.Instance.UserStat.TotalPremiumCurrency;
@@ -124,6 +124,14 @@ namespace Game.Tests
             Assert.Equal(premium + 50, ClientManager.Instance.UserStat.TotalPremiumCurrency);
             GameHost.Play("wait 1");
             Assert.False(BELNEZA.FTE.FtueManager.InTutorial);
+
+            // With a push token and a chest to open, going to the background schedules the reminder.
+            var logged = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, trace, type) => logged.Add(message);
+            Application.logMessageReceived += log;
+            try { GameHost.Play("pause 0.2"); }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Contains(logged, m => m.Contains("local notification 2 in 3600 s: Card Battle: A chest is waiting for you to open it!"));
         }
 
         // The server stand-in's setting: the route answers with that code the given number of times.
