@@ -143,6 +143,8 @@ namespace Game.Tests
             GameHost.BootToHub();
             Play("wait 0.5", "tap _FightButton");
             RunPaced(Running, 60);
+            // The hand's cards swap in one after another once the intro ends; a card takes taps once it is in.
+            Play("wait 1");
 
             // The dearest troop the mana pays for tapped in the hand and placed with a touch on the arena, until the mana
             // left falls short of a card in the hand: each comes into play where the camera's ray from the touched point

@@ -401,7 +401,7 @@ namespace Game.Tests
         {
             string name = UniqueName("Rank");
             BootAndCreateGuild(name);
-            // A win brings the guild trophies, which put it first on the guilds' board.
+            // A win brings the guild trophies.
             FinishAMatch(true);
             Assert.True(Eventually(() => QuestManager.Instance.GetUpdatedQuest(true) != null));
             string me = User.GetDisplayName(ClientManager.Instance.User.Nickname);
@@ -413,8 +413,12 @@ namespace Game.Tests
             Assert.True(Eventually(() => ShownSays<QuestLeaderboardCellController>(me) && Texts().Contains("Wins")));
 
             GameHost.Play("tap _GuildsTab");
-            Assert.True(Eventually(() => ShownSays<LeaderboardGuildCell>(name)));
-            Assert.True(ShownSays<LeaderboardGuildCell>("1"));
+            // The board (the server's ranking, other players' guilds too) holds the guild with its member's trophies, and its rows show that ranking from the top.
+            BELNEZA.Client.Service.GuildsLeaderboardResponse board = null;
+            ClientManager.Instance.GuildService.GetGlobalGuildLeaderboard((err, res) => board = res);
+            GameHost.RunUntil(() => board != null);
+            Assert.Contains(board.TopGuildsLeaderboardList, g => g.GuildName == name && g.Trophies == Stat.Trophies && Stat.Trophies > 0);
+            Assert.True(Eventually(() => ShownSays<LeaderboardGuildCell>(board.TopGuildsLeaderboardList[0].GuildName)));
 
             // Facebook friends: the device's account connects first.
             GameHost.Play("tap Friends/_ConnectGroup/_ConnectButton");

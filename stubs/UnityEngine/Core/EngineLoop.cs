@@ -86,6 +86,7 @@ namespace UnityEngine
             AssetStore.Clear();
             PlayerPrefs.ResetCache();
             Time.ResetState();
+            Screen.ResetState();
             QuitRequested = false;
             s_quitNotified = false;
         }

@@ -71,7 +71,8 @@ namespace UnityEngine
     public static class Screen
     {
         // A landscape phone screen.
-        static int s_width = 1920, s_height = 1080;
+        const int NativeWidth = 1920, NativeHeight = 1080;
+        static int s_width = NativeWidth, s_height = NativeHeight;
 
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
@@ -82,6 +83,8 @@ namespace UnityEngine
         {
             if (width > 0 && height > 0) { s_width = width; s_height = height; }
         }
+
+        internal static void ResetState() { s_width = NativeWidth; s_height = NativeHeight; }
     }
 
     public enum TouchScreenKeyboardType { Default = 0 }
