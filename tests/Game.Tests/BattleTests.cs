@@ -37,7 +37,7 @@ namespace Game.Tests
 
         // Frames at the device's pace (as the Player runs them): the battle's clock is the real one, and the search's
         // own timeout must not outrun the server's wait for an opponent.
-        static void RunPaced(Func<bool> done, double seconds)
+        internal static void RunPaced(Func<bool> done, double seconds = 30)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             long frame = 0;
@@ -52,7 +52,7 @@ namespace Game.Tests
         }
 
         // The Player's typed commands, played at the device's pace.
-        static void Play(params string[] commands)
+        internal static void Play(params string[] commands)
         {
             foreach (string c in commands) global::Hand.Enqueue(c);
             RunPaced(() => global::Hand.Idle, 60);

@@ -7,6 +7,7 @@ using Hail.UI;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.BattleTests;
 
 namespace Game.Tests
 {
@@ -83,27 +84,6 @@ namespace Game.Tests
                 commands.Add(Tower((int)p["slot"], ids[ids.Count > 2 ? 2 : 1], 1));
             }
             return commands;
-        }
-
-        // Frames at the device's pace, as the Player runs them: a live match's clock is the real one.
-        static void RunPaced(Func<bool> done, double seconds = 30)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            long frame = 0;
-            GameHost.RunUntil(() =>
-            {
-                global::Hand.Step();
-                if (done()) return true;
-                double ahead = ++frame / 30.0 - clock.Elapsed.TotalSeconds;
-                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
-                return false;
-            }, seconds);
-        }
-
-        static void Play(params string[] commands)
-        {
-            foreach (string c in commands) global::Hand.Enqueue(c);
-            RunPaced(() => global::Hand.Idle, 60);
         }
 
         static T Shown<T>() where T : Component
