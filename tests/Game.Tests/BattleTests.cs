@@ -248,7 +248,7 @@ namespace Game.Tests
         }
 
         /// <summary>The other side of a live match: a second account on the server stand-in, speaking its socket.io protocol as a client does.</summary>
-        sealed class Opponent : IDisposable
+        internal sealed class Opponent : IDisposable
         {
             readonly SocketIOClient.SocketIO _socket;
             readonly string _token;

@@ -321,8 +321,7 @@ namespace Game.Tests
             Assert.StartsWith("Guest", ClientManager.Instance.User.Nickname);
             // The hub tutorial to its final step (dialogs, card choice, loadout, notifications); the name step, which follows
             // the loadout's, comes when the hub opens again.
-            GameHost.Play("wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap ButtonHitBox", "wait 0.5", "tap Card1/Button", "tap _ConfirmButton", "wait 0.5",
-                "tap GlobalPopup/Button1", "wait 1", "tap btnglobalmenu(Clone)[1]", "wait 1", "tap ButtonHitBox", "wait 1", "tap _EnableButton", "wait 1");
+            GameHost.PlayHubTutorial();
             Assert.False(BELNEZA.FTE.FtueManager.InTutorial);
             Assert.Null(WindowsManager.GetLayerComponent<EditAccountNameController>(UILayer.POPUP));
             PlayerPrefs.Save();

@@ -63,9 +63,8 @@ namespace Game.Tests
             // BootScripts of earlier tests stay subscribed to the plug-in's static event: forget them.
             typeof(PermissionGranter).GetField("PermissionRequestCallback", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             PermissionGranter.DenyRequests = false;
-            // The game's event bus and service registry are static singletons: a new start gets new ones, as a new process would.
+            // The game's event bus is a static singleton: a new start gets a new one, as a new process would.
             typeof(BELNEZA.Events.GameEventsManager).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-            typeof(BELNEZA.Keystone.Services.ServiceLocator).GetField("_serviceLocator", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             if (beforeStart != null) beforeStart(dir);
 
             return Program.BuildBootScene();

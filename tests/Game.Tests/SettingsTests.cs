@@ -116,8 +116,7 @@ namespace Game.Tests
         {
             GameHost.BootToHub();
             int premium = ClientManager.Instance.UserStat.TotalPremiumCurrency;
-            GameHost.Play(ChooseACard);
-            GameHost.Play("tap btnglobalmenu(Clone)[1]", "wait 1", "tap ButtonHitBox", "wait 1", "tap _EnableButton", "wait 1");
+            GameHost.PlayHubTutorial();
 
             GameHost.RunUntil(() => ClientManager.Instance.User.PushRewarded);
             Assert.Equal(ClientManager.Instance.DeviceToken(), ClientManager.Instance.User.PushToken);

@@ -14,58 +14,6 @@ namespace Game.Tests
     /// <summary>Watching a guild member's live match from the guild tab's member list.</summary>
     public class SpectateTests
     {
-        /// <summary>Another device's account on the server stand-in, speaking its socket.io protocol as a client does.</summary>
-        sealed class Peer : IDisposable
-        {
-            readonly SocketIOClient.SocketIO _socket;
-            readonly string _token;
-            readonly System.Collections.Concurrent.ConcurrentQueue<(string Event, JObject Payload)> _pushes = new System.Collections.Concurrent.ConcurrentQueue<(string, JObject)>();
-
-            public Peer()
-            {
-                using var http = new System.Net.Http.HttpClient();
-                string guest = (string)Post(http, "/user/guest", null)["result"]["token"];
-                _token = (string)Post(http, "/user/login/guest", guest)["headers"]["token"];
-                _socket = new SocketIOClient.SocketIO(new Uri(GameServer.Address), new SocketIOClient.SocketIOOptions { Path = "/socket.io", Transport = SocketIOClient.Common.TransportProtocol.WebSocket });
-                _socket.OnAny((name, ctx) =>
-                {
-                    JObject push = JArray.Parse(ctx.RawText).OfType<JObject>().FirstOrDefault();
-                    _pushes.Enqueue((name, push != null ? push["payload"] as JObject : null));
-                    return System.Threading.Tasks.Task.CompletedTask;
-                });
-                _socket.ConnectAsync().Wait(10000);
-            }
-
-            static JObject Post(System.Net.Http.HttpClient http, string path, string guestToken)
-            {
-                var req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, GameServer.Address + path) { Content = new System.Net.Http.StringContent("{}") };
-                if (guestToken != null) req.Headers.Add("belneza-guest-token", guestToken);
-                return JObject.Parse(http.Send(req).Content.ReadAsStringAsync().Result);
-            }
-
-            /// <summary>A request on the socket, as the client's RequestBuilder sends it; the reply's result.</summary>
-            public JToken Emit(string path, object body)
-            {
-                var reply = new System.Threading.Tasks.TaskCompletionSource<string>();
-                string payload = Newtonsoft.Json.JsonConvert.SerializeObject(new { headers = new Dictionary<string, string> { { "belneza-token", _token } }, body = body });
-                _socket.EmitAsync(path, new object[] { payload }, ack => { reply.TrySetResult(ack.RawText); return System.Threading.Tasks.Task.CompletedTask; }).Wait(10000);
-                Assert.True(reply.Task.Wait(10000));
-                JArray args = JArray.Parse(reply.Task.Result);
-                Assert.True(args[0].Type == JTokenType.Null, args[0].ToString());
-                return args[1]["result"];
-            }
-
-            /// <summary>The next push of that event (frames run meanwhile).</summary>
-            public JObject Wait(string evt, Func<JObject, bool> which = null)
-            {
-                JObject found = null;
-                RunPaced(() => _pushes.TryDequeue(out var p) && p.Event == evt && p.Payload != null && (which == null || which(p.Payload)) && (found = p.Payload) != null, 30);
-                return found;
-            }
-
-            public void Dispose() { _socket.DisconnectAsync().Wait(5000); _socket.Dispose(); }
-        }
-
         static JObject Tower(int slot, string id, int objective)
         {
             return new JObject { ["type_name"] = "BELNEZA.Simulation.CreateTowerAISystemCommand", ["slot"] = slot, ["tick"] = 0, ["card_id"] = id, ["tower_level"] = 1, ["objective_index"] = objective };
@@ -92,7 +40,7 @@ namespace Game.Tests
         }
 
         /// <summary>A card played by the peer's client at the match's current time: it spawns after its delay.</summary>
-        static void PlayCard(Peer peer, string match, long start, int slot, string card)
+        static void PlayCard(Opponent peer, string match, long start, int slot, string card)
         {
             int tick = (int)((DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - start) * 30 / 1000);
             peer.Emit("/match/act", new { match_id = match, command = new Dictionary<string, object> {
@@ -109,8 +57,8 @@ namespace Game.Tests
             GameHost.RunUntil(() => GuildTabController.CurrentGuild != null && GuildTabController.CurrentGuild.Name == guild);
 
             // A member of the guild plays a live match against another account.
-            using var member = new Peer();
-            using var rival = new Peer();
+            using var member = new Opponent();
+            using var rival = new Opponent();
             member.Emit("/guild/join", new { guild = GuildTabController.CurrentGuild.ID, msg = "hi" });
             member.Emit("/match/request", new { });
             rival.Emit("/match/request", new { });

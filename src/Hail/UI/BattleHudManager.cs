@@ -111,7 +111,6 @@ namespace Hail.UI
 
 			switch (e.EventType)
 			{
-
 				case BattleHudEvent.EventTypes.QUEUE_NEXT_CARD:
 					HailGame.CardCooldownConfig cooldown = (HailGame.CardCooldownConfig)e.Config;
 					CardData card = HailGame.Instance.GetPlayerByTag(cooldown.Owner).Loadout.GetCardById(cooldown.CardId);

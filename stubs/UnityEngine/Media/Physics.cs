@@ -6,13 +6,10 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
     }
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         // The distance along the ray to where it enters the collider, or a negative value where it misses.
         internal virtual float Enter(Ray ray) { return -1f; }
     }
@@ -21,9 +18,6 @@ namespace UnityEngine
     {
         [SerializeField] Vector3 m_Center;
         [SerializeField] Vector3 m_Size = Vector3.one;
-
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 
         // The slab test in the box's own space (its transform's position, rotation and scale).
         internal override float Enter(Ray ray)
@@ -70,13 +64,13 @@ namespace UnityEngine
             Ray unit = new Ray(ray.origin, ray.direction.normalized);
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
-                if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 float t = c.Enter(unit);
                 if (t < 0f || t > maxDistance || t >= best) continue;
                 best = t;
-                hitInfo = new RaycastHit { point = unit.origin + unit.direction * t, distance = t, collider = c };
+                hitInfo = new RaycastHit { point = unit.origin + unit.direction * t };
             }
-            return hitInfo.collider != null;
+            return best < float.PositiveInfinity;
         }
     }
 }
