@@ -210,6 +210,11 @@ public class HailPVPService
 		// last match after cleanup.
 		_matchID = response.match_id;
 		_previousMatchId = response.match_id;
+		if (_matchRequestTimer != null)
+		{
+			_matchRequestTimer.Dispose();
+			_matchRequestTimer = null;
+		}
 		ClientSlot = response.pc.slot;
 		CurrentMatch = response;
 

@@ -366,6 +366,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWaitForAMatchThatFindsItGivesNoTimeoutOnceTheMatchIsLeftAndAnUnansweredWaitStillTimesOut()
+        {
+            GameHost.BootToHub();
+            using var opponent = new Opponent();
+            var pvp = ClientManager.Instance.HailPVPService;
+            // The other side's direct match code, joined by the game within a short wait, as a friendly battle is.
+            string code = (string)opponent.Emit("/match/direct/request", new { selected_deck = 1 })["match_code"];
+            bool expired = false;
+            HailMatchFoundResponse found = null;
+            pvp.WaitForMatch(2, () => expired = true, (err, res) => found = res);
+            ClientManager.Instance.Client.At("/match/direct/accept").Body(new Dictionary<string, object> { { "match_code", code }, { "selected_deck", 1 } }).Post<BaseResponseWrapper>((err, res) => { });
+            RunPaced(() => found != null, 10);
+            pvp.CleanUp();
+            Play("wait 3");
+            Assert.False(expired);
+
+            pvp.WaitForMatch(1, () => expired = true);
+            Play("wait 2");
+            Assert.True(expired);
+        }
+
+        [Fact]
         public void ALiveMatchEndsDecisivelyAndTheLosersRevengeAcceptedStartsADirectRematchAfterTheCountdown()
         {
             GameHost.BootToHub();

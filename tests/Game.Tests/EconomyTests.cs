@@ -116,7 +116,7 @@ namespace Game.Tests
             System.Threading.Thread.Sleep(4000);
             GameHost.Play("wait 4", "tap chestslot(Clone)[0]", "waitfor 2.2.2_ChestOpening");
             TapThroughReveal();
-            Assert.Equal(0, InventoryManager.Instance.GetQuantity("silver_chest_1"));
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("pvp_chest_silver"));
             Assert.Equal(1000 + 40, (int)ClientManager.Instance.UserStat.SoftCurrency);
             Assert.Equal(2 + 3, CardManager.Instance.GetUserCardById("card_knight").Accumulated);
 
@@ -124,7 +124,7 @@ namespace Game.Tests
             GameHost.Play("tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "wait 1",
                 "tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "waitfor 2.2.2_ChestOpening");
             TapThroughReveal();
-            Assert.Equal(0, InventoryManager.Instance.GetQuantity("gold_chest_1"));
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("pvp_chest_gold"));
             Assert.Equal(100 - 60, ClientManager.Instance.UserStat.TotalPremiumCurrency);
             Assert.True(CardManager.Instance.IsCardUnlocked("card_dragon"));
         }
@@ -149,7 +149,7 @@ namespace Game.Tests
         static int Copies(string card) { return CardManager.Instance.GetUserCardById(card).Accumulated; }
 
         [Fact]
-        public void TheStoreListsItsSectionsAndSellsGoldAndAChestForGems()
+        public void TheStoreListsItsSectionsAndSellsGoldAndAChestForGemsEachTimeTheyAreBought()
         {
             s_hub = GameHost.BootToHub();
             GameHost.Play("tap " + StoreTab, "wait 1.5");
@@ -157,14 +157,18 @@ namespace Game.Tests
             Assert.Equal(new[] { "card_shop", "event", "chests", "hardcurrency", "softcurrency" },
                 store.GetComponentsInChildren<StoreDisplayController>().Select(d => d.name.Replace("pf_store_display_", "").Replace("(Clone)", "").Replace("cards", "card_shop")));
 
-            GameHost.Play("tap " + Cell("softcurrency"), "wait 0.5", "tap 4.2.1_CurrencyCheckout/_Button", "wait 2");
-            Assert.Equal(100 - 10, Stat.TotalPremiumCurrency);
-            Assert.Equal(1000 + 1000, (int)Stat.SoftCurrency);
+            // Neither is a one-time product: each is sold again, each time with its contents.
+            for (int bought = 1; bought <= 2; bought++)
+            {
+                GameHost.Play("tap " + Cell("softcurrency"), "wait 0.5", "tap 4.2.1_CurrencyCheckout/_Button", "wait 2");
+                Assert.Equal(100 - (10 + 40) * (bought - 1) - 10, Stat.TotalPremiumCurrency);
+                Assert.Equal(1000 + 1000 * bought + 100 * (bought - 1), (int)Stat.SoftCurrency);
 
-            GameHost.Play("tap " + Cell("chests"), "wait 0.5", "tap 4.2.3_ChestCheckout/_Button", "waitfor 2.2.2_ChestOpening");
-            TapThroughReveal();
-            Assert.Equal(100 - 10 - 40, Stat.TotalPremiumCurrency);
-            Assert.Equal(2 + 5, Copies("card_cannon"));
+                GameHost.Play("tap " + Cell("chests"), "wait 0.5", "tap 4.2.3_ChestCheckout/_Button", "waitfor 2.2.2_ChestOpening");
+                TapThroughReveal();
+                Assert.Equal(100 - (10 + 40) * bought, Stat.TotalPremiumCurrency);
+                Assert.Equal(2 + 5 * bought, Copies("card_cannon"));
+            }
         }
 
         [Fact]

@@ -406,7 +406,7 @@ route('POST', '/products/buy', ctx => {
   }
   const drops = chooseDrops(p);
   state.applyDrops(u, drops);
-  u.bought[p._id] = true;
+  if (p.one_time_only) u.bought[p._id] = true;
   let next = 0;
   if (p.category === 'SUBSCRIPTION' || p.club) {
     const sub = u.subscriptions[p._id] = u.subscriptions[p._id] || { exp: 0, next: 0 };
