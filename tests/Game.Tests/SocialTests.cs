@@ -260,6 +260,8 @@ namespace Game.Tests
             member.Join(guildId);
             PlayWhen(() => Shown<GuildChatJoinRequestController>() == 1, "tap chatjoinrequest(Clone)/_AcceptButton");
             Assert.True(Eventually(() => member.Stat().GetProperty("guild_id").ToString() == guildId));
+            // The member list and the guild's member count both have the new member.
+            Assert.True(Eventually(() => Shown<PlayerCellController>() == 2 && Texts().Contains("2/50")));
             Assert.Equal(4, member.Stat().GetProperty("guild_status").GetInt32());
 
             refused.Join(guildId);
@@ -287,7 +289,55 @@ namespace Game.Tests
             Assert.Equal(JsonValueKind.Null, member.Stat().GetProperty("guild_id").ValueKind);
         }
 
+        [Fact]
+        public void AKickedMemberIsToldAndFindsAndJoinsAGuildAgain()
+        {
+            Peer leader = Peer.SignIn();
+            string name = UniqueName("Exile");
+            string guildId = leader.CreateGuild(name);
+            GameHost.BootToHub();
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
+            Assert.True(Eventually(() => GuildTabController.CurrentGuild != null && ChatManager.Instance.Messages.Count > 0));
+
+            // The leader kicks the player: the game says the guild has changed, and the tab shows the search again.
+            leader.Call("POST", "/guild/kick", new { targetId = ClientManager.Instance.User.Nickname });
+            PlayWhen(() => Shown<BELNEZA.Keystone.UI.AlertController>() == 1, "tap GlobalPopup/Button1");
+            Assert.True(Eventually(() => GuildTabController.CurrentGuild == null && Shown<GuildSearchController>() == 1));
+            Assert.True(string.IsNullOrEmpty(Stat.GuildId));
+
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
+            Assert.True(Eventually(() => Stat.GuildId == guildId && GuildTabController.CurrentGuild != null));
+        }
+
         // ---------------------------------------------------------------- chat
+
+        [Fact]
+        public void AnApprovedRequestGivesTheNewMemberTheGuildChatBothWays()
+        {
+            Peer leader = Peer.SignIn();
+            string name = UniqueName("Gate");
+            leader.CreateGuild(name, 1);
+            GameHost.BootToHub();
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
+            PlayWhen(() => Shown<InputMessagePopupController>() == 1, "tap AskToJoinMessagePopup/_Message/_InputField", "type Let me in", "tap AskToJoinMessagePopup/_ConfirmButton");
+            Func<JsonElement> ask = () => leader.Chat().LastOrDefault(m => m.GetProperty("type").GetInt32() == (int)GuildMessageTypes.ASK_TO_JOIN);
+            Assert.True(Eventually(() => ask().ValueKind != JsonValueKind.Undefined));
+            GameHost.Play("wait 1");
+            Assert.True(string.IsNullOrEmpty(Stat.GuildId));
+            leader.Call("POST", "/guild/approve", new { messageId = ask().GetProperty("_t").GetInt64() });
+
+            // The guild tab shows the guild when it next asks the server (at most once a minute), and its chat connects.
+            GameHost.Play("wait 61", "tap btnglobalmenu(Clone)[2]", "wait 1", "tap btnglobalmenu(Clone)[3]");
+            Assert.True(Eventually(() => !string.IsNullOrEmpty(Stat.GuildId) && ChatManager.Instance.Messages.Count > 0 && Shown<GuildChatController>() == 1));
+            leader.Call("POST", "/guild/message/send", new { msg = "Welcome" });
+            Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.Message == "Welcome" && m.From == leader.Nickname)));
+            GameHost.Play("tap Chat/_MessageInput", "type Thanks");
+            Assert.True(Eventually(() => leader.Chat().Any(m => m.GetProperty("msg").GetString() == "Thanks")));
+        }
+
 
         [Fact]
         public void AMessageTypedInTheGuildChatReachesTheOtherMemberAndTheirsShowsHere()

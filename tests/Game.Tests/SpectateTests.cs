@@ -54,7 +54,7 @@ namespace Game.Tests
             GameHost.BootToHub();
             string guild = "Watch" + Guid.NewGuid().ToString("N").Substring(0, 6);
             GameHost.Play("tap btnglobalmenu(Clone)[3]", "wait 2", "tap Create/_GuildName/_InputField", "type " + guild, "tap Create/_CreateButton");
-            GameHost.RunUntil(() => GuildTabController.CurrentGuild != null && GuildTabController.CurrentGuild.Name == guild);
+            GameHost.RunUntil(() => GuildTabController.CurrentGuild != null && GuildTabController.CurrentGuild.Name == guild && ChatManager.Instance.Messages.Count > 0);
 
             // A member of the guild plays a live match against another account.
             using var member = new Opponent();

@@ -260,6 +260,8 @@ namespace Hail.UI
 				_leaderboardRes = res;
 				// The list is replaced whole, then the scroll view is told to rebuild its cells.
 				_members = res.Leaderboard;
+				_guild.TotalUsers = _members.Count;
+				GameEventsManager.Instance.BroadcastMessage("ON_GUILD_XP_UPDATE");
 				_MembersScrollView.SetDirty();
 			});
 		}

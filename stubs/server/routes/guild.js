@@ -165,6 +165,8 @@ function leave(g, u, type, by) {
   }
   const e = post(g, by || u, type, '', { target_id: nick(u) });
   broadcast(g, e.msg);
+  // A kicked member is no longer in the guild, but hears of the kick.
+  if (by) state.push(u, '/chat/message-received', e.msg);
   return e.msg;
 }
 
@@ -181,7 +183,7 @@ route('GET', '/guild/info', ctx => {
   return infoResponse(g, ctx.user);
 });
 
-route('GET', '/guild/user-info', ctx => infoResponse(guildOf(ctx.user), ctx.user));
+route('GET', '/guild/user-info', ctx => { ctx.include.stat = true; return infoResponse(guildOf(ctx.user), ctx.user); });
 
 function memberEntry(g, m, rank) {
   const u = state.users.get(m.userId);

@@ -89,7 +89,6 @@ function newMatch(opts) {
   if (matches.size > KEEP) {
     for (const [id, old] of matches) { if (old.finished) { matches.delete(id); break; } }
   }
-  for (const p of m.players) if (p.userId) guild().notifyMatchStatus(state.users.get(p.userId), 1);
   return m;
 }
 
@@ -212,6 +211,8 @@ function start(m) {
   clearTimeout(m.startTimer);
   m.startedAt = Date.now() + gd.constant('pvp_start_delay_ms', 500);
   for (const p of m.players) if (p.userId) state.push(state.users.get(p.userId), 'startGame', { match_id: m.id, start_timestamp_ms: m.startedAt });
+  // Guild members are offered a watch of a live match once it has started (a bot match relays nothing).
+  if (!m.async) for (const p of m.players) if (p.userId) guild().notifyMatchStatus(state.users.get(p.userId), 1);
 }
 
 // Ready: the tower creation commands (each client records both sides' towers) are kept once, from
