@@ -199,7 +199,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AGuildFoundBySearchIsJoinedAndLeft()
+        public void AGuildFoundBySearchIsJoinedLeftAndAfterAKickJoinedAgain()
         {
             Peer leader = Peer.SignIn();
             string name = UniqueName("Wolves");
@@ -220,6 +220,19 @@ namespace Game.Tests
             Assert.True(Eventually(() => GuildTabController.CurrentGuild == null));
             Assert.True(string.IsNullOrEmpty(Stat.GuildId));
             Assert.Equal(1, leader.Call("GET", "/guild/info", new { guild = guildId }).GetProperty("guild").GetProperty("tot_users").GetInt32());
+
+            // Joined again and kicked by the leader: the game says the guild has changed, the tab shows the search again,
+            // and the guild is joined once more.
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
+            Assert.True(Eventually(() => Stat.GuildId == guildId && ChatManager.Instance.Messages.Count > 0));
+            leader.Call("POST", "/guild/kick", new { targetId = ClientManager.Instance.User.Nickname });
+            PlayWhen(() => Shown<BELNEZA.Keystone.UI.AlertController>() == 1, "tap GlobalPopup/Button1");
+            Assert.True(Eventually(() => GuildTabController.CurrentGuild == null && Shown<GuildSearchController>() == 1));
+            Assert.True(string.IsNullOrEmpty(Stat.GuildId));
+            SearchAndOpen(name);
+            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
+            Assert.True(Eventually(() => Stat.GuildId == guildId && GuildTabController.CurrentGuild != null));
         }
 
         [Fact]
@@ -287,28 +300,6 @@ namespace Game.Tests
             manage("_KickButton");
             Assert.True(Eventually(() => ChatManager.Instance.Messages.Any(m => m.MessageType == GuildMessageTypes.USER_KICKED && m.Payload.TargetId == member.Nickname)));
             Assert.Equal(JsonValueKind.Null, member.Stat().GetProperty("guild_id").ValueKind);
-        }
-
-        [Fact]
-        public void AKickedMemberIsToldAndFindsAndJoinsAGuildAgain()
-        {
-            Peer leader = Peer.SignIn();
-            string name = UniqueName("Exile");
-            string guildId = leader.CreateGuild(name);
-            GameHost.BootToHub();
-            SearchAndOpen(name);
-            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
-            Assert.True(Eventually(() => GuildTabController.CurrentGuild != null && ChatManager.Instance.Messages.Count > 0));
-
-            // The leader kicks the player: the game says the guild has changed, and the tab shows the search again.
-            leader.Call("POST", "/guild/kick", new { targetId = ClientManager.Instance.User.Nickname });
-            PlayWhen(() => Shown<BELNEZA.Keystone.UI.AlertController>() == 1, "tap GlobalPopup/Button1");
-            Assert.True(Eventually(() => GuildTabController.CurrentGuild == null && Shown<GuildSearchController>() == 1));
-            Assert.True(string.IsNullOrEmpty(Stat.GuildId));
-
-            SearchAndOpen(name);
-            GameHost.Play("tap 6.6_GuildInfo/_JoinButton");
-            Assert.True(Eventually(() => Stat.GuildId == guildId && GuildTabController.CurrentGuild != null));
         }
 
         // ---------------------------------------------------------------- chat
