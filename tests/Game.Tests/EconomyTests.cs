@@ -116,7 +116,7 @@ namespace Game.Tests
             System.Threading.Thread.Sleep(4000);
             GameHost.Play("wait 4", "tap chestslot(Clone)[0]", "waitfor 2.2.2_ChestOpening");
             TapThroughReveal();
-            Assert.Equal(0, InventoryManager.Instance.GetQuantity("pvp_chest_silver"));
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("pvp_chest_silver_1"));
             Assert.Equal(1000 + 40, (int)ClientManager.Instance.UserStat.SoftCurrency);
             Assert.Equal(2 + 3, CardManager.Instance.GetUserCardById("card_knight").Accumulated);
 
@@ -124,7 +124,7 @@ namespace Game.Tests
             GameHost.Play("tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "wait 1",
                 "tap chestslot(Clone)[0]", "wait 0.5", "tap 2.2.1_ChestInfo/_BuyButton", "waitfor 2.2.2_ChestOpening");
             TapThroughReveal();
-            Assert.Equal(0, InventoryManager.Instance.GetQuantity("pvp_chest_gold"));
+            Assert.Equal(0, InventoryManager.Instance.GetQuantity("pvp_chest_gold_1"));
             Assert.Equal(100 - 60, ClientManager.Instance.UserStat.TotalPremiumCurrency);
             Assert.True(CardManager.Instance.IsCardUnlocked("card_dragon"));
         }
