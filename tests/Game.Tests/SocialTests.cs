@@ -329,7 +329,6 @@ namespace Game.Tests
             Assert.True(Eventually(() => leader.Chat().Any(m => m.GetProperty("msg").GetString() == "Thanks")));
         }
 
-
         [Fact]
         public void AMessageTypedInTheGuildChatReachesTheOtherMemberAndTheirsShowsHere()
         {
