@@ -5,11 +5,11 @@ using UnityEngine;
 public class AIAgentFactory
 {
 	/// <summary>
-	/// The previousHorde argument is not forwarded here, so it never links a previous horde agent.
+	/// The previousHorde argument is forwarded with objective 0.
 	/// </summary>
 	public static AIAgent CreateAgent(int x, int y, int slot, AgentData data, bool spawned = false, AIRegisters previousHorde = null)
 	{
-		return CreateAgent(x, y, slot, data, 0, spawned, null);
+		return CreateAgent(x, y, slot, data, 0, spawned, previousHorde);
 	}
 	
 	private static AIAgent CreateAgent(int x, int y, int slot, AgentData data, int objective, bool spawned = false, AIRegisters previousHorde = null)
@@ -44,7 +44,7 @@ public class AIAgentFactory
 			{
 				spawnPos = layouts[i];
 			}
-			AIAgent newAgent = CreateAgent(spawnPos.X, spawnPos.Y, slot, datas[i], objectiveIndex, spawned, null);
+			AIAgent newAgent = CreateAgent(spawnPos.X, spawnPos.Y, slot, datas[i], objectiveIndex, spawned, previousHorde);
 			newAgent.HordeIndex = i;
 			agents.Add(newAgent);
 			previousHorde = newAgent.Registers;
