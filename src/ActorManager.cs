@@ -421,10 +421,10 @@ public class ActorManager : HailManager, IAIEventListener
                         if (!CustomLoop.ContainsKey(dmgOrders[i].SourceID))
                         {
                             // The loop end is stored as an absolute tick, meaning the current tick
-                            // plus the duration. CONSTANT gives -1 plus the current tick. Expiry
-                            // below skips negative values only, so a CONSTANT loop started after
-                            // tick 0 still expires at once.
-                            CustomLoop.Add(dmgOrders[i].SourceID, new CustomFXLoopConfig(GetLoopDurationFromDamageOrder(cfgCopy.LoopType, dmgOrders[i]) + AISystem.Instance.TotalTicks));
+                            // plus the duration. CONSTANT keeps -1, which expiry below skips, so
+                            // a CONSTANT loop never expires.
+                            int loopDuration = GetLoopDurationFromDamageOrder(cfgCopy.LoopType, dmgOrders[i]);
+                            CustomLoop.Add(dmgOrders[i].SourceID, new CustomFXLoopConfig(loopDuration < 0 ? loopDuration : loopDuration + AISystem.Instance.TotalTicks));
                         }
                     }
 
@@ -459,7 +459,7 @@ public class ActorManager : HailManager, IAIEventListener
                             }
                         }
                         // secondary enemies (unit will react)
-                        if (ScaleConfigs.ContainsKey(dmgOrders[i]) && Actors.ContainsKey(splashAgent) && Actors[splashAgent] != null)
+                        if (splashAgent != null && ScaleConfigs.ContainsKey(dmgOrders[i]) && Actors.ContainsKey(splashAgent) && Actors[splashAgent] != null)
                         {
                             Actors[splashAgent].ApplyScaleConfig(ScaleConfigs[dmgOrders[i]]);
                             ScaleConfigs.Remove(dmgOrders[i]);
@@ -477,7 +477,7 @@ public class ActorManager : HailManager, IAIEventListener
                             Actors[splashAgent].HailFXStateTracker.PlayRealHit(AISystem.SlotToTeam(splashAgent.Registers.Slot));
                         }
                         // secondary enemies (unit will react)
-                        if (ScaleConfigs.ContainsKey(dmgOrders[i]) && Actors.ContainsKey(splashAgent) && Actors[splashAgent] != null)
+                        if (splashAgent != null && ScaleConfigs.ContainsKey(dmgOrders[i]) && Actors.ContainsKey(splashAgent) && Actors[splashAgent] != null)
                         {
                             Actors[splashAgent].ApplyScaleConfig(ScaleConfigs[dmgOrders[i]]);
                             ScaleConfigs.Remove(dmgOrders[i]);
@@ -1265,8 +1265,8 @@ public class ActorManager : HailManager, IAIEventListener
 
     public void RestoreToServerCommandList()
     {
-        // This guard stops overlapping server fetches. If a fetch fails, the flag is never
-        // cleared, so later calls do nothing.
+        // This guard stops overlapping server fetches. The flag is cleared when a fetch
+        // completes, whether it succeeds or fails.
         if (!_restoringCommandList)
         {
             _restoringCommandList = true;
@@ -1278,6 +1278,7 @@ public class ActorManager : HailManager, IAIEventListener
                     if (err != null || commands == null)
                     {
                         AISystem.AddLambdaLog("ERROR GETTING MATCH COMMANDS FOR SPECTATE");
+                        _restoringCommandList = false;
                         return;
                     }
 
@@ -1292,6 +1293,7 @@ public class ActorManager : HailManager, IAIEventListener
                     if (err != null || commands == null)
                     {
                         AISystem.AddLambdaLog("ERROR GETTING MATCH COMMANDS FOR RESIMULATE PVP");
+                        _restoringCommandList = false;
                         return;
                     }
 
@@ -1957,7 +1959,7 @@ public class ActorManager : HailManager, IAIEventListener
             case CustomFXConfig.LoopTypes.KNOCKBACK_DURATION:
                 return AIMath.MilisecondsToTicks(order.DamageConfig.KnockbackDuration);
             case CustomFXConfig.LoopTypes.CONSTANT:
-                // -1 marks a loop with no end, but TickClient adds it to the current tick.
+                // -1 marks a loop with no end.
                 return -1;
             default:
                 // NONE and unknown types give 0, which makes the loop end on the current tick.
