@@ -119,7 +119,7 @@ public class AndroidHelper : PlatformHelper
 		//Fallback to retrieving MAC
 		if(deviceId == string.Empty)
 		{
-			// Kept when the file cannot be read, because read errors are swallowed.
+			// Placeholder value; replaced by the system device ID when the file cannot be read.
 			string macAddress = "00000000000000000000000000000000";
 	
 			//per http://forum.unity3d.com/threads/want-to-get-internal-system-wifi-mac-address-code-here.413674/
@@ -128,6 +128,7 @@ public class AndroidHelper : PlatformHelper
 				macAddress = reader.ReadLine();
 				reader.Close();
 			} catch (System.Exception) {
+				macAddress = SystemInfo.deviceUniqueIdentifier;
 			}
 
 			// Colons are stripped so only the hex digits are hashed.
