@@ -5,9 +5,9 @@ public class AnimationEventController : MonoBehaviour {
 
     #region Variables
 
-    [System.NonSerialized]
+    [SerializeField]
     private AudioEvent audioEvent = null;
-    [System.NonSerialized]
+    [SerializeField]
     private AudioEmitter ae = null;
 
     public float time = 0.0f;
