@@ -41,6 +41,7 @@ public class AudioManager : MonoBehaviour {
     Dictionary<string, float> lastPlayedAudio = new Dictionary<string, float>();
     
     string currentMusicId   = string.Empty;
+    string playingMusicId = null;
     string currentAmbienceId = string.Empty;
     bool lockMusicState = false;
     float _lastMusicVolume = 0f, _lastAmbienceVolume = 0f;
@@ -155,7 +156,7 @@ public class AudioManager : MonoBehaviour {
         }
 
         // update ducking + clipping list
-        for (int i = 0; i < audioCategories.Length; i++)
+        for (int i = 0; audioCategories != null && i < audioCategories.Length; i++)
         {
             audioCategories[i].ProcessDuckList();
         }
@@ -492,6 +493,7 @@ public class AudioManager : MonoBehaviour {
         {
             // Stopping goes through a message to the jukebox rather than a direct call.
             Messenger.Broadcast(musicInstance, "StopCurrentJukeboxAudio");
+            playingMusicId = null;
         }
     }
 
@@ -500,7 +502,7 @@ public class AudioManager : MonoBehaviour {
         // StopMusic respects the lock, but the name is cleared either way.
         StopMusic();
 
-        if (musicInstance != null)
+        if (musicInstance != null && musicInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent != null)
         {
             // reset our name 
             musicInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent.name = string.Empty;
@@ -522,7 +524,7 @@ public class AudioManager : MonoBehaviour {
     {
         StopAmbience();
         
-        if (ambientInstance != null)
+        if (ambientInstance != null && ambientInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent != null)
         {
             // reset our name 
             ambientInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent.name = string.Empty;
@@ -685,8 +687,8 @@ public class AudioManager : MonoBehaviour {
         List<string> idsToRemove = new List<string>();
         foreach(string s in registeredAudioBanks.Keys)
         {
-            // Any key containing the bank id followed by an underscore is removed.
-            if(s.Contains(lowerID + "_"))
+            // Any key starting with the bank id followed by an underscore is removed.
+            if(s.StartsWith(lowerID + "_", StringComparison.Ordinal))
             {
                 idsToRemove.Add(s);
             }
@@ -747,10 +749,9 @@ public class AudioManager : MonoBehaviour {
         var currentETopo = musicInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent;
         if (currentETopo != null)
         {
-            string tempName = musicInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent.name;
-            // Asking for the track already held by the jukebox is a no-op, judged by a substring
-            // match on its event name.
-            if (tempName.Contains(id))
+            // Asking for the track already held by the jukebox is a no-op, judged by the id of
+            // the track last handed to it.
+            if (id == playingMusicId)
             {
                 return;
             }
@@ -760,6 +761,7 @@ public class AudioManager : MonoBehaviour {
         if (id.Contains("None"))
         {
             Messenger.Broadcast(musicInstance, "StopCurrentJukeboxAudio");
+            playingMusicId = null;
             return;
         }
         
@@ -803,6 +805,7 @@ public class AudioManager : MonoBehaviour {
                     newMusic.m_AudioClips[0] = music.m_AudioClips[0];
                     
                     _lastMusicVolume = newMusic.m_VolumeDB;
+                    playingMusicId = id;
 
                     if(newMusic != null)
                         Messenger<AudioEvent>.Broadcast(musicInstance, "SetAudioJukeboxAudioEvent", ref newMusic);
@@ -853,7 +856,7 @@ public class AudioManager : MonoBehaviour {
         if (tempEvent != null)
         {
             string tempName = ambientInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent.name;
-            if (tempName.Contains(id))
+            if (tempName == "AudioStream_Bundle/Ambience/" + id)
             {
                 return;
             }
@@ -862,7 +865,7 @@ public class AudioManager : MonoBehaviour {
         bool isDone = false;
 
         // The same-track check runs before the "None" check, so a current ambience whose name
-        // contains the id stays playing.
+        // is the id's stream path stays playing.
         if (id.Contains("None"))
         {
             Messenger.Broadcast(ambientInstance, "StopCurrentJukeboxAudio");
