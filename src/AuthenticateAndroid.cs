@@ -81,9 +81,9 @@ public class AuthenticateAndroid : AuthenticationManager {
                                 }
                             );
 
-                            // Runs even when login returned an error, so success is reported
-                            // regardless of err.
-                            callback(true);
+                            // Runs even when login returned an error; the reported result
+                            // reflects err.
+                            callback(err == null);
                         }, (int)User.AccountSource.GOOGLE_PLAY
                     );
                 }
