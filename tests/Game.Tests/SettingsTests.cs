@@ -133,6 +133,18 @@ namespace Game.Tests
             Assert.Contains(logged, m => m.Contains("local notification 2 in 3600 s: Card Battle: A chest is waiting for you to open it!"));
         }
 
+        [Fact]
+        public void GoingToTheBackgroundBeforeTheLoginHasAnsweredThrowsNothing()
+        {
+            GameHost.BootUntil(() => ClientManager.Instance != null && ClientManager.Instance.User == null);
+            var thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, trace, type) => { if (type == LogType.Exception) thrown.Add(message); };
+            Application.logMessageReceived += log;
+            try { GameHost.Play("pause 0.2"); }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Empty(thrown);
+        }
+
         // The server stand-in's setting: the route answers with that code the given number of times.
         static void ServerAnswers(string route, int code, int times)
         {

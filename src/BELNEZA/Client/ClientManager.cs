@@ -1084,7 +1084,7 @@ namespace BELNEZA.Client
 		/// </summary>
 		private static void ScheduleLocalNotification()
 		{
-			if (Instance && !string.IsNullOrEmpty(Instance.User.PushToken) && InventoryManager.Instance && InventoryManager.Instance.HasAvailableChest() )
+			if (Instance && Instance.User != null && !string.IsNullOrEmpty(Instance.User.PushToken) && InventoryManager.Instance && InventoryManager.Instance.HasAvailableChest() )
 			{
 				int delay = GamedataManager.Instance.Gamedata.Constants.GetConstantIntByID("push_local_toastr_reminder_time");
 				string message = LocalizationManager.Instance.Localize("ID_PUSH_FORGOT_TO_OPEN");
@@ -1497,11 +1497,12 @@ namespace BELNEZA.Client
 
         public void ConnectFacebookAccount(Action<ResponseError> callback){
            GetFacebookCredentials(( err, token) =>{
-                // On a credential error the callback is never invoked, so a retry waiting on it in
-                // the leaderboard chain stalls.
+                // On a credential error the callback receives Aborted, so a retry waiting on it in
+                // the leaderboard chain goes on.
                 if (err != null )
                 {
                     ClientErrorManager.ShowErrorMessage("ID_ERROR_VALIDATING_FACEBOOK");
+                    callback(ResponseError.Aborted());
                     return;
                 }
                 
