@@ -164,6 +164,29 @@ namespace BELNEZA.Client
                         else
                             cards.Add(id, quantity);
                         break;
+                    case Types.Recipe:
+                        if (recipes.ContainsKey(id))
+                            recipes[id] += quantity;
+                        else
+                            recipes.Add(id, quantity);
+                        break;
+                    case Types.Gem:
+                        if (gems.ContainsKey(id))
+                            gems[id] += quantity;
+                        else
+                            gems.Add(id, quantity);
+                        break;
+                    case Types.XPPotion:
+                    case Types.PvEEnergyPotion:
+                    case Types.PvPEnergyPotion:
+                    case Types.TalentXPPotion:
+                    case Types.RevivePotion:
+                    case Types.RainbowRoadPotion:
+                        if (potions.ContainsKey(id))
+                            potions[id] += quantity;
+                        else
+                            potions.Add(id, quantity);
+                        break;
                 }
             }
 
