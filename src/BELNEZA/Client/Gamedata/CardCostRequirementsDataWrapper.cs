@@ -85,21 +85,21 @@ namespace BELNEZA.Client.Gamedata {
 			// Index i is used as the level, so rows must be sorted by level starting at 0, e.g. a
 			// first -1 at index 11 gives max 10.
 			for (int i = 0; i < Items.Count; i++) {
-				// The else-if chain records at most one rarity per row, so two rarities first
-				// hitting -1 on the same row leave the later one to a later row.
+				// Each rarity is checked on its own, so several rarities may first hit -1 on
+				// the same row.
 				if (Items[i].RequiredCurrencyCommon == -1 && !foundCommon) {
 					MaxLevelCommon = i - 1;
 					foundCommon = true;
 				}
-				else if (Items[i].RequiredCurrencyRare == -1 && !foundRare) {
+				if (Items[i].RequiredCurrencyRare == -1 && !foundRare) {
 					MaxLevelRare = i - 1;
 					foundRare = true;
 				}
-				else if (Items[i].RequiredCurrencyEpic == -1 && !foundEpic) {
+				if (Items[i].RequiredCurrencyEpic == -1 && !foundEpic) {
 					MaxLevelEpic = i - 1;
 					foundEpic = true;
 				}
-				else if (Items[i].RequiredCurrencyLegendary == -1 && !foundLegendary) {
+				if (Items[i].RequiredCurrencyLegendary == -1 && !foundLegendary) {
 					MaxLevelLegendary = i - 1;
 					foundLegendary = true;
 				}
