@@ -83,20 +83,20 @@ namespace BELNEZA.Client.Gamedata {
 			bool foundLegendary = false;
 
 			for (int i = 0; i < Items.Count; i++) {
-				// Only one rarity can be recorded per row because of the else-if chain.
+				// Each rarity is checked independently, so several can be recorded on one row.
 				if (Items [i].RequiredDuplicatesCommon == -1 && !foundCommon) {
 					MaxLevelCommon = i - 1;
 					foundCommon = true;
 				}
-				else if (Items [i].RequiredDuplicatesRare == -1 && !foundRare) {
+				if (Items [i].RequiredDuplicatesRare == -1 && !foundRare) {
 					MaxLevelRare = i - 1;
 					foundRare = true;
 				}
-				else if (Items [i].RequiredDuplicatesEpic == -1 && !foundEpic) {
+				if (Items [i].RequiredDuplicatesEpic == -1 && !foundEpic) {
 					MaxLevelEpic = i - 1;
 					foundEpic = true;
 				}
-				else if (Items [i].RequiredDuplicatesLegendary == -1 && !foundLegendary) {
+				if (Items [i].RequiredDuplicatesLegendary == -1 && !foundLegendary) {
 					MaxLevelLegendary = i - 1;
 					foundLegendary = true;
 				}
