@@ -75,8 +75,8 @@ namespace BELNEZA.Client
 			}
 			else
 			{
-				// The callback gets null when a cached read fails, and then nothing further
-				// happens: the completion action never runs.
+				// If the callback gets null, nothing further happens: the completion action
+				// never runs.
 				StartCoroutine(CachedDownload(url, delegate(string json)
 				{
 					if (json != null)
@@ -196,6 +196,14 @@ namespace BELNEZA.Client
 				if (!string.IsNullOrEmpty(www.error))
 				{
 					www.Dispose();
+					try
+					{
+						File.Delete(cachePath);
+					}
+					catch
+					{
+					}
+					yield return StartCoroutine(CachedDownload(url, callback));
 				}
 				else
 				{
