@@ -51,11 +51,8 @@ namespace BELNEZA.Client.Model
             // CLEARING UP LIST
             for (int i = UserCards.Count - 1; i >= 0; i--)
             {
-                if (i >= newCard.UserCards.Count)
-                    continue;
-
                 // The walk runs backwards so RemoveAt does not shift entries still to be visited.
-                if (!string.IsNullOrEmpty(newCard.UserCards[i].ID) && !newCards.ContainsKey(UserCards[i].ID))
+                if (!string.IsNullOrEmpty(UserCards[i].ID) && !newCards.ContainsKey(UserCards[i].ID))
                     UserCards.RemoveAt(i);
             }
 
