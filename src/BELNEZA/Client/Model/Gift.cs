@@ -73,15 +73,16 @@ namespace BELNEZA.Client.Model
                 if (!string.IsNullOrEmpty(_message)
                     && _message.StartsWith("ID_"))
                 {
-                    // A null payload or MsgArgs, or a placeholder with no matching argument,
-                    // throws here and falls back to the raw message key.
+                    // A placeholder with no matching argument throws here and falls back to the
+                    // raw message key; a null payload or MsgArgs means no arguments.
                     try
                     {
                         // Arguments fill String.Format placeholders in order: localized text with
                         // {0} and MsgArgs ["5"] shows 5 in that place.
                         List<object> values = new List<object>();
-                        for (int i = 0; i < Payload.MsgArgs.Count; i++)
-                            values.Add(Payload.MsgArgs[i]);
+                        if (Payload != null && Payload.MsgArgs != null)
+                            for (int i = 0; i < Payload.MsgArgs.Count; i++)
+                                values.Add(Payload.MsgArgs[i]);
 
                         String str = LocalizationManager.Instance.Localize(_message);
                         return String.Format(str, values.ToArray());
