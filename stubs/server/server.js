@@ -108,8 +108,8 @@ function dispatch(ctx, done) {
 
 // ---------------------------------------------------------------- HTTP
 
-// Query values arrive as the client appended them (not URL-encoded); numbers and booleans are
-// given back their type.
+// Query values arrive URL-encoded, as the client escapes them; numbers and booleans are given
+// back their type.
 function queryBody(url) {
   const out = {};
   for (const [k, v] of url.searchParams) {

@@ -407,7 +407,7 @@ namespace BELNEZA.Client
 				postType = HTTPMethods.Delete;
 			}
 
-			// A GET carries its body as query parameters; values are not URL-encoded.
+			// A GET carries its body as query parameters; values are URL-encoded.
 			if (this._method == RequestBuilder.GET && this._body != null)
 			{
 				string bodyStr = JsonConvert.SerializeObject(this._body);
@@ -424,7 +424,7 @@ namespace BELNEZA.Client
 						pathUrl += "&";
 					}
 
-					pathUrl += kvp.Key + "=" + kvp.Value.ToString();
+					pathUrl += kvp.Key + "=" + Uri.EscapeDataString(Convert.ToString(kvp.Value));
 				}
 			}
 
