@@ -22,6 +22,8 @@ namespace BELNEZA.Client
 				path = req.Path;
 			}
 
+			bool callbackInvoked = false;
+
 			try
 			{
 				Dictionary<string, object> res1 = args[0] as Dictionary<string, object>;
@@ -37,6 +39,7 @@ namespace BELNEZA.Client
 						err.silent = true;
 					}
 
+					callbackInvoked = true;
 					callback(err, default(T));
 
 					return;
@@ -58,16 +61,24 @@ namespace BELNEZA.Client
 
 				T obj = JsonConvert.DeserializeObject<T>(jsonStr);
 
+				callbackInvoked = true;
 				callback(null, obj);
 			}
 			catch (Exception e)
 			{
+				if (callbackInvoked)
+				{
+					throw;
+				}
+
 				callback(ResponseError.ParsingError(), default(T));
 			}
 		}
 
 		public static void DeserializeHTTPResponse<T>(RequestBuilder req, string data, Action<ResponseError, T> callback) where T : BaseResponseWrapper
 		{
+			bool callbackInvoked = false;
+
 			try
 			{
 				var res = JsonConvert.DeserializeObject<T>(data);
@@ -80,15 +91,22 @@ namespace BELNEZA.Client
 						res.error.silent = true;
 					}
 
+					callbackInvoked = true;
 					callback(res.error, null);
 				}
 				else
 				{
+					callbackInvoked = true;
 					callback(null, res);
 				}
 			}
 			catch (Exception e)
 			{
+				if (callbackInvoked)
+				{
+					throw;
+				}
+
 				callback(ResponseError.ParsingError(), null);
 			}
 		}
