@@ -274,6 +274,12 @@ public class HailPVPService
 		ClientManager.Instance.Client.Off(PVP_ACTION_MESSAGE);
 		ClientManager.Instance.Client.Off(START_GAME);
 		ClientManager.Instance.Client.Off(OPPONENT_DISCONNECTED);
+		// The wait for a match stops with the listeners; WaitForMatch starts a new one.
+		if (_matchRequestTimer != null)
+		{
+			_matchRequestTimer.Dispose();
+			_matchRequestTimer = null;
+		}
 		
 		// Stopping the listeners also clears the revenge flag. A direct match sets it again only
 		// after its matchFound.

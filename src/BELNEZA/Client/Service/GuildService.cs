@@ -780,11 +780,11 @@ namespace BELNEZA.Client.Service
             ClientManager.Instance.Client.At("/guild/friendly/accept")
                 .Body(doc)
                 .Post<BaseResponseWrapper>((err, res) => {
-                    // A failed accept reports the error, but the wait above keeps running, so the
-                    // callback can still run again later from the timeout or a match. A successful
+                    // A failed accept stops the wait above and reports the error. A successful
                     // accept does nothing here; the result comes from the wait.
                     if(err!=null)
                     {
+                        ClientManager.Instance.HailPVPService.StopListening();
                         callback(null,err);
                         return;
                     }
