@@ -436,10 +436,7 @@ namespace BELNEZA.Client.Service
 			}
 			// Async and trainer matches have no ready handshake, so they count as ready
 			// immediately.
-			if (IsAsync || IsTrainerMatch)
-			{
-				_isReady = true;
-			}
+			_isReady = response.IsAsync || response.isTrainer;
 			OpponentInfo = response.opponent;
 			PCInfo = response.pc;
 			InitMatch(response.match_id, response.seed, response.IsAsync, response.isTrainer, response.opponent);
@@ -477,9 +474,9 @@ namespace BELNEZA.Client.Service
 			{
 				RandomUtility.SetSeed(m.seed);
 				_isReady = true;
-				// Only one queued action is replayed per start message. Because ready is now true,
+				// Every queued action is replayed in order. Because ready is now true,
 				// OnAction does not queue it again.
-				if (_queuedActions.Count > 0)
+				while (_queuedActions.Count > 0)
 				{
 					PVPAction response = _queuedActions.Dequeue();
 					OnAction(null, response);
