@@ -36,6 +36,9 @@ namespace BELNEZA.Events
         /// per-user PlayerPrefs key.
         /// </summary>
         private Dictionary<NotificationType, Dictionary<string, object>> _notifications = new Dictionary<NotificationType, Dictionary<string, object>>();
+
+        // User id whose keys were read into _notifications.
+        private string _loadedUser = string.Empty;
         
         /// <summary>
         /// Loads every type except NONE. The key depends on the user present at first access, so an
@@ -44,6 +47,7 @@ namespace BELNEZA.Events
         public NotificationsManager()
         {
             _notifications.Clear();
+            _loadedUser = CurrentUserId();
             foreach (NotificationType notifType in System.Enum.GetValues(typeof(NotificationType)))
             {
                 if (notifType == NotificationType.NONE)
@@ -83,6 +87,7 @@ namespace BELNEZA.Events
         /// </summary>
         public void StoreNewNotification( NotificationType type, string id, object data = null)
         {
+            ReloadIfUserChanged();
             if( _notifications.ContainsKey( type))
             {
                 if( !_notifications[ type].ContainsKey( id))
@@ -115,6 +120,7 @@ namespace BELNEZA.Events
         
         public void RemoveNotification( NotificationType type, string id)
         {
+            ReloadIfUserChanged();
             if( _notifications.ContainsKey( type) && _notifications[ type].ContainsKey( id))
             {
                 _notifications[ type].Remove( id);
@@ -127,6 +133,7 @@ namespace BELNEZA.Events
         
         public void RemoveAllNotifications( NotificationType type)
         {
+            ReloadIfUserChanged();
             if( _notifications.ContainsKey( type))
             {
                 _notifications[ type].Clear();
@@ -181,6 +188,25 @@ namespace BELNEZA.Events
             return null;
         }
         
+        private static string CurrentUserId()
+        {
+            if (null != ClientManager.Instance.User)
+            {
+                return ClientManager.Instance.User.Id;
+            }
+            return string.Empty;
+        }
+
+        private void ReloadIfUserChanged()
+        {
+            if (_loadedUser != CurrentUserId())
+            {
+                NotificationsManager reloaded = new NotificationsManager();
+                _notifications = reloaded._notifications;
+                _loadedUser = reloaded._loadedUser;
+            }
+        }
+
         private string NotificationKey( NotificationType type)
         {
             string username = string.Empty;
