@@ -96,6 +96,7 @@ namespace BELNEZA.FTE
             _DialogAnim.Stop();
             _DialogAnim.SampleAtTime(ANIM_DIALOG_OUT, _DialogAnim[ANIM_DIALOG_OUT].length);
             HasDialog = false;
+            _currentSpeaker = string.Empty;
         }
 
         public void ToggleHitBox(bool on)
