@@ -95,11 +95,13 @@ namespace BELNEZA.FTE
             }
             if (_raycaster != null)
             {
-                Destroy(_raycaster);
+                DestroyImmediate(_raycaster);
+                _raycaster = null;
             }
             if (_canvas != null)
             {
-                Destroy(_canvas);
+                DestroyImmediate(_canvas);
+                _canvas = null;
             }
             if (_forceComponent)
             {
