@@ -293,7 +293,7 @@ namespace BELNEZA.FTE
             {
                 return;
             }
-            if (!_componentDict.ContainsKey(component.Id))
+            if (!_componentDict.ContainsKey(component.Id) || _componentDict[component.Id] != component)
             {
                 return;
             }
@@ -516,6 +516,11 @@ namespace BELNEZA.FTE
         {
             if (_currentSequence != null)
             {
+                if (_currentIndex < _currentSequence.Count && !string.IsNullOrEmpty(_currentSequence[_currentIndex].EventId))
+                {
+                    GameEventsManager.Instance.UnregisterListener(_currentSequence[_currentIndex].EventId, StartNextStep);
+                    GameEventsManager.Instance.UnregisterListener(_currentSequence[_currentIndex].EventId, ExecuteCurrentStep);
+                }
                 // Clear empties the list object itself, which is the one GetFTESequence returned.
                 _currentSequence.Clear();
             }
