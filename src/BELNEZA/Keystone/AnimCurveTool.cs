@@ -22,6 +22,8 @@ namespace BELNEZA.Keystone
         /// </summary>
         public void Animate(Vector3 startPos, Vector3 targetPos, Action onComplete = null, int count = 1)
         {
+            if (IsAnimating)
+                StopAnimation();
             _count = 0;
             IsAnimating = true;
             // Saved so both normal completion and StopAnimation can restore the starting local
@@ -46,6 +48,7 @@ namespace BELNEZA.Keystone
         public void StopAnimation()
         {
             StopAllCoroutines();
+            IsAnimating = false;
             transform.localPosition = _origPos;
             if (_onComplete != null)
             {
