@@ -75,9 +75,11 @@ namespace BELNEZA.Keystone
         {
         	animator.SetTrigger(stateName);
         
-        	// The length is read from the state that is current when the trigger is set, and the
-        	// transition has not run yet, so this is usually the previous state's length.
-        	float seconds = animator.GetCurrentAnimatorStateInfo(0).length;
+        	// The trigger is applied on the animator's next update, so one frame is waited and the
+        	// length is read from the state being entered.
+        	yield return null;
+        	AnimatorStateInfo info = animator.IsInTransition(0) ? animator.GetNextAnimatorStateInfo(0) : animator.GetCurrentAnimatorStateInfo(0);
+        	float seconds = info.length;
         	yield return new WaitForSeconds(seconds);
         
         	if(onComplete != null)

@@ -245,6 +245,10 @@ namespace UnityEngine
             return info;
         }
 
+        // A trigger enters its state at once, so no transition is ever running.
+        public bool IsInTransition(int layerIndex) { return false; }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+
         public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(stateNameHash); }
 
         // A trigger is taken at once by the transition into the state of the same name.
