@@ -142,9 +142,10 @@ namespace BELNEZA.Keystone.UI
 				_tabViewCells[i].RectTransform.sizeDelta = cellSize;
 				_tabViewCells[i].transform.localPosition = new Vector3(cellPosition.x, cellPosition.y);
 
-				// Page i snaps to normalized position i/(count-1); with 5 pages the stops are 0,
+				// Page i snaps to normalized position i/(count-1), or 1 minus that when vertical since
+				// vertical 1 is the top; with 5 horizontal pages the stops are 0,
 				// 0.25, 0.5, 0.75 and 1. A single page gets 0 to avoid dividing by zero.
-				_cellPositionCache.Add(TabCount > 1 ? i * (1f / (TabCount - 1)) : 0f);
+				_cellPositionCache.Add(TabCount > 1 ? (_ScrollDirection == ScrollDirection.Vertical ? 1f - i * (1f / (TabCount - 1)) : i * (1f / (TabCount - 1))) : 0f);
 
 				// Every page starts hidden; Update shows only the pages that overlap the view.
 				DeactivateTab(i);
@@ -600,15 +601,15 @@ namespace BELNEZA.Keystone.UI
 			int currentTab = GetClosestTab(NormalizedPosition);
 
 			// When the drag ends on the starting page, a fling faster than the cutoff still turns
-			// one page; leftward or upward velocity (negative x or y) goes forward.
+			// one page; leftward or upward velocity (negative x or positive y) goes forward.
 			if (currentTab == _currentTab)
 			{
 				// they weren't a big enough change so lets determine a change based on velocity
 				if (ScrollRect.velocity.sqrMagnitude > _InertiaCutoff * _InertiaCutoff)
 				{
-					if (ScrollRect.velocity.x < 0 || ScrollRect.velocity.y < 0)
+					if (ScrollRect.velocity.x < 0 || ScrollRect.velocity.y > 0)
 						currentTab = _currentTab + 1;
-					else if (ScrollRect.velocity.x > 0 || ScrollRect.velocity.y > 0)
+					else if (ScrollRect.velocity.x > 0 || ScrollRect.velocity.y < 0)
 						currentTab = _currentTab - 1;
 
 					//clamp on -1 and +1 of drag start page
