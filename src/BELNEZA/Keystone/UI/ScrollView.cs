@@ -153,11 +153,11 @@ namespace BELNEZA.Keystone.UI
 					{
 						_pagePoints = new float[PageCount];
 						// Page points spread evenly over the normalized range; with 3 pages the
-						// spacing is 0.5, giving 0, 0.5 and 1.
+						// spacing is 0.5, giving 0, 0.5 and 1 (reversed when vertical, where 1 is the top).
 						float spacing = 1.0f/(PageCount-1);
 						for (int i = 0; i < PageCount; i++)
 						{
-							_pagePoints[i] = i*spacing;
+							_pagePoints[i] = Direction == ScrollDirection.Vertical ? 1.0f - i*spacing : i*spacing;
 						}
 					}
 					else
@@ -281,9 +281,8 @@ namespace BELNEZA.Keystone.UI
                 float cellWidth = _cellSize.x + CellMargins.x/2f;
 
                 // The cell width cancels out, so this is index/(numCells-1): index 2 of 5 gives
-                // 0.5. A single cell divides 0 by 0; the resulting NaN is passed through Clamp
-                // unchanged.
-                _hTarget = cellWidth * index / (cellWidth * (numCells-1));
+                // 0.5. A single cell maps to 0.
+                _hTarget = numCells > 1 ? cellWidth * index / (cellWidth * (numCells-1)) : 0f;
                 _hTarget = Mathf.Clamp(_hTarget, 0f, 1.0f);
 
                 if (immediate)
@@ -295,7 +294,7 @@ namespace BELNEZA.Keystone.UI
             {
                 float cellHeight = _cellSize.y + CellMargins.y/2f;
 
-                _vTarget = cellHeight * index / (cellHeight * (numCells-1));
+                _vTarget = numCells > 1 ? cellHeight * index / (cellHeight * (numCells-1)) : 0f;
                 // Normalized vertical position is 1 at the top, so the fraction is inverted: index
                 // 0 maps to 1.
                 _vTarget = Mathf.Clamp(1f - _vTarget, 0f, 1.0f);
@@ -882,17 +881,17 @@ namespace BELNEZA.Keystone.UI
 				closestPage = GetClosestPage(_scrollRect.verticalNormalizedPosition);
 		
 			// A drag that stayed near its start page may still flip one page if released fast
-			// enough. A negative velocity moves forward, and the result is clamped to the page
-			// range.
+			// enough. A negative x or positive y velocity moves forward, and the result is clamped
+			// to the page range.
 			if (closestPage == _closestPage)
 			{
 				if (_scrollRect.velocity.sqrMagnitude > InertiaCutoff*InertiaCutoff)
 				{//Find page based on the velocity
-					if (_scrollRect.velocity.x < 0 || _scrollRect.velocity.y < 0)
+					if (_scrollRect.velocity.x < 0 || _scrollRect.velocity.y > 0)
 					{
 						closestPage = _closestPage + 1;
 					}
-					else if (_scrollRect.velocity.x > 0 || _scrollRect.velocity.y > 0)
+					else if (_scrollRect.velocity.x > 0 || _scrollRect.velocity.y < 0)
 					{
 						closestPage = _closestPage - 1;
 					}
