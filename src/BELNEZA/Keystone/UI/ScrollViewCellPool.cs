@@ -46,9 +46,10 @@ namespace BELNEZA.Keystone.UI
                     {
                         for (int i = 0; i < list.Count; i++)
                         {
-                            // Only the ScrollViewCell components passed here are destroyed; their
-                            // GameObjects are not.
-                            GameObject.Destroy(list[i]);
+                            // The GameObjects of the pooled ScrollViewCells are destroyed along with
+                            // their components.
+                            if (list[i] != null)
+                                GameObject.Destroy(list[i].gameObject);
                         }
 
                         list.Clear();
