@@ -403,9 +403,11 @@ namespace BELNEZA.Keystone.UI
 				}
 				else size = rect.sizeDelta;
 
-				// FitInParent derives width from height. Other modes derive height from width. For
-				// example, a width of 300 with a ratio of 1.5 gives a height of 200.
-				if (fitter.aspectMode == AspectRatioFitter.AspectMode.FitInParent)
+				// FitInParent, and HeightControlsWidth in a horizontal view, derive width from height.
+				// Other modes derive height from width. For example, a width of 300 with a ratio of
+				// 1.5 gives a height of 200.
+				if (fitter.aspectMode == AspectRatioFitter.AspectMode.FitInParent
+					|| (Direction == ScrollDirection.Horizontal && fitter.aspectMode == AspectRatioFitter.AspectMode.HeightControlsWidth))
 				{
 					size.x = size.y * ratio;
 				}
@@ -443,6 +445,10 @@ namespace BELNEZA.Keystone.UI
 					if (ForceFitCells)
 						rect.sizeDelta = cellSize;
 				}
+			}
+			else if (ForceFitCells)
+			{
+				cell.RectTransform.sizeDelta = cellSize;
 			}
 
 			// This controls drawing order among the content children. The last sibling is drawn on
@@ -514,25 +520,26 @@ namespace BELNEZA.Keystone.UI
 			var position = GetCoordinateAbs(_cellPosByIndex[index]);
 			if (center)
 			{
-				position += GetCoordinateAbs(GetCellSize(index)) * 0.5f;
+				position += GetCoordinateAbs(GetCellSize(index)) * 0.5f - GetCoordinateAbs(_rectTransform.rect.size) * 0.5f;
 			}
 
-			// This turns a pixel offset into a 0..1 fraction of the content. The vertical helper
-			// inverts it because 1 is the top.
-			_lerpTarget = _directionHelper.CalculateScrollTarget(position / GetCoordinateAbs(_scrollRect.content.sizeDelta));
+			// This turns a pixel offset into a 0..1 fraction of the scrollable length. The vertical
+			// helper inverts it because 1 is the top.
+			var scrollLength = GetCoordinateAbs(_scrollRect.content.sizeDelta) - GetCoordinateAbs(_rectTransform.rect.size);
+			_lerpTarget = _directionHelper.CalculateScrollTarget(scrollLength > 0 ? position / scrollLength : 0);
 
 			if (immediate)
 			{
-				// The last item goes straight to normalized 0 instead of using the computed
+				// The last item goes straight to the far end instead of using the computed
 				// target.
 				if (index == cellCount -1)
 				{
-					_directionHelper.SetNormalizedPosition(0);
+					_directionHelper.SetNormalizedPosition(_directionHelper.CalculateScrollTarget(1));
 				}
 				else
 					_directionHelper.SetNormalizedPosition(_lerpTarget);
 			}
-			else
+			else if (scrollLength > 0)
 			{
 				_shouldLerp = true;
 			}
@@ -601,7 +608,7 @@ namespace BELNEZA.Keystone.UI
 			if (immediate)
 			{
 				var anchoredPosition = _scrollRect.content.anchoredPosition;
-				anchoredPosition = _directionHelper.SetCoordinate(anchoredPosition, targetPos);
+				anchoredPosition = _directionHelper.SetCoordinate(anchoredPosition, Direction == ScrollDirection.Horizontal ? -targetPos : targetPos);
 				_scrollRect.content.anchoredPosition = anchoredPosition;
 				_scrollRect.onValueChanged.Invoke(_scrollRect.normalizedPosition);
 			}
@@ -617,7 +624,7 @@ namespace BELNEZA.Keystone.UI
 					var pos = Mathf.Lerp(contentStartPosition, targetPos, t / duration);
 
 					var anchoredPos = _scrollRect.content.anchoredPosition;
-					anchoredPos = _directionHelper.SetCoordinate(anchoredPos, pos);
+					anchoredPos = _directionHelper.SetCoordinate(anchoredPos, Direction == ScrollDirection.Horizontal ? -pos : pos);
 
 					_scrollRect.content.anchoredPosition = anchoredPos;
 
