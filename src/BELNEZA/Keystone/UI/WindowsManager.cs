@@ -703,15 +703,19 @@ namespace BELNEZA.Keystone.UI
 			}
 			else if(prefab != null && prefab != _loadingPrefab)
 			{
+				GameObject.Destroy(_loadingView);
 				_loadingView = LoadPrefab(prefab);
 				_loadingPrefab = prefab;
+				AddToCanvas(_loadingView, UILayer.LOADING);
 			}
 			else
 			{
-				if(_loadingPrefab != "UI/LoadingView/LoadingView")
+				if(prefab == null && _loadingPrefab != "UI/LoadingView/LoadingView")
 				{
+					GameObject.Destroy(_loadingView);
 					_loadingView = LoadPrefab("UI/LoadingView/LoadingView");
 					_loadingPrefab = "UI/LoadingView/LoadingView";
+					AddToCanvas(_loadingView, UILayer.LOADING);
 				}
 			}
 			
