@@ -28,8 +28,8 @@ namespace BELNEZA.Simulation
         public override AIRegisters Execute(AIRegisters reg)
         {
 
-            // The target registers are cached on first run and never cleared, so later attacks
-            // reuse this target even after _state resets.
+            // The target registers are cached on the first run of an attack and cleared when
+            // that attack completes.
             if (_treg == null)
             {
                 if(reg.AgentID == reg.TargetID )
@@ -95,6 +95,8 @@ namespace BELNEZA.Simulation
             {
                 reg.Result = AIAgent.SUCCESS;
                 _state = 0;
+                _i = 0;
+                _treg = null;
                 reg.SendEvent(AIEvent.AIEventTypes.ATTACK_COMPLETE, null);
                 return reg;
             }
