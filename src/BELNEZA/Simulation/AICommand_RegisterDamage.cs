@@ -139,6 +139,8 @@ namespace BELNEZA.Simulation
             {
                 for (int i = 0; i < targets.Count; i++)
                 {
+                    // The main order already advanced the combo for this attack.
+                    reg.Combo--;
                     AIDamageOrder orderC = CreateDamageOrder(reg, targets[i]);
                     if (reg.Data.DivideDamageForTargets == 1)
                     {
