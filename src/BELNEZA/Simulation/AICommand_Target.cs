@@ -23,7 +23,7 @@ namespace BELNEZA.Simulation {
                 targetDist -= target.Registers.GetRadius();
                 // The cached TargetDistance is checked first as a cheap filter; only if it passes
                 // is the live grid distance recomputed and checked again.
-                if (targetDist <= gridDist) {
+                if (targetID != reg.TargetID || reg.TargetDistance == Int32.MaxValue || targetDist <= gridDist) {
                     targetDist = AISystem.Instance.AgentGridDistance (reg, target.Registers);
                     targetDist -= reg.GetRadius();
                     targetDist -= target.Registers.GetRadius();
