@@ -37,6 +37,8 @@ namespace BELNEZA.Simulation {
 
 		public List<string> SplashTargetIDs = new List<string>();
 		public List<string> SecondaryTargetIDs = new List<string>();
+		[NonSerialized]
+		private List<string> unregisteredTargetIDs;
 
 		public AIConfig_Transform TransformConfig;
 
@@ -164,7 +166,7 @@ namespace BELNEZA.Simulation {
 					continue;
 				}
 
-				if(targetReg.AgentID == TargetConfig.ID) {
+				if(targetReg.AgentID == TargetConfig.ID || SecondaryTargetIDs.Contains(targetReg.AgentID)) {
 					continue;//Sorry this guy is a single damage target, can't splash him
 				}
 
@@ -231,6 +233,10 @@ namespace BELNEZA.Simulation {
 				return;
 			}
 
+			if(unregisteredTargetIDs != null && unregisteredTargetIDs.Contains(targetRegisters.AgentID)) {
+				return;
+			}
+
 			int d = GetEffectiveDamageForTarget(targetRegisters);
 			// Cancels the kill only when removing this damage takes registered health from 0 or
 			// less back above 0.
@@ -254,6 +260,10 @@ namespace BELNEZA.Simulation {
 			}
 
 			if(!canCut) {
+				if(unregisteredTargetIDs == null) {
+					unregisteredTargetIDs = new List<string>();
+				}
+				unregisteredTargetIDs.Add(targetRegisters.AgentID);
 				return false;
 			}
 
@@ -352,13 +362,13 @@ namespace BELNEZA.Simulation {
 		/// at boost 20 moves it 10 ticks. Calling it again with the same flag has no effect.
 		/// </summary>
 		public void AdjustTickOnBoost(int attackStartTick, int currentDelay, bool start) {
-			FInt myDelay = (FInt)currentDelay / (FInt)NumberManager.OneHundred;
-			FInt boostNum = (FInt)AISystem.Boost / (FInt)NumberManager.OneHundred;
-			FInt adjustment = myDelay * boostNum;
+			FInt myDelay = (FInt)currentDelay;
+			FInt boostNum = (FInt)AISystem.Boost;
+			FInt adjustment = myDelay * boostNum / (FInt)NumberManager.OneHundred;
 
 			if(start && !IsBoosted) {
 				Tick -= adjustment.IntValue;
-			} else if(IsBoosted){
+			} else if(!start && IsBoosted){
 				Tick += adjustment.IntValue;
 			}
 			this.IsBoosted = start;
@@ -369,13 +379,13 @@ namespace BELNEZA.Simulation {
 		/// pulls it back.
 		/// </summary>
 		public void AdjustTickOnSlow(int attackStartTick, int currentDelay, bool start) {
-			FInt myDelay = (FInt)currentDelay / (FInt)NumberManager.OneHundred;
-			FInt slowNum = (FInt)AISystem.Slow / (FInt)NumberManager.OneHundred;
-			FInt adjustment = myDelay * slowNum;
+			FInt myDelay = (FInt)currentDelay;
+			FInt slowNum = (FInt)AISystem.Slow;
+			FInt adjustment = myDelay * slowNum / (FInt)NumberManager.OneHundred;
 
 			if(start && !IsSlowed) {
 				Tick += adjustment.IntValue;
-			} else if(IsSlowed) {
+			} else if(!start && IsSlowed) {
 				Tick -= adjustment.IntValue;
 			}
 			this.IsSlowed = start;
