@@ -162,7 +162,7 @@ namespace BELNEZA.Simulation
 		static List<IntVector2> GetThreeBackward() {
 			return new List<IntVector2>
 			{
-				new IntVector2(0, 2),
+				new IntVector2(0, -2),
 				new IntVector2(3, -2),
 				new IntVector2(-3, -2)
 			};
