@@ -124,8 +124,8 @@ namespace BELNEZA.Simulation
 
 			ticks += t * s;
 
-			x = (int)(tPx + (-s) * dTMx * (t + startTick));
-			y = (int)(tPy + (-s) * dTMy * (t + startTick));
+			x = (int)(tPx + dTMx * (t + startTick));
+			y = (int)(tPy + dTMy * (t + startTick));
 		}
 
 		public static void GetKnockbackComponents(int sX, int sY, int tX, int tY, int force, out int x, out int y) {
@@ -209,8 +209,8 @@ namespace BELNEZA.Simulation
 			FInt posY;
 			// A zero length or a zero distance returns the start point unchanged.
 			if (dist.RawValue != 0 && distFromSource.RawValue != 0) {
-				posX.RawValue = sourceX.RawValue + ((tgtX.RawValue / dist.RawValue) * distFromSource.RawValue);
-				posY.RawValue = sourceY.RawValue + ((tgtY.RawValue / dist.RawValue) * distFromSource.RawValue);
+				posX.RawValue = sourceX.RawValue + ((tgtX * distFromSource) / dist).RawValue;
+				posY.RawValue = sourceY.RawValue + ((tgtY * distFromSource) / dist).RawValue;
 			}
 			else {
 				posX.RawValue = sourceX.RawValue;
