@@ -1130,6 +1130,8 @@ namespace BELNEZA.Simulation
 			clone.StunCount = registers.StunCount;
 			clone.FreezeCount = registers.FreezeCount;
 			clone.TransformCount = registers.TransformCount;
+			clone.RechargeTime = registers.RechargeTime;
+			clone.LifetimeCount = registers.LifetimeCount;
 			clone.ImmuneCount = registers.ImmuneCount;
 			clone.Charge = registers.Charge;
 			clone.Combo = registers.Combo;
