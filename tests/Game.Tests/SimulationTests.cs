@@ -39,6 +39,8 @@ namespace Game.Tests
         public void PlayedCardsSpawnMoveDamageTowersAndEndTheMatch()
         {
             var ai = StartBattle();
+            // The clock runs 30 ticks a second: a minute of the game data's timers is 1800 ticks.
+            Assert.Equal(1800, ai.SecondsToTicks(60));
             // The bot takes the slot that is not local, with its loadout as LoadoutController builds the simulation's copy.
             ai.AddBotForSlot(1);
             var loadout = new AICardLoadout();

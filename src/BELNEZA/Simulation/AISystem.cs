@@ -268,7 +268,7 @@ namespace BELNEZA.Simulation
 
         public string AILoggerAgentID = string.Empty;
 
-        private double _tickRate = 1.0f / 30.0f;
+        private double _tickRate = 1.0 / 30.0;
 
         public const string CONSTANT_SPECIAL_COOLDOWN = "battle_special_cooldown_objective";
 
