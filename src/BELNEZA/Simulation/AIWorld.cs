@@ -446,7 +446,7 @@ namespace BELNEZA.Simulation {
         private IntVector2 SnapIntoBounds(int x, int y, int slot, int cardType, int objective, bool disregardTeam = false) {
             //AOE cards can be cast anywhere
             if (cardType >= 2) { // From 2-4 in radius
-                if (x < 0) x = 0; if (x >= GRID_WIDTH - 1) x = GRID_WIDTH - 1; if (y >= GRID_HEIGHT) y = GRID_HEIGHT - 1;
+                if (x < 0) x = 0; if (x >= GRID_WIDTH - 1) x = GRID_WIDTH - 1; if (y < 0) y = 0; if (y >= GRID_HEIGHT) y = GRID_HEIGHT - 1;
                 return new IntVector2(x, y);
             } else {
                 if (x <= cardType) x = cardType;
