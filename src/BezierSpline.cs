@@ -668,16 +668,12 @@ public class BezierSpline {
 				Vector3 prevKey = Points[keyIndex - 1] - key;
 				Vector3 prevKeyNorm = prevKey / prevKey.magnitude;
 				
-				// Keyframe tangents come from the z of a cross product with forward or up, picking
-				// whichever has the larger magnitude.
+				// Keyframe tangents are slopes, taken as rise over run of the direction to the
+				// tangent point.
 				Vector3 cross1 = Vector3.Cross(prevKeyNorm, Vector3.forward);
 				Vector3 cross2 = Vector3.Cross(prevKeyNorm, Vector3.up);
 				
-				if (cross1.magnitude > cross2.magnitude) {
-					left = cross1.z;
-				} else {
-					left = cross2.z;
-				}
+				left = prevKeyNorm.y / prevKeyNorm.x;
 			}
 			
 			if (i < frames.Length - 1) {
@@ -687,11 +683,7 @@ public class BezierSpline {
 				
 				Vector3 cross1 = Vector3.Cross(nextKeyNorm, Vector3.forward);
 				Vector3 cross2 = Vector3.Cross(nextKeyNorm, Vector3.up);
-				if (cross1.magnitude > cross2.magnitude) {
-					right = cross1.z;
-				} else {
-					right = cross2.z;
-				}
+				right = nextKeyNorm.y / nextKeyNorm.x;
 			}
 			
 			frames[i] = new Keyframe(key.x, key.y, left, right);
@@ -1242,9 +1234,14 @@ public class BezierSpline {
 
 			switch (Modes[key]) {
 				case PointMode.Flat: {
-					// Dragging a tangent of a Flat key turns the key into Free. SetPointMode
-					// re-enters EnforceMode, and the Free branch then moves the opposite tangent.
-					SetPointMode(key, PointMode.Free);
+					// Dragging a tangent of a Flat key turns the key and its tangents into Free,
+					// and the Free update then moves the opposite tangent.
+					Modes[key] = PointMode.Free;
+					if (leftTangent >= 0)
+						Modes[leftTangent] = PointMode.Free;
+					if (rightTangent < Modes.Length)
+						Modes[rightTangent] = PointMode.Free;
+					UpdateFreeMode(key, leftTangent, rightTangent, movingLeft, movingRight);
 					break;
 				}
 				case PointMode.Free: {
@@ -1342,6 +1339,11 @@ public class BezierSpline {
 					break;
 				}
 				case PointMode.Broken: {
+					break;
+				}
+				case PointMode.Linear: {
+					UpdateLinearMode(index, leftTangent);
+					UpdateLinearMode(index, rightTangent);
 					break;
 				}
 			}
