@@ -406,7 +406,7 @@ namespace Dialogs
 			string key = GetCharacterId(portrait);
 			// The first slot listed keeps a character; later slots with the same key are not
 			// recorded.
-			if(_portraitDict.ContainsKey(key))
+			if(key == null || _portraitDict.ContainsKey(key))
 			{
 				//Do not allow duplicate characters
 				return;
@@ -420,8 +420,11 @@ namespace Dialogs
 				return null;
 
 			// The key is everything before the first underscore; a name without an underscore
-			// throws here.
-			return portrait.Substring(0, portrait.IndexOf('_'));
+			// has no key.
+			int underscore = portrait.IndexOf('_');
+			if (underscore < 0)
+				return null;
+			return portrait.Substring(0, underscore);
 		}
 
 		private bool IsEntryValid(DialogueData data)
