@@ -44,13 +44,20 @@ namespace Dialogs
 			System.Action showDialog = () =>
 			{
 				_manualClose = manualClose;
+				bool alreadyShown = _dialogController != null && _container != null;
 				// Saved so DestroyDialogs can restore it; the screen may dim during dialogue under
 				// the system setting.
-				_previousSleepSetting = Screen.sleepTimeout;
+				if (!alreadyShown)
+				{
+					_previousSleepSetting = Screen.sleepTimeout;
+				}
 				Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
 				WindowsManager.Instance.ForceToggleLayers(false, UILayer.DIALOGUE);
-				_originalSortOrder = WindowsManager.Instance.CanvasSortOrder;
+				if (!alreadyShown)
+				{
+					_originalSortOrder = WindowsManager.Instance.CanvasSortOrder;
+				}
 				WindowsManager.Instance.CanvasSortOrder = 0;
 
 				if (_dialogController == null || _container == null)
