@@ -281,7 +281,11 @@ namespace Dialogs
 
 		private bool CheckSameCharacter(string a, string b)
 		{
-			return a.Substring(0, a.IndexOf('_')) == b.Substring(0, b.IndexOf('_'));
+			int ia = a.IndexOf('_');
+			int ib = b.IndexOf('_');
+			if (ia < 0 || ib < 0)
+				return false;
+			return a.Substring(0, ia) == b.Substring(0, ib);
 		}
 
 		private IEnumerator CrossFadeRoutine(string character, bool active, System.Action onComplete)
