@@ -50,6 +50,7 @@ public class DownloadObbExample : MonoBehaviour
     private volatile Socket client;
 
     private string serverURL = string.Empty;
+    private volatile string dataPath = string.Empty;
 
     private volatile bool hasStarted = false;
     private GameObject bootUI;
@@ -66,6 +67,7 @@ public class DownloadObbExample : MonoBehaviour
     private void Awake()
     {
         serverURL = "https://assets-cdn.example/assets/android/" + BuildInfo.CL;
+        dataPath = Application.persistentDataPath;
     }
 
     private void Start()
@@ -332,11 +334,16 @@ public class DownloadObbExample : MonoBehaviour
                 }
                 while (tempHeader.Length > 0);
 
+                if (!Regex.IsMatch(header, @"^HTTP/\d(\.\d)?\s+2\d\d"))
+                {
+                    throw new IOException("Unexpected response status.");
+                }
+
                 Regex rx1 = new Regex(@"(?<=Content-Length:\s)\d+", RegexOptions.IgnoreCase);
 
                 this.contentLength = uint.Parse(rx1.Match(header).Value);
 
-                string bufferFile = Application.persistentDataPath + "/GameData/" + "tempBuffer";
+                string bufferFile = dataPath + "/GameData/" + "tempBuffer";
 
                 fileStream = new FileStream(bufferFile, FileMode.Create);
                 this.currentFile = targetFile;
@@ -530,14 +537,19 @@ public class DownloadObbExample : MonoBehaviour
                     {
                         string resultJson = JsonConvert.SerializeObject(this.requestManifestInfo.assetList[i]);
                         
-                        string filenameext = Application.persistentDataPath + "/GameData/" + requestManifestInfo.assetList[i].assetName;
+                        string filenameext = dataPath + "/GameData/" + requestManifestInfo.assetList[i].assetName;
                         var extension = Path.GetExtension(filenameext);
-                        filenameext = filenameext.Replace(extension, "_version.json");
+                        filenameext = string.IsNullOrEmpty(extension) ? filenameext + "_version.json" : filenameext.Replace(extension, "_version.json");
                         
                         File.WriteAllText(filenameext, resultJson);
                         Thread.Sleep(100);
 
-                        bootUI.GetComponent<BootScript>().UpdateOverallDownloadStatus(i + 1, this.requestManifestInfo.assetList.Count);
+                        int doneCount = i + 1;
+                        int totalCount = this.requestManifestInfo.assetList.Count;
+                        MainThreadManager.Instance.QueueEvent(() =>
+                        {
+                            bootUI.GetComponent<BootScript>().UpdateOverallDownloadStatus(doneCount, totalCount);
+                        });
                     }
                 });               
             }
@@ -599,9 +611,9 @@ public class DownloadObbExample : MonoBehaviour
     private void DecompressFile(string targetFileInfo, Action cb)
     {
         DebugDownloadLog("Decompressing...");
-        string bufferFile = Application.persistentDataPath + "/GameData/" + "tempBuffer";
+        string bufferFile = dataPath + "/GameData/" + "tempBuffer";
 
-        string destFile = Application.persistentDataPath + "/GameData/" + targetFileInfo;
+        string destFile = dataPath + "/GameData/" + targetFileInfo;
                 
         if (destFile.Contains(".gz"))
         {
@@ -667,16 +679,16 @@ public class DownloadObbExample : MonoBehaviour
 
         DebugDownloadLog("Starting download file " + file);
 
-        string filenameext = Application.persistentDataPath + "/GameData/" + file;
+        string filenameext = dataPath + "/GameData/" + file;
         var extension = Path.GetExtension(filenameext);
-        filenameext = filenameext.Replace(extension, "_version.json");
+        filenameext = string.IsNullOrEmpty(extension) ? filenameext + "_version.json" : filenameext.Replace(extension, "_version.json");
 
         if(File.Exists(filenameext))
         {
             File.Delete(filenameext);
         }
 
-        string preFile = Path.GetDirectoryName(Application.persistentDataPath + "/GameData/" + file);
+        string preFile = Path.GetDirectoryName(dataPath + "/GameData/" + file);
 
         if (!Directory.Exists(preFile))
         {
