@@ -192,14 +192,14 @@ public struct DynamicAtlasManager
             {
                 spriteTextureName = imageComponents[i].sprite.name;
 
-                if( originalTextures.ContainsKey(  spriteTextureName ) )
+                if( originalTextures != null && originalTextures.ContainsKey(  spriteTextureName ) )
                 {
                     if( spriteTextureIndices.ContainsKey(  spriteTextureName ) == false )
                     {
                         spriteTextures.Add( originalTextures[spriteTextureName] );
                         spriteTextureIndices.Add( spriteTextureName, id );
-                        continue;
                     }
+                    continue;
                 }
                 else
                 {
