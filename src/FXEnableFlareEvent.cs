@@ -17,8 +17,8 @@ public class FXEnableFlareEvent : FXEvent
 	{
 		if (parentTrack != null && parentTrack.PrefabInstance != null)
 		{
-			// The flare is looked up once and cached for later starts and resets.
-			if (currentFlare == null)
+			// The flare is looked up and cached for later starts and resets, and looked up again when the instance changes.
+			if (currentFlare == null || currentFlare.gameObject != parentTrack.PrefabInstance.gameObject)
 			{
 				currentFlare = parentTrack.PrefabInstance.GetComponent<ProFlare>();
 			}
