@@ -57,7 +57,7 @@ public class FXFlareTrack : FXTrack
         }
         // Assumes PrefabInstance exists and holds a ProFlare; otherwise the next lines dereference
         // null.
-        if (currentFlare == null)
+        if (currentFlare == null || currentFlare.gameObject != PrefabInstance)
             currentFlare = PrefabInstance.GetComponent<ProFlare>();
 
         // The flare starts disabled.
