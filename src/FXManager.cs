@@ -380,9 +380,9 @@ public class FXManager : MonoBehaviour
     public IEnumerator PreloadFXAsync(string id, BELNEZA.AssetManager.AssetStorage assetStorage = BELNEZA.AssetManager.AssetStorage.PERMANENT)
     {
         string assetId = "fx_bundle/EC/" + id + ".prefab";
-        // done starts true, so the wait loop below ends at once and the coroutine does not wait
-        // for the load callback.
-        bool done = true;
+        // done starts false, so the wait loop below keeps waiting until the load callback sets
+        // it.
+        bool done = false;
 
         BELNEZA.AssetManager.Instance.LoadAsset(assetId, (obj) =>
        {
