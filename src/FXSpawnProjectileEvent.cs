@@ -198,14 +198,14 @@ public class FXSpawnProjectileEvent : FXEvent
         
         projectile.srcFX = parentTrack.parentContainer;
 
-        Vector3 target = hitData.target.transform.position;
+        Vector3 target = (secondary ? hitData.secondaryTargetList[secondaryIndex] : hitData.target).transform.position;
 
         #region Floater Fix
         // With an Object_Root attachment the target is dropped straight down onto the y = 0 plane;
         // if the target is already below the plane the raycast misses and the position is kept.
         if (parentTrack.transformInfo.attachmentBone == "Object_Root")
         {
-            Ray targetcast = new Ray(hitData.target.transform.position, Vector3.down);
+            Ray targetcast = new Ray(target, Vector3.down);
 
             float distance = 0;
             if (targetPlane.Raycast(targetcast, out distance))
@@ -306,7 +306,7 @@ public class FXSpawnProjectileEvent : FXEvent
         
 
         // The impact starts as the resolved target, but it is only read inside the switch below;
-        // info.impact gets the transform, not this vector.
+        // info.impact gets a transform, which the switch places at this vector where it applies.
         Vector3 impact = target;
 
         Transform impactTransform = projectileInstance.transform;
@@ -328,6 +328,8 @@ public class FXSpawnProjectileEvent : FXEvent
                     // Here TargetOffset is added in world space, unlike the target-area branches,
                     // which transform it through the bone.
                     impact += TargetOffset;
+                    impactTransform = projectileInstance.transform;
+                    impactTransform.position = impact;
                 }
                 break;
 
@@ -338,6 +340,8 @@ public class FXSpawnProjectileEvent : FXEvent
 
                 impact = genericImpact.transform.position;
                 impact += TargetOffset;
+                impactTransform = projectileInstance.transform;
+                impactTransform.position = impact;
                 break;
 
             case ImpactBone.OBJECT_ROOT:
@@ -356,6 +360,8 @@ public class FXSpawnProjectileEvent : FXEvent
                 }
 
                 impact += TargetOffset;
+                impactTransform = projectileInstance.transform;
+                impactTransform.position = impact;
                 break;
 
             case ImpactBone.TARGET_RADIUS:
@@ -445,6 +451,10 @@ public class FXSpawnProjectileEvent : FXEvent
 
                 case ProjectileSource.ENEMY_CENTER_AIR:
                     sourceController = GameObject.Find(FXGlobals.MOVELAYOUTID + "/stage0/enemy_center_air");
+                    break;
+
+                case ProjectileSource.FRIENDLY_CENTER_GROUND:
+                    sourceController = GameObject.Find(FXGlobals.MOVELAYOUTID + "/stage0/friendly_center_ground");
                     break;
 
                 case ProjectileSource.FRIENDLY_CENTER_AIR:
