@@ -34,8 +34,12 @@ public class FXSpawnPropFromControllerEvent : FXEvent
                 }
 
                 GameObject newProp = FXPropManager.Instance.RegisterProp(propCamTag, propId);
+                if (newProp == null)
+                {
+                    return;
+                }
 
-                // newProp is not null-checked; the tag-based source may lack an FXTransform, so
+                // The tag-based source may lack an FXTransform, so
                 // one is added.
                 FXTransform targetProp = newProp.GetComponent<FXTransform>();
 
