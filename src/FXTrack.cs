@@ -102,7 +102,7 @@ public class FXTrack : MonoBehaviour
 
 			if (FXManager.Instance.CloneEventList(eventList, this) != null){}
 
-			FXManager.Instance.cachedEventList.Add(cachekey, eventList);
+			FXManager.Instance.cachedEventList[cachekey] = eventList;
 		}
 	}
 
@@ -194,6 +194,7 @@ public class FXTrack : MonoBehaviour
 		else
 		{
 			Destroy(prefabInstance);
+			prefabInstance = null;
 		}
 	}
 
