@@ -133,7 +133,7 @@ namespace Hail {
 				del(e);
 
 				// Handle removing OneTimeDelegates
-				System.Delegate[] dels = delegates[e.GetType()].GetInvocationList();
+				System.Delegate[] dels = del.GetInvocationList();
 				foreach (EventDelegate d in dels)
                 {
                     if (oneTimeLookup.ContainsKey(d))
