@@ -37,13 +37,13 @@ public class GlobalNotifierController : MonoBehaviour
         _NotifierIcon.sprite = UIPrefabsManager.LoadSprite(notification.Icon);
         _NotifierText.text = notification.Text;
 
-        _NotifierAnim.PlayWithCallback(ANIM_NOTIFY, () =>
+        StartCoroutine(_NotifierAnim.PlayWithCallback(ANIM_NOTIFY, () =>
         {
             if(onComplete != null)
             {
                 onComplete();
             }
-        });
+        }));
     }
 
 	#endregion 	//methods

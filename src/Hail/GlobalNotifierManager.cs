@@ -27,6 +27,8 @@ public class GlobalNotifierManager : MonoBehaviour
     private List<NotificationInfo> _notificationsList = new List<NotificationInfo>();
 
     private GameModeManager.GameModeType _currentModeType;
+
+    private bool _isPlaying;
     #endregion  // variables
 
     #region static methods
@@ -86,22 +88,29 @@ public class GlobalNotifierManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Every waiting notification for the current mode is passed to the single notifier at once; on
-    /// completion it is removed from the list and the list is checked again.
+    /// The first waiting notification for the current mode is passed to the single notifier, one at a
+    /// time; on completion it is removed from the list and the list is checked again.
     /// </summary>
     private void CheckNotifications()
     {
+        if(_isPlaying)
+        {
+            return;
+        }
+
         for(int i = 0; i < _notificationsList.Count; i++)
         {
             if(_notificationsList[i].ModeToShow == _currentModeType)
             {
                 NotificationInfo closure = _notificationsList[i];
+                _isPlaying = true;
                 PlayNotification(_notificationsList[i], () =>
                 {
+                    _isPlaying = false;
                     _notificationsList.Remove(closure);
                     CheckNotifications();
                 });
-                
+                break;
             }
         }
     }
@@ -126,6 +135,8 @@ public class GlobalNotifierManager : MonoBehaviour
         {
             WindowsManager.RemoveFromCanvas(_notifierController.gameObject);
         }
+
+        _isPlaying = false;
     }
 
 	#endregion 	//methods
