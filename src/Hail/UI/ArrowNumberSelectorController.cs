@@ -36,9 +36,9 @@ namespace Hail.UI
             _maxAmount = maxValue;
             _onChange = onChange;
 
-            // Both bounds are exclusive, so a startValue equal to max, and the -1 default, fall
+            // The lower bound is exclusive and the upper bound inclusive, so the -1 default falls
             // back to min.
-            if (startValue > _minAmount && startValue < _maxAmount)
+            if (startValue > _minAmount && startValue <= _maxAmount)
             {
                 SetSelection(startValue);
             }
