@@ -208,6 +208,7 @@ namespace Hail.UI
 					// If the send fails the slot returns to ready, so the player can retry.
 					_currentState = State.READY;
 					SetState(ButtonState.ACTIVE, true);
+					Interactable = true;
 				}
 			});
 		}
