@@ -18,6 +18,7 @@ namespace Hail.UI
 		private string CLIP_BTN_ACTIVE = "BtnLoadoutSlotActive";
 		private bool _ready = false;
 		private int _cooldownFrames;
+		private Coroutine _cooldownRoutine;
 
 		private WaitForSeconds _waitOneSecond = new WaitForSeconds(1);
 
@@ -51,9 +52,14 @@ namespace Hail.UI
 
             // A zero or negative value skips the countdown; any positive value counts the full
             // _cooldownFrames, since the cooldown argument sets no length.
+            if (_cooldownRoutine != null)
+            {
+                StopCoroutine(_cooldownRoutine);
+                _cooldownRoutine = null;
+            }
             if (cooldown > 0)
 			{
-				StartCoroutine(CooldownRoutine());
+				_cooldownRoutine = StartCoroutine(CooldownRoutine());
 			}
 			else
 			{ 
