@@ -93,6 +93,7 @@ namespace Hail.UI {
       for (int i = _ManaContainer.childCount - 1; i >= 0; i--) {
         Destroy(_ManaContainer.GetChild(i).gameObject);
       }
+      _manaPips.Clear();
 
       var pipPrefab = UIPrefabsManager.Load("Hail/1.0_Battle/ManaBarPip");
       var pip = pipPrefab.GetComponent<BattleHudManaPip>();
