@@ -422,6 +422,9 @@ namespace Hail.UI
             IntVector2 grid;
             HailGame.WorldToGrid(position, out grid);
             IntVector2 gp = BELNEZA.Simulation.AIWorld.Instance.SnapInSpawnableArea(grid.X, grid.Y, BELNEZA.Simulation.AISystem.TeamToSlot((int)HailGame.PlayerTags.PLAYER), (int)data.Model.CardType, HailGame.Instance.Player.Objective, data.Model.FreeSpawn);
+            bool overrideSpawn = !string.IsNullOrEmpty(data.Model.SpawnAt);
+            if (overrideSpawn)
+                gp = BELNEZA.Simulation.AIWorld.OverrideSnap(gp, data.Model.SpawnAt);
 
             int ticks = (int)BELNEZA.Simulation.AISystem.Instance.GetTicksUntilEnoughEnergy(BELNEZA.Simulation.AISystem.TeamToSlot((int)HailGame.PlayerTags.PLAYER), data.Model.Cost);
             // A spawn is accepted when the needed mana will arrive within half a generation
@@ -430,7 +433,10 @@ namespace Hail.UI
             if (ticks <= BELNEZA.Simulation.AISystem.Instance.ManaGenerationInterval / 2)
             {
                 Vector3 worldPos;
-                HailGame.GridToWorld(gp, out worldPos, 0.5f);
+                if (overrideSpawn)
+                    HailGame.GridToWorld(gp, out worldPos);
+                else
+                    HailGame.GridToWorld(gp, out worldPos, 0.5f);
                 info.UnitPreview.gameObject.SetActive(grid.Y >= 0); //zero or less no spawny
                 info.UnitPreview.transform.position = worldPos;
 
