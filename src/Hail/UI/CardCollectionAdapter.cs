@@ -120,8 +120,7 @@ namespace Hail.UI
 
         /// <summary>
         /// Sorts ascending by the chosen key. Only LEAGUE has a tie-break, by rarity. When reverse
-        /// is true, equal rarity returns -1 for both argument orders, so the comparer is not
-        /// consistent and the order of those equal cards is not fixed.
+        /// is true, equal rarity is then ordered by card ID, descending.
         /// </summary>
         private void SortUserCardList(List<UserCard> cardList, SortMode sortMode, bool reverse = true)
         {
@@ -138,7 +137,7 @@ namespace Hail.UI
                             comparison = a.Model.Rarity.CompareTo(b.Model.Rarity);
                             if (reverse && comparison == 0)
                             {
-                                comparison = -1;
+                                comparison = string.CompareOrdinal(b.ID, a.ID);
                             }
                         }
                         return comparison;
