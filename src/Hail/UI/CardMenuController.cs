@@ -96,6 +96,7 @@ namespace Hail.UI
             // Clears any request state left over from an earlier InitRequestable on this same
             // menu.
             ToggleObjects(_ShowWhenRequestable, false);
+            ToggleObjects(_HideWhenRequestable, true);
 
             if (_Animation != null)
             {
