@@ -319,10 +319,12 @@ namespace Hail.UI
             {
                 OnProductResponse(err, onComplete);
 
-                // The slot is set to OPENING even when the server returned an error, because this
-                // callback does not check err.
-                _currentChestConfig.State = ChestSlotController.SlotState.OPENING;
-                InventoryManager.Instance.SetChestSlotInfo(_currentChestConfig);
+                // The slot is set to OPENING only when the server started the timer.
+                if (err == null)
+                {
+                    _currentChestConfig.State = ChestSlotController.SlotState.OPENING;
+                    InventoryManager.Instance.SetChestSlotInfo(_currentChestConfig);
+                }
             });
         }
 
