@@ -37,7 +37,7 @@ namespace Hail.UI
 			_onUsernameSelected = onUsernameSelected;
 			// Splitting on '#' and keeping the first part drops any suffix after the first '#', so
 			// "Name#1234" autofills as "Name". With no '#' the whole nickname is kept.
-			string[] array = ClientManager.Instance.User.Nickname.Split(new char[] { '#' }, ClientManager.Instance.User.Nickname.Length);
+			string[] array = ClientManager.Instance.User.Nickname.Split(new char[] { '#' });
 			_previousUsername = array[0];
 
 			// Get username max length
