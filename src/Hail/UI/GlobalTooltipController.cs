@@ -139,8 +139,7 @@ public class GlobalTooltipController : UIMonoBehaviour
     }
 
     /// <summary>
-    /// Keeps the whole rect inside the view centred on zero, using the same half-size arithmetic as
-    /// the callout clamp.
+    /// Keeps the whole rect inside the view centred on zero, allowing for the rect's pivot.
     /// </summary>
     private static Vector2 ClampTargetPosition(Vector2 targetPosition, RectTransform rectTransform)
     {
@@ -151,10 +150,11 @@ public class GlobalTooltipController : UIMonoBehaviour
         Vector2 viewRect = WindowsManager.Instance.ViewSize;
         Vector4 tooltipStatsClampBoundsDelta = new Vector4(-(viewRect.x * scaler),
                viewRect.y * scaler, viewRect.x * scaler, -(viewRect.y * scaler));
-        Vector4 tootipStatsClampBoundsDelta = new Vector4(tooltipStatsClampBoundsDelta.x + toolTipRect.x * scaler,
-            tooltipStatsClampBoundsDelta.y - toolTipRect.y * scaler,
-            tooltipStatsClampBoundsDelta.z - toolTipRect.x * scaler,
-            tooltipStatsClampBoundsDelta.w + toolTipRect.y * scaler);
+        Vector2 pivot = rectTransform.pivot;
+        Vector4 tootipStatsClampBoundsDelta = new Vector4(tooltipStatsClampBoundsDelta.x + toolTipRect.x * pivot.x,
+            tooltipStatsClampBoundsDelta.y - toolTipRect.y * (1f - pivot.y),
+            tooltipStatsClampBoundsDelta.z - toolTipRect.x * (1f - pivot.x),
+            tooltipStatsClampBoundsDelta.w + toolTipRect.y * pivot.y);
 
         returnTargetPos = targetPosition;
         returnTargetPos.x = Mathf.Clamp(returnTargetPos.x, tootipStatsClampBoundsDelta.x, tootipStatsClampBoundsDelta.z);
