@@ -403,11 +403,17 @@ namespace Hail.UI {
                     // instead re-reads the live stats and clears the lock.
                     if (type == FXStatType.SoftCurrency) {
 
+                        bool wasLocked = _instance._lockUpdates;
+                        _instance._lockUpdates = false;
                         _instance.InternalUpdateSoftCurrency(value, true, reduceCounterAction);
+                        _instance._lockUpdates = wasLocked;
                     }
                     else if (type == FXStatType.HardCurrency) {
                         
+                        bool wasLocked = _instance._lockUpdates;
+                        _instance._lockUpdates = false;
                         _instance.InternalUpdateHardCurrency(value, true, reduceCounterAction);
+                        _instance._lockUpdates = wasLocked;
                     }
                     else {
 
