@@ -164,6 +164,7 @@ namespace Hail.UI
                                 RectTransform tempWidgetRT = perkPrefab.GetComponent<RectTransform>();
                                 preferredWidgetWidth = tempWidgetRT.sizeDelta.x;
                                 preferredWidgetHeight = tempWidgetRT.sizeDelta.y;
+                                Destroy(perkPrefab);
                             }
                         }
                         //Calculate Height
@@ -181,11 +182,13 @@ namespace Hail.UI
                             preferredCellWidth = paddingX + preferredWidgetWidth;
                         }
                         cellSize = new Vector2(preferredCellWidth, preferredCellHeight);
+                        Destroy(cell);
                         return cellSize;
                     }
                 }
                 // Without size copying the prefab's own size is used unchanged.
                 cellSize = tempCellRt.sizeDelta;
+                Destroy(cell);
             }
             return cellSize;
         }
