@@ -202,6 +202,8 @@ namespace Hail.UI
             if (err != null)
             {
                // Might not be an error if the player even has a guild
+               _shouldCallServer = true;
+               SetUpGuildView();
                return;
             }
 
@@ -209,7 +211,9 @@ namespace Hail.UI
             // cached level as the previous one.
             if (CurrentGuild != null && res != null && res.Guild != null && res.Guild.Level != CurrentGuild.Level)
             {
-               OnGuildLevelUp(CurrentGuild.Level);
+               int previousLevel = CurrentGuild.Level;
+               CurrentGuild = res.Guild;
+               OnGuildLevelUp(previousLevel);
             }
 
             CurrentGuild = null;
