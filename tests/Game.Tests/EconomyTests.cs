@@ -28,6 +28,12 @@ namespace Game.Tests
             // Below the deck: the owned cards outside it, those not found yet, those coming soon, each in rows.
             List<string> rows = CardIds(tab.GetComponentsInChildren<LoadoutCardRowController>().SelectMany(r => r.GetComponentsInChildren<LoadoutSlotController>()));
             Assert.Equal(new[] { "card_dragon", "card_golem", "card_minions" }, rows.OrderBy(x => x));
+
+            // A card picked to go in, tapped itself while the deck waits for the card it replaces: the deck stays as it was.
+            List<string> before = CardManager.Instance.GetEquippedCards().Select(c => c.ID).ToList();
+            GameHost.Play("tap cardrow(Clone)[2]/Slot0/charactercardslot(Clone)", "wait 0.3", "tap charactercardmenu(Clone)/_UseButton", "wait 1",
+                "tap _CardToSwapContainer/charactercardslot(Clone)", "wait 1");
+            Assert.Equal(before, CardManager.Instance.GetEquippedCards().Select(c => c.ID));
         }
 
         /// <summary>The commands again, as a user repeats them, until the condition holds (a screen that closes once its sequence has played).</summary>

@@ -480,6 +480,11 @@ namespace Hail.UI
 			}
 			else
 			{
+				if (slot == _cardToSwitch)
+				{
+					return;
+				}
+
 				// Finds the clicked slot by card ID and falls back to slot 0 when there is no
 				// match.
 				int index = 0;
