@@ -112,6 +112,8 @@ namespace Hail.UI
         private StatsTooltipController _statsTooltip;
 
         private bool _pointerDown;
+
+        private string _ftueBaseId;
         public Transform SwapTransform
         {
             get
@@ -247,7 +249,11 @@ namespace Hail.UI
             // FTE
             var ftue = GetComponent<FtueComponent>();
             if (ftue != null)
-                ftue.SetId(ftue.Id + card.Model.ID.ToUpper());
+            {
+                if (_ftueBaseId == null)
+                    _ftueBaseId = ftue.Id;
+                ftue.SetId(_ftueBaseId + card.Model.ID.ToUpper());
+            }
         }
 
         /// <summary>
