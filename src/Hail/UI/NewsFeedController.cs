@@ -38,6 +38,8 @@ namespace Hail.UI
 
         private System.Action<bool> _onOpenReadView;
 
+        private bool _refreshOnEnable;
+
         public void Init(PopupTopBarContainer topBar, System.Action<bool> readViewOpen)
         {
             _onOpenReadView = readViewOpen;
@@ -65,11 +67,17 @@ namespace Hail.UI
         private void OnEnable()
         {
             GameEventsManager.Instance.RegisterListener("ON_MESSAGING_UPDATE", GetNews);
+            if (_refreshOnEnable)
+            {
+                _refreshOnEnable = false;
+                GetNews();
+            }
         }
 
         private void OnDisable()
         {
             GameEventsManager.Instance.UnregisterListener("ON_MESSAGING_UPDATE", GetNews);
+            _refreshOnEnable = true;
         }
 
         private void Setup()
