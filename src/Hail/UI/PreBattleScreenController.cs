@@ -101,6 +101,7 @@ namespace Hail.UI
 					{
 					if (_leagueUp)
 					{
+						_leagueUp = false;
 						StartLeagueUpFlow(_previousLeague, _currentLeague);
 
 						// The new-towers and new-abilities notifications fire only when the league
