@@ -128,9 +128,9 @@ namespace Hail.UI
             // past max.
             if((target - max) > 0)
             {
-                // For current 5, target 15, max 10 and a 1 second animation, the bar time is 1 -
-                // 5/10 = 0.5 seconds.
-                barAnimTime = animTime - (float) Mathf.Abs(target - max) / (target - current);
+                // For current 5, target 15, max 10 and a 1 second animation, the bar time is 1 *
+                // (1 - 5/10) = 0.5 seconds.
+                barAnimTime = animTime * Mathf.Clamp01(1f - (float) Mathf.Abs(target - max) / (target - current));
             }
 
             float elapsed = 0f;
