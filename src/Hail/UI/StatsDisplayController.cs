@@ -138,8 +138,8 @@ namespace Hail.UI
             foreach(KeyValuePair<StatWidgetController.Config, StatWidgetController> stat in _widgetByStatInfo)
             {
                 animDone = false;
-                // Without animateNumbers, animDone is never set and the loop waits until a tap
-                // sets _fastForward.
+                // Without animateNumbers, animDone is set when the intro ends unless skippable, in
+                // which case the loop waits until a tap sets _fastForward.
                 stat.Value.PlayIntro(delegate {
                     if (animateNumbers)
                     {
@@ -155,6 +155,10 @@ namespace Hail.UI
                         {
                             animDone = true;
                         }
+                    }
+                    else if(!_skippable)
+                    {
+                        animDone = true;
                     }
                 });
                 while(!animDone)
