@@ -12,8 +12,8 @@ namespace Hail.UI
 
 		public override void ConfigView(DecoratorConfig decoratorConfig)
 		{
-			// Both branches format League, so a negative league is shown as that number; the
-			// trailing id segment is used only in the drop overload.
+			// A negative league falls back to the trailing id segment, as in the drop
+			// overload.
 			if (decoratorConfig.ProductView.League >= 0)
 			{
 				_Text.text = string.Format(LocalizationProvider.Localize("ID_CHEST_NAME_FORMAT"), decoratorConfig.ProductView.League.ToString());
@@ -22,7 +22,7 @@ namespace Hail.UI
 			{
 				string lastText = decoratorConfig.ProductView.ViewId;
 				int index = lastText.LastIndexOf('_');
-				_Text.text = string.Format(LocalizationProvider.Localize("ID_CHEST_NAME_FORMAT"), decoratorConfig.ProductView.League.ToString());
+				_Text.text = string.Format(LocalizationProvider.Localize("ID_CHEST_NAME_FORMAT"), lastText.Substring(index + 1));
 			}
 		}
 
