@@ -285,8 +285,7 @@ namespace Hail.UI
             StoreBundleCellLayout bundleLayout = targetLayout as StoreBundleCellLayout;
             if (bundleLayout != null)
             {
-                // Bundle items are loaded into their slots on every Init without clearing earlier
-                // ones.
+                // Bundle items are loaded into their slots on every Init, in place of earlier ones.
                 bundleLayout.SetBundleItems(config.ProductView, productConfig);
             }
         }

@@ -25,6 +25,16 @@ namespace Hail.UI
         {
             List<StoreProductView.NestedView> nested = productView.GetNestedViews(productConfig);
 
+            // Items of an earlier layout of this cell are removed first.
+            for (int i = _Item1.childCount - 1; i >= 0; i--)
+            {
+                Destroy(_Item1.GetChild(i).gameObject);
+            }
+            for (int i = _Item2.childCount - 1; i >= 0; i--)
+            {
+                Destroy(_Item2.GetChild(i).gameObject);
+            }
+
             if (nested != null)
             {
                 for (int i = 0; i < nested.Count; i++)

@@ -73,6 +73,13 @@ namespace Hail.UI
                     SetChestCardAmounts(chestData);
                 }
             }
+            else if (_ChestCardAmountsContainer != null)
+            {
+                for (int i = _ChestCardAmountsContainer.childCount - 1; i >= 0; i--)
+                {
+                    Destroy(_ChestCardAmountsContainer.GetChild(i).gameObject);
+                }
+            }
         }
 
         // Populate the container with card rarity amount controllers.
