@@ -159,7 +159,7 @@ namespace Hail.UI
 			if(_card.AvailableDateType == CardModel.AvailableType.Available)
 			{
 				// With popups blocked, the callout names the league where the card is found.
-				if(_blockPopupForLockedCards)
+				if(_blockPopupForLockedCards && _cardConfig.State != UICharacterCardView.State.ACTIVE)
 				{
 					GlobalCalloutsController.ShowCallout(string.Format(LocalizationProvider.Localize("ID_2_3_1_CALLOUT_CARD_FOUND_IN_LEAGUE"),
 	                                                                   _card.ArenaUnlock), 
