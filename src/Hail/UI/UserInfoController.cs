@@ -23,19 +23,30 @@ namespace Hail.UI
 
 		[SerializeField]
 		private GuildInfoWidgetController _GuildInfo;
+
+		private bool _ShowsOtherPlayer;
 		
 		private void OnEnable()
 		{
-			GameEventsManager.Instance.RegisterListener("ACCOUNT_UPDATED", SetInfoForLocalUser);
+			GameEventsManager.Instance.RegisterListener("ACCOUNT_UPDATED", OnAccountUpdated);
 		}
 
 		private void OnDisable()
 		{
-			GameEventsManager.Instance.UnregisterListener("ACCOUNT_UPDATED", SetInfoForLocalUser);
+			GameEventsManager.Instance.UnregisterListener("ACCOUNT_UPDATED", OnAccountUpdated);
+		}
+
+		private void OnAccountUpdated()
+		{
+			if(!_ShowsOtherPlayer)
+			{
+				SetInfoForLocalUser();
+			}
 		}
 
 		public void Init(Config config)
 		{
+			_ShowsOtherPlayer = true;
 			SetInfo(config);
 
 		}
@@ -46,6 +57,7 @@ namespace Hail.UI
 		/// </summary>
 		public void SetInfoForLocalUser()
 		{
+			_ShowsOtherPlayer = false;
 			IUserProvider user = ServiceLocator.Get<IUserProvider>();
 			IUserStatProvider userStat = ServiceLocator.Get<IUserStatProvider>();
 			Config config = new Config();
