@@ -409,8 +409,8 @@ public class HailActor : MonoBehaviour, IAIEventListener
         {
             //rebalance
             duration /= 2;
-            enter -= duration;
-            exit -= duration;
+            enter += duration;
+            exit += duration;
         }
 
         var startFrame = AISystem.Instance.TotalTicks; //reset frame
