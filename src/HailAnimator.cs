@@ -274,13 +274,8 @@ public class HailAnimator : MonoBehaviour, IAIEventListener
                 _currentFx.loop = false;
                 _currentFx.Stop();
 
-                // Only inverted attachments clear the reference; otherwise _currentFx keeps
-                // pointing at the stopped effect, so PlayEC will not load a new one and a
-                // persistent responder stays blocked.
-                if(InvertECAttachment)
-                {
-                    _currentFx = null;
-                }
+                // The reference is cleared so that a later activation can load a new effect.
+                _currentFx = null;
 
             }
             else
@@ -1343,6 +1338,7 @@ public class HailAnimator : MonoBehaviour, IAIEventListener
     public static Dictionary<string, int> anim_Lookup = new Dictionary<string, int>() {
                                         { "an_chr_move_default", Animator.StringToHash("an_chr_move_default")},
                                         { "an_chr_ability0_default", Animator.StringToHash("an_chr_ability0_default")},
+                                        { "an_chr_ability1_default", Animator.StringToHash("an_chr_ability1_default")},
                                         { "an_chr_idle_default", Animator.StringToHash("an_chr_idle_default")},
                                         { "an_chr_move_charge", Animator.StringToHash("an_chr_move_charge")},
                                         { "an_chr_ability0_special", Animator.StringToHash("an_chr_ability0_special")},
