@@ -56,14 +56,14 @@ public class HailAnimatorOptimizer : MonoBehaviour
     {
         HailAnimatorOptimizer other = g.GetComponent<HailAnimatorOptimizer>();
 
-        // The cache is used only when g has its own optimizer, but the lookup reads this
+        // The cache is used only when g has its own optimizer, and the lookup reads that
         // component's boneList.
-        if ((other != null) && boneList.ContainsKey(bone))
+        if ((other != null) && other.boneList.ContainsKey(bone))
         {
-            if (boneList[bone] == null)
+            if (other.boneList[bone] == null)
                 return null;
 
-            return boneList[bone].gameObject;
+            return other.boneList[bone].gameObject;
         }
 
         return Utils.FindGameObject(bone, g, false, false);
