@@ -85,8 +85,8 @@ public class HailFXStateTracker : MonoBehaviour
             {
                 this.currentFX.loop = false;
                 this.currentFX.Stop();
-                stopFirst = true;
             }
+            stopFirst = true;
         }
         else
         {
