@@ -183,8 +183,8 @@ public class HailMatchSimulator : IAISystemProfiler, IAIEventListener
         }
 
         // Only entries that are card uses on both sides are compared; other command types at the
-        // same index pass unchecked. If p2 has fewer commands, indexing past its end throws.
-        for (int i=0; i< p1Commands.Count; ++i)
+        // same index pass unchecked. Comparison stops at the end of the shorter list.
+        for (int i=0; i< p1Commands.Count && i < p2Commands.Count; ++i)
         {
             UseCardAISystemCommand c1 = p1Commands[i] as UseCardAISystemCommand;
             UseCardAISystemCommand c2 = p2Commands[i] as UseCardAISystemCommand;
