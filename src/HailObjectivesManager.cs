@@ -21,12 +21,12 @@ public class HailObjectivesManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The callback is added with +=, so each call to Init adds one more subscriber and never
-	/// removes the earlier ones.
+	/// The callback is assigned with =, so each call to Init replaces any earlier subscriber
+	/// with the new one.
 	/// </summary>
 	public void Init(List<GameObject> towerObjs, Action<HailGame.PlayerTags> onObjectivesComplete)
 	{
-        _onObjectivesComplete += onObjectivesComplete;
+        _onObjectivesComplete = onObjectivesComplete;
 
         ActiveObjectives = new List<HailGameObjective>();
 		PlayerScore = 0;
