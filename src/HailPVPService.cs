@@ -239,6 +239,12 @@ public class HailPVPService
 		
 		// The timer fires off the main thread, so the check and the callback are queued onto the
 		// main thread. The delay is in milliseconds, so 30 seconds becomes 30000.
+		if (_matchRequestTimer != null)
+		{
+			_matchRequestTimer.Dispose();
+			_matchRequestTimer = null;
+		}
+
 		_matchRequestTimer = EasyTimer.SetTimeout(()=>{
 			
 			MainThreadManager.Instance.QueueEvent(() => {
@@ -906,9 +912,12 @@ public class HailPVPService
 			var gameProvider = new AISystemClientGameDataProvider();
 			var aiSystem = new AISystem(gameProvider, false, false, matchId, false);
 			var gameData = JsonConvert.DeserializeObject<Dictionary<string, object> >(res.GameData);
-			// The cast requires the deserialized value to already be a list of commands. Otherwise
-			// it throws inside the callback.
-			var comms = (List<BaseAISystemCommand>)gameData["SerializedCommands"];
+			// The commands arrive as a JSON array; each is rebuilt as its concrete type from its type_name.
+			var comms = new List<BaseAISystemCommand>();
+			foreach (var command in (Newtonsoft.Json.Linq.JArray)gameData["SerializedCommands"])
+			{
+				comms.Add(AISystem.GetDeserializedCommand(command.ToString()));
+			}
 			
 			aiSystem.LocalPriority = System.Convert.ToInt32( gameData["ClientSlot"] );
 			aiSystem.LoadSerializedCommands(comms);
@@ -1067,6 +1076,7 @@ public class HailPVPService
 			
 			if (err != null)
 			{
+				StopListening();
 				matchAcceptErrorCallback(err);
 				return;
 			}
