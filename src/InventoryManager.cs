@@ -118,8 +118,10 @@ public class InventoryManager : MonoBehaviour
             _inventory = inventory;
         else
         {
-            // Only recipes and tokens are merged here; gems and potions keep their earlier lists.
+            // Recipes, gems and potions are merged here; tokens are replaced.
             UpdateInventoryItems(inventory.Recipes, _inventory.Recipes);
+            UpdateInventoryItems(inventory.Gems, _inventory.Gems);
+            UpdateInventoryItems(inventory.Potions, _inventory.Potions);
             _inventory.Tokens = inventory.Tokens;
         }
     }
