@@ -101,7 +101,7 @@ class CustomStringConverter : JsonConverter
             else
             {
                 // Strings and other token types fall through here after the token was consumed.
-                return serializer.Deserialize(reader);
+                return (String)token;
             }
         }
         else
@@ -127,6 +127,8 @@ public static class JsonConfig
         {
             NullValueHandling = NullValueHandling.Ignore,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            // Date-like strings stay strings, so string fields keep the text as sent.
+            DateParseHandling = DateParseHandling.None,
             Converters = new List<JsonConverter>() {new CustomIntConverter(), new CustomStringConverter() }
         };
     }
