@@ -57,27 +57,26 @@ public class LinearCurveAnimator : MonoBehaviour {
 	
 		if(useTranslation == true && translationCurve.length > 0) {	
 			// The curve is evaluated at translation_timer directly, while the timer grows by
-			// deltaTime / translation_time per frame and is compared with translation_time. With
-			// translation_time 2 the timer rises by 0.5 per second and the limit is 2, so the
-			// curve's 0..1 range is passed after 2 s and the limits apply after 4 s.
+			// deltaTime / translation_time per frame and is kept within the curve's 0..1 range,
+			// so one pass takes translation_time seconds.
 			this.transform.position = Vector3.Lerp(startPosition, endPosition, translationCurve.Evaluate( translation_timer / 1.0f )); 
 			
 			translation_timer += (Time.deltaTime / translation_time) * translation_direction;
 			
 			switch(loopMode) {
 				case LoopMode.NONE:
-					if( translation_timer >= translation_time ) {
-						translation_timer = translation_time;
+					if( translation_timer >= 1.0f ) {
+						translation_timer = 1.0f;
 					} 
 					break;
 				case LoopMode.LOOP:
-					if( translation_timer >= translation_time ) {
+					if( translation_timer >= 1.0f ) {
 						translation_timer = 0.0f;
 					}
 					break;
 				case LoopMode.PINGPONG:
-					if( translation_timer >= translation_time ) {
-						translation_timer = translation_time;
+					if( translation_timer >= 1.0f ) {
+						translation_timer = 1.0f;
 						translation_direction = -1.0f;
 					} else if( translation_timer <= 0 ) {
 						translation_timer = 0;
@@ -102,18 +101,18 @@ public class LinearCurveAnimator : MonoBehaviour {
 			
 			switch(loopMode) {
 				case LoopMode.NONE:
-					if( rotation_timer >= rotation_time ) {
-						rotation_timer = rotation_time;
+					if( rotation_timer >= 1.0f ) {
+						rotation_timer = 1.0f;
 					} 
 					break;
 				case LoopMode.LOOP:
-					if( rotation_timer >= rotation_time ) {
+					if( rotation_timer >= 1.0f ) {
 						rotation_timer = 0.0f;
 					}
 					break;
 				case LoopMode.PINGPONG:
-					if( rotation_timer >= rotation_time ) {
-						rotation_timer = rotation_time;
+					if( rotation_timer >= 1.0f ) {
+						rotation_timer = 1.0f;
 						rotation_direction = -1.0f;
 					} else if( rotation_timer <= 0 ) {
 						rotation_timer = 0;
