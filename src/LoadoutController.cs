@@ -150,11 +150,11 @@ public class LoadoutController
 	}
 
 	/// <summary>
-	/// Out-of-range indexes give null; an empty slot inside the range is read without a null check.
+	/// Out-of-range indexes and empty slots give null.
 	/// </summary>
 	public CardData GetCardFromTray( int index )
 	{
-		if ( index < 0 || index >= CardLoadout.Tray.Length )
+		if ( index < 0 || index >= CardLoadout.Tray.Length || CardLoadout.Tray[index] == null )
 		{
             return null;
 		}

@@ -419,6 +419,13 @@ namespace Hail.UI
 
             SpawnInfo info = _spawnInfo[unitId];
             CardData data = HailGame.Instance.Player.Loadout.GetCardFromTray(info.SlotIndex);
+            if (data == null)
+            {
+                if (inputAccepted != null)
+                    inputAccepted(false);
+
+                return;
+            }
             IntVector2 grid;
             HailGame.WorldToGrid(position, out grid);
             IntVector2 gp = BELNEZA.Simulation.AIWorld.Instance.SnapInSpawnableArea(grid.X, grid.Y, BELNEZA.Simulation.AISystem.TeamToSlot((int)HailGame.PlayerTags.PLAYER), (int)data.Model.CardType, HailGame.Instance.Player.Objective, data.Model.FreeSpawn);
@@ -523,6 +530,13 @@ namespace Hail.UI
             if (info != null)
             {
                 CardData data = HailGame.Instance.Player.Loadout.GetCardFromTray(info.SlotIndex);
+                if (data == null)
+                {
+                    if (inputAccepted != null)
+                        inputAccepted(false);
+
+                    return;
+                }
 
                 IntVector2 gp;
                 HailGame.WorldToPosition(info.UnitPreview.transform.position, out gp);
