@@ -356,7 +356,7 @@ public class LocalizationManager : MonoBehaviour, ILocalizationProvider
         // Locale is assigned unchecked; LoadLanguage may still reset it to the default.
         locale = loc;
 
-        // Clearing to empty or "debug" drops fonts and all entries and never calls cb.
+        // Clearing to empty or "debug" drops fonts and all entries, then calls cb.
         if (string.IsNullOrEmpty(loc) || loc == "debug")
         {
             Destroy(_font);
@@ -366,6 +366,7 @@ public class LocalizationManager : MonoBehaviour, ILocalizationProvider
 
             _dictionaries.Clear();
             _lookupTable.Clear();
+            cb();
         }
         else
         {
