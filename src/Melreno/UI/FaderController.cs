@@ -65,6 +65,7 @@ namespace Melreno.UI
             // waiting for a fade.
             if (_currentState == FaderState.FADE_IDLE || _currentState == FaderState.FADING_IN)
             {
+                _onFadeOutActions.RemoveAt(_onFadeOutActions.Count - 1);
                 if (onFadeOut != null)
                 {
                     onFadeOut();
@@ -87,6 +88,10 @@ namespace Melreno.UI
                 // The state changes only after the callbacks, so a FadeOut called from one of them
                 // is queued rather than starting a new fade.
                 _currentState = FaderState.FADE_IDLE;
+                if (_onFadeInActions.Count > 0)
+                {
+                    FadeIn(null);
+                }
             }));
         }
 
@@ -106,6 +111,7 @@ namespace Melreno.UI
             // once.
             if (_currentState == FaderState.IDLE)
             {
+                _onFadeInActions.RemoveAt(_onFadeInActions.Count - 1);
                 if (onFadeIn != null)
                 {
                     onFadeIn();
