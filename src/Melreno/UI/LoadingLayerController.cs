@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Hail.UI;
 using UnityEngine;
 
@@ -76,7 +77,7 @@ namespace Melreno.UI
                     break;
                 }
             }
-            Showing = false;
+            Showing = _loadingDict.Values.Any(v => v != null);
         }
 
         private void OpenLoadingWindow(LoadingViewType type)
