@@ -11,6 +11,23 @@ public class UIFXGroup : MonoBehaviour
 
     private RenderTexture _renderTexture;
 
+    private void OnDestroy()
+    {
+        if (_renderTexture == null)
+        {
+            return;
+        }
+
+        if (UIFXCamera != null && UIFXCamera.targetTexture == _renderTexture)
+        {
+            UIFXCamera.targetTexture = null;
+        }
+
+        _renderTexture.Release();
+        Destroy(_renderTexture);
+        _renderTexture = null;
+    }
+
     public GameObject GetFXContainer()
     {
         return FXContainer;
