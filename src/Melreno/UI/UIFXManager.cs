@@ -119,6 +119,11 @@ namespace Melreno.UI
 
                 var fxContainer = uiFXGroup.GetFXContainer();
                 var fx = FXManager.Instance.LoadFX(controller.ECString, fxContainer, AssetManager.AssetStorage.TEMPORARY, true);
+                if (fx == null)
+                {
+                    Destroy(uiFXGroup.gameObject);
+                    return;
+                }
                 fx.Play();
 
                 var fxConfig = new FXConfig { FX = fx, FXGroup = uiFXGroup, YPosition = yPosition };
@@ -148,8 +153,13 @@ namespace Melreno.UI
 
         public void StopEC(UIFXController controller)
         {
-            if (!_fxControllerDict.ContainsKey(controller) || _fxControllerDict[controller].FX == null)
+            if (!_fxControllerDict.ContainsKey(controller))
             {
+                return;
+            }
+            if (_fxControllerDict[controller].FX == null)
+            {
+                _fxControllerDict.Remove(controller);
                 return;
             }
 
