@@ -164,7 +164,7 @@ namespace OZ
 			// Splits the growth range: ene_mod percent goes to the early segment and the rest to
 			// the late one, e.g. range 200 at 25 gives chara_max 50 and enemy_max 150.
 			int chara_max = IntPercentMod((maxStat - baseStat), ene_mod);
-			int enemy_max = maxStat - chara_max;
+			int enemy_max = (maxStat - baseStat) - chara_max;
 
 			// First segment: levels 1..ene_cur grow the chr_pow curve toward chara_max, e.g.
 			// ene_cur 40 and level 21 give progress 0.513.
@@ -375,8 +375,8 @@ namespace OZ
             // When the stored value does not parse, TryParse sets result to 0, so an unparsable
             // constant yields 0, not the default.
             Int32.TryParse(input, out result);
-            // With avoidZero set, the default is returned even when the stored value parsed.
-            if (avoidZero)
+            // With avoidZero set, a zero result is replaced by the default.
+            if (avoidZero && result == 0)
             {
                 return defaultValue;
             }
