@@ -34,6 +34,7 @@ public class ParticleLerp : MonoBehaviour
 	IEnumerator _lerp (Vector3 pos , System.Action cb)
 	{
 		target = pos;
+		currentTime = 0f;
 		bool done = false;
 		while(!done)
 		{
@@ -49,6 +50,7 @@ public class ParticleLerp : MonoBehaviour
 			yield return null;	
 		}
 		
+		if (cb != null) cb ();
 		yield return 0;
 	}
 	
