@@ -117,6 +117,7 @@ public class ReflectionWrapper {
 	public object Call(string name, params object[] parameters) {
 		MethodInfo minfo = (from m in baseType.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
 			where m.Name == name
+			where m.GetParameters().Length >= parameters.Length
 			where !m.GetParameters().Where((p, i) => {
 				if (i >= parameters.Length && !p.IsOptional)
 					return true;
@@ -126,9 +127,8 @@ public class ReflectionWrapper {
 			}).Any()
 			select m).FirstOrDefault();
 		
-		// Missing optional arguments are not filled in here; parameters is passed as given to
-		// Invoke.
-		return minfo.Invoke(instance, parameters);
+		// Missing optional arguments are filled in with their default values before Invoke.
+		return minfo.Invoke(instance, FillOptional(minfo, parameters));
 	}
 
 	/// <summary>
@@ -137,6 +137,7 @@ public class ReflectionWrapper {
 	public object CallStatic(string name, params object[] parameters) {
 		MethodInfo minfo = (from m in baseType.GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static)
 			where m.Name == name
+			where m.GetParameters().Length >= parameters.Length
 			where !m.GetParameters().Where((p, i) => {
 				if (i >= parameters.Length && !p.IsOptional)
 					return true;
@@ -146,7 +147,18 @@ public class ReflectionWrapper {
 			}).Any()
 			select m).FirstOrDefault();
 		
-		return minfo.Invoke(null, parameters);
+		return minfo.Invoke(null, FillOptional(minfo, parameters));
+	}
+
+	private static object[] FillOptional(MethodInfo m, object[] parameters) {
+		ParameterInfo[] ps = m.GetParameters();
+		if (ps.Length <= parameters.Length)
+			return parameters;
+		object[] args = new object[ps.Length];
+		Array.Copy(parameters, args, parameters.Length);
+		for (int i = parameters.Length; i < ps.Length; i++)
+			args[i] = ps[i].DefaultValue;
+		return args;
 	}
 
 	/// <summary>
