@@ -151,9 +151,9 @@ public class ShiftPosition : ShiftBase
 
         if (float.IsNaN(_to.x) || float.IsNaN(_to.y) || float.IsNaN(_to.z)) return;
 
-		// In screen space the lerp drives the world position; otherwise it drives the local
-		// position, even when _from was taken from the world position.
-		if (ConvertToScreenSpace) transform.position			= Vector3.Lerp(_from, _to, Progress);
+		// In screen space, or when _from was taken from the world position, the lerp drives the
+		// world position; otherwise it drives the local position.
+		if (ConvertToScreenSpace || !UseLocalPositionAsStart) transform.position	= Vector3.Lerp(_from, _to, Progress);
 		else					  transform.localPosition		= Vector3.Lerp(_from, _to, Progress);
 
 		base.UpdateAction();
