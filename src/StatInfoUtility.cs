@@ -21,9 +21,9 @@ public static class StatInfoUtility {
 	/// These start out as raw keys. LocalizeCommonString replaces some of them with localized text
 	/// on its first successful call.
 	/// </summary>
-	public static string LocalizedMovementBuilding = "ID_STAT_CARD_TARGET_BUILDING";
-	public static string LocalizedMovementGround = "ID_STAT_CARD_TARGET_GROUND";
-	public static string LocalizedMovementAir = "ID_STAT_CARD_TARGET_GROUND_AIR";
+	public static string LocalizedMovementBuilding = "ID_STAT_CARD_MOVEMENT_BUILDING";
+	public static string LocalizedMovementGround = "ID_STAT_CARD_MOVEMENT_GROUND";
+	public static string LocalizedMovementAir = "ID_STAT_CARD_MOVEMENT_AIR";
 	public static string LocalizedSeconds = "ID_STAT_CARD_SECONDS";
 	public static string LocalizedMelee = "ID_STAT_CARD_MELEE";
 	public static string LocalizedLevel = "ID_CARD_SLOT_LEVEL";
@@ -169,8 +169,9 @@ public static class StatInfoUtility {
 		// The flag is set before the move-speed table is filled. If parsing fails, later calls
 		// will not fill the table again.
 		_localized = true;
-		// The movement strings are not localized here, so they keep the raw keys they were given
-		// at start-up.
+		LocalizedMovementBuilding = LocalizationManager.Instance.Localize(LOC_MOVEMENT_BULDING);
+		LocalizedMovementGround = LocalizationManager.Instance.Localize(LOC_MOVEMENT_GROUND);
+		LocalizedMovementAir = LocalizationManager.Instance.Localize(LOC_MOVEMENT_AIR);
 		LocalizedTargetBuilding = LocalizationManager.Instance.Localize(LOC_TARGET_BULDING);
 		LocalizedTargetGround = LocalizationManager.Instance.Localize(LOC_TARGET_GROUND);
 		LocalizedTargetGroundAir = LocalizationManager.Instance.Localize(LOC_TARGET_GROUND_AIR);
@@ -937,19 +938,18 @@ public static class StatInfoUtility {
 		for(int i = 0; i < data.SpawnUnitID.Count; i++)
 		{
 			UnitModel unit = GamedataManager.Instance.Gamedata.Units.GetUnitModelByID(data.SpawnUnitID[i]);
-			// The offsets are added here as given, with no special meaning for -1, unlike
-			// GetChildrenAgentDatas.
-			children.Add(AgentData.CreateAgent(data.CardID, data.Level + data.SpawnLevelOffset, unit.StatsJSON));
+			// An offset of -1 pins the child at level 1, as in GetChildrenAgentDatas.
+			children.Add(AgentData.CreateAgent(data.CardID, data.SpawnLevelOffset == -1 ? 1 : data.Level + data.SpawnLevelOffset, unit.StatsJSON));
 		}
 		for(int i = 0; i < data.SpawnOnSpawnUnitID.Count; i++)
 		{
 			UnitModel unit = GamedataManager.Instance.Gamedata.Units.GetUnitModelByID(data.SpawnOnSpawnUnitID[i]);
-			children.Add(AgentData.CreateAgent(data.CardID, data.Level + data.SpawnOnSpawnLevelOffset, unit.StatsJSON));
+			children.Add(AgentData.CreateAgent(data.CardID, data.SpawnOnSpawnLevelOffset == -1 ? 1 : data.Level + data.SpawnOnSpawnLevelOffset, unit.StatsJSON));
 		}
 		for(int i = 0; i < data.SpawnOnDeathUnitID.Count; i++)
 		{
 			UnitModel unit = GamedataManager.Instance.Gamedata.Units.GetUnitModelByID(data.SpawnOnDeathUnitID[i]);
-			children.Add(AgentData.CreateAgent(data.CardID, data.Level + data.SpawnOnDeathLevelOffset, unit.StatsJSON));
+			children.Add(AgentData.CreateAgent(data.CardID, data.SpawnOnDeathLevelOffset == -1 ? 1 : data.Level + data.SpawnOnDeathLevelOffset, unit.StatsJSON));
 		}
 		return children;
 	}

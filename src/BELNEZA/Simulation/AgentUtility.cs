@@ -358,9 +358,9 @@ namespace BELNEZA.Simulation
                 case StatTypes.SIZE: return data.Size;
                 case StatTypes.REMOVE_TIME: return data.RemoveTime;
                 case StatTypes.CUSTOM_TIME: return data.CustomTime;
-                case StatTypes.SPAWN_LEVEL: return data.SpawnLevelOffset + data.Level;
-                case StatTypes.DEATH_SPAWN_LEVEL: return data.SpawnOnDeathLevelOffset + data.Level;
-                case StatTypes.SPAWN_SPAWN_LEVEL: return data.SpawnOnSpawnLevelOffset + data.Level;
+                case StatTypes.SPAWN_LEVEL: return data.SpawnLevelOffset == -1 ? 1 : data.SpawnLevelOffset + data.Level;
+                case StatTypes.DEATH_SPAWN_LEVEL: return data.SpawnOnDeathLevelOffset == -1 ? 1 : data.SpawnOnDeathLevelOffset + data.Level;
+                case StatTypes.SPAWN_SPAWN_LEVEL: return data.SpawnOnSpawnLevelOffset == -1 ? 1 : data.SpawnOnSpawnLevelOffset + data.Level;
                 case StatTypes.TRANSFORM_LEVEL: return data.TransformationLevelOffset + data.Level;
                 case StatTypes.TRANSFORM_DURATION: return data.TransformationDuration;
                 case StatTypes.DEATH_DAMAGE: return data.DeathDamage;
