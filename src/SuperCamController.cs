@@ -256,7 +256,8 @@ public class SuperCamController : MonoBehaviour
         }
         if (_interruptBlend)
         {
-            worldPoint = BlendVector3(_interruptedLook, worldPoint, InterruptBlendNorm * Vector3.one);
+            Vector3 interruptedWorld = SuperCamUtility.GetContainerWorld(_cam.transform.parent, _interruptedLook);
+            worldPoint = BlendVector3(interruptedWorld, worldPoint, InterruptBlendNorm * Vector3.one);
         }
         transform.LookAt(worldPoint);
         _lastLook = SuperCamUtility.GetContainerLocal(_cam.transform.parent, worldPoint);
@@ -485,9 +486,8 @@ public class SuperCamController : MonoBehaviour
 
         if (blendB.magnitude < float.Epsilon)
         {
-            // This blends a second time toward an already blended finalA, which squares the
-            // effective weight, e.g. 0.5 yields 0.75.
-            return BlendVector3(start, finalA, blendA);
+            // finalA is already start blended toward A, so it is returned as is.
+            return finalA;
         }
 
         float totalX = blendB.x + blendA.x;
