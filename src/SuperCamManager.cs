@@ -575,8 +575,8 @@ public class SuperCamManager : MonoBehaviour
 				{
 					// Complete fires on the first held frame while _playingSequence stays true, so
 					// StopSequence can still post complete again later.
-					InternalMarkSequenceComplete();
 					_holdingSequence = true;
+					InternalMarkSequenceComplete();
 				}
 			}
 			else if(!_currentSequence.Looping && !_currentSequence.HoldOnFinish)
@@ -591,21 +591,25 @@ public class SuperCamManager : MonoBehaviour
 		{
 			// Stops first so listeners see the finished sequence complete before the idle start is
 			// posted.
+			SuperCamSequence finished = _currentSequence;
 			InternalStopSequence();
 			
 			// Play idle if not holding
-			if (!_currentSequence.HoldOnFinish && _idleSequence != null)
+			if (!finished.HoldOnFinish && _idleSequence != null)
 			{
 				// The idle sequence is reused again and again, so it must not be cleaned up.
-				if (_currentSequence != _idleSequence)
+				if (finished != _idleSequence && (finished != _currentSequence || !_playingSequence))
 				{
 					// Per-play sequences are cleaned up before _currentSequence is replaced by the
 					// idle.
-					SuperCamUtility.CleanUpSequence(_currentSequence);
+					SuperCamUtility.CleanUpSequence(finished);
 				}
 				// The old sequence is still current here, so its interrupt-blend setting decides
 				// how the idle blends in.
-				InternalPlaySequence(_idleSequence);
+				if (!_playingSequence)
+				{
+					InternalPlaySequence(_idleSequence);
+				}
 			}
 		}
 		else
@@ -713,9 +717,10 @@ public class SuperCamManager : MonoBehaviour
 		SuperCamEventArgs args = new SuperCamEventArgs();
 		args.Sequence = _currentSequence;
 		_sequenceComplete = true;
-		// The callback is run before the event and cleared, so it fires at most once per play.
-		if(_onSequenceComplete != null) {_onSequenceComplete(_currentSequence);}
+		// The callback is cleared and then run before the event, so it fires at most once per play.
+		Action<SuperCamSequence> onComplete = _onSequenceComplete;
 		_onSequenceComplete = null;
+		if(onComplete != null) {onComplete(_currentSequence);}
 		// A listener that plays a new sequence here runs before the caller resumes, so the caller
 		// must not assume _currentSequence is unchanged.
 		this.Post(CameraEvents.ON_SEQUENCE_COMPLETE, args);
