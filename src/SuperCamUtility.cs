@@ -521,7 +521,14 @@ public static class SuperCamUtility
     /// <param name="obj"></param>
     public static void DestroyInternal(GameObject obj)
     {
-        GameObject.Destroy(obj);
+        if (Application.isPlaying)
+        {
+            GameObject.Destroy(obj);
+        }
+        else
+        {
+            GameObject.DestroyImmediate(obj);
+        }
     }
 
     /// <summary>
