@@ -196,6 +196,8 @@ public class ThrobberController : MonoBehaviour
 			{
 				// We only want one input blocker active at any given time
 				WindowController window = CreateWindow("UI/LoadingView/ThrobberInputBlocker");
+				if (window == null)
+					return;
 				_activeInputBlockers.Add(ThrobberConstants.THROBBER_INPUT_BLOCKER_KEY, window);
 
 				Canvas canvas = window.gameObject.GetComponent<Canvas>();
