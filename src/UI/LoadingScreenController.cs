@@ -20,6 +20,7 @@ namespace UI
         CanvasGroup cv = null;
         Action callback;
         float alpha;
+        Coroutine fadeIn;
 
         protected override void Awake()
         {
@@ -56,12 +57,15 @@ namespace UI
             cv = GetComponent<CanvasGroup>();
             callback = cb;
             RefreshProgress(0);
-            StartCoroutine(FadeIn());
+            fadeIn = StartCoroutine(FadeIn());
         }
 
         public void Kill(Action cb)
         { 
             callback = cb;
+            if (fadeIn != null)
+                StopCoroutine(fadeIn);
+            fadeIn = null;
             StartCoroutine(FadeOut());
         }
 
