@@ -33,10 +33,9 @@ namespace UI
         void Start()
         {
             // Initially set all stars off.
-            for (int i = 0; i < StarAnimators.Count; i++)
+            for (int i = Math.Max(_startCount, 0); i < StarAnimators.Count; i++)
             {
-                // Fires for every star at Start, which can turn off stars lit by a rating set
-                // earlier.
+                // Fires at Start only for stars beyond any rating set earlier, so those stay lit.
                 StarAnimators[i].SetTrigger("StarRatingGroupOff");
             }
         }
