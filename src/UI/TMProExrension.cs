@@ -37,8 +37,7 @@ namespace UI
         }
 
         /// <summary>
-        /// Stops without passing a target, so the text stays at whatever intermediate value was
-        /// last shown.
+        /// Stops without passing a target, so the controller applies the last stored target text.
         /// </summary>
         public static void SkipAnimation( this TextMeshProUGUI tmpText )
         {
@@ -118,6 +117,9 @@ namespace UI
 
         public void StopAnimation( string targetText = "" ) {
             StopAllCoroutines();
+            if( string.IsNullOrEmpty( targetText ) ) {
+                targetText = _targetText;
+            }
             if( _tmpText  != null && !string.IsNullOrEmpty( targetText ) ) {
                 _tmpText.text = targetText;
             }
