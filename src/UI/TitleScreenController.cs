@@ -36,6 +36,7 @@ namespace UI
         public static int currentLoadCount = 0;
         CanvasGroup cg = null;
         float alpha = 0;
+        Coroutine fadeInRoutine = null;
 
         public enum ProgressBarMode
         {
@@ -67,6 +68,8 @@ namespace UI
 
         public void StartFadeOut(Action cb)
         {
+            if (fadeInRoutine != null)
+                StopCoroutine(fadeInRoutine);
             StartCoroutine(_fadeOut(cb));
         }
 
@@ -210,7 +213,7 @@ namespace UI
             }
             base.Refresh();
             // Login only starts after the fade-in finishes, and only when autoLogin is set.
-            StartCoroutine(_fadeIn(() =>
+            fadeInRoutine = StartCoroutine(_fadeIn(() =>
             {
                 if (autoLogin)
                 {
