@@ -458,6 +458,16 @@ public class UIPostEffectsController : MonoBehaviour
             // One pass per frame spreads the GPU cost and shows the blur building up.
             yield return waitForEndOfFrame;
         }
+
+        // Keep the final result in blurredBackground so the temporary texture can be freed.
+        if ((blurIterations % 2) == 1)
+        {
+            Graphics.Blit(secondary, blurredBackground);
+            dimmerMaterial.SetTexture("_MainTex", blurredBackground);
+            dimmerComponent.canvasRenderer.SetMaterial(dimmerMaterial, blurredBackground);
+        }
+        secondary.Release();
+        Destroy(secondary);
     }
 
     void ReleaseBlurredBackground()
