@@ -1,251 +1,276 @@
 using UnityEngine;
-using System;
-using System.Collections.Generic;
-using BELNEZA.Simulation;
-using BELNEZA.Client;
-using BELNEZA.Client.Gamedata;
-using Hail.UI;
-using Newtonsoft.Json;
+using System.Collections;
+using BELNEZA.Events;
 
+/// <summary>
+/// Bridge to capture methods on the Android activity, called by name over JNI, so the activity must
+/// define them.
+/// </summary>
+public class ReplayManager : MonoBehaviour {
+	//gui
+	public static bool showGUI = false;
+	string lastError = "";
 
-public class HailReplayManager
-{
-	List<string> _cachedMatches = new List<string>();
-	private int index = 0;
-	public bool InDemoMode = false;
-
-	public void StartDemo()
+	public enum OVERLAY_STATE
 	{
-		LoadIntoNextMatch();
-	}
-
-	private void LoadIntoNextMatch()
-	{
-		bool shouldGetMatches = ShouldGetMatches();
-		if (shouldGetMatches == true)
-		{
-			GetRecentMatchesAndLoad();
-		}
-		else
-		{
-			ReplayOptions options = new ReplayOptions();
-			options.MatchId = ReturnNextMatch();
-			StartReplay(options);
-		}
-	}
-
-	private void GetRecentMatchesAndLoad()
-	{
-		ClientManager.Instance.HailPVPService.GetLatestMatches((err, res) =>
-  		{
-  			// On an error or an empty result nothing happens, and the demo stops.
-  			if(res != null && res.Count > 0)
-  			{
-				index = 0;
-  				_cachedMatches = res;
-				ReplayOptions options = new ReplayOptions();
-  				options.MatchId = _cachedMatches[index];
-  				StartReplay(options);
-  			}
-  		});
-	}
-
-
-	/// <summary>
-	/// Moves forward before reading, so index 0 is never returned here; it is played by
-	/// GetRecentMatchesAndLoad.
-	/// </summary>
-	private string ReturnNextMatch()
-	{
-		index++;
-		string matchId = _cachedMatches[index];
-		return matchId;
+		SHOWN         = 1,
+		STARTED       = 2,
+		STOPPED       = 3,
+		DISMISSED     = 4
 	}
 
 	/// <summary>
-	/// The list is fetched again when empty, or when the last cached match has been played, which
-	/// keeps ReturnNextMatch within range.
+	/// Determines whether Android Replay is supported or not on the current device
 	/// </summary>
-	private bool ShouldGetMatches()
+	/// <returns><c>true</c> if this instance is replay system available; otherwise, <c>false</c>.</returns>
+	public static bool IsReplaySystemAvailable()
 	{
-		if (_cachedMatches.Count == 0)
-		{
-			return true;
-		}
-
-		if (_cachedMatches.Count > 0 && index == _cachedMatches.Count - 1)
-		{
-			return true;
-		}
-
-		return false;
-	}
-
-	public static void LoadReplay(ReplayOptions options, bool opponentTeam, Action<GetMatchReplayResponse> OnLoadReplay)
-	{
-		Hail.UI.WindowsManager.ShowLoading(Hail.UI.LoadingViewType.SERVER, true);
-		ClientManager.Instance.HailPVPService.GetMatchReplay(options, opponentTeam, (err, res) =>
-		 {
-		 	Hail.UI.WindowsManager.HideLoading(Hail.UI.LoadingViewType.SERVER);
-		 	// On error the loading view is hidden and the callback never runs.
-		 	if (err != null)
-		 	{
-		 		return;
-		 	}
-		 	OnLoadReplay(res);
-		 });
-	}
-	/// <summary>
-	/// Returns null when the response has no game data; callers must check for it.
-	/// </summary>
-	public static HailMode.HailData FormatReplayData(GetMatchReplayResponse response)
-	{
-		if (String.IsNullOrEmpty(response.GameData))
-		{
-			return null;
-		}
-
-		HailMode.HailData data = CreateHailDataFromString(response.GameData);
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		
-		data.ReplayCommands = response.commands;
-
-		CreateCommandsFromList(ref data, response.commands);
-
-		return data;
-	}
-
-	/// <summary>
-	/// Only tower and card command types are rebuilt; any other type_name is dropped. Each listed
-	/// key must be present and parse as an int, or the indexer or int.Parse throws.
-	/// </summary>
-	public static void CreateCommandsFromList(ref HailMode.HailData data, List<Dictionary<string,object>> commands)
-    {
-		//To hack away the concrete commands from AI Commands
-        if (commands != null && commands.Count > 0)
-        {
-			data.SerializedCommands = new List<BaseAISystemCommand>();
-
-            for (int i = 0; i < commands.Count; i++)
-            {
-                Dictionary<string, object> command = commands[i];
-
-                if ((string)command["type_name"] == "BELNEZA.Simulation.CreateTowerAISystemCommand")
-                {
-                    int slot = int.Parse(command["slot"].ToString());
-                    int tick = int.Parse(command["tick"].ToString());
-                    string cardId = (string)command["card_id"];
-                    int level = int.Parse(command["tower_level"].ToString());
-                    int objectiveIndex = int.Parse(command["objective_index"].ToString());
-
-                    CreateTowerAISystemCommand towerCommand = new CreateTowerAISystemCommand()
-                    {
-                        Slot = slot,
-                        Tick = tick,
-                        CardId = cardId,
-                        Level = level,
-                        ObjectiveIndex = objectiveIndex
-                    };
-                    data.SerializedCommands.Add(towerCommand);
-                }
-                else if ((string)command["type_name"] == "BELNEZA.Simulation.UseCardAISystemCommand")
-                {
-                    int slot = int.Parse(command["slot"].ToString());
-                    int tick = int.Parse(command["tick"].ToString());
-                    string cardId = (string)command["card_id"];
-                    int cardLevel = int.Parse(command["card_level"].ToString());
-                    int spawnTick = int.Parse(command["spawn_tick"].ToString());
-                    int spawnDelay = int.Parse(command["spawn_delay"].ToString());
-                    int posX = int.Parse(command["pos_x"].ToString());
-                    int posY = int.Parse(command["pos_y"].ToString());
-
-                    UseCardAISystemCommand useCommand = new UseCardAISystemCommand
-                    {
-                        Slot = slot,
-                        Tick = tick,
-                        CardId = cardId,
-                        Level = cardLevel,
-                        SpawnTick = spawnTick,
-                        SpawnDelay = spawnDelay,
-                        PositionX = posX,
-                        PositionY = posY
-                    };
-                    data.SerializedCommands.Add(useCommand);
-                }
-            }
-        }
-    }
-
-	public static HailMode.HailData CreateHailDataFromString(string serializedData)
-	{
-		// The instance created here is replaced by the deserialised one, so its initialiser values
-		// never apply. The initialisers of the deserialised instance still run, though, so fields
-		// missing from the JSON get the current defaults.
-		HailMode.HailData data = new HailMode.HailData();
-		data = JsonConvert.DeserializeObject<HailMode.HailData>(serializedData);
-		data.GameType = HailGame.GameTypes.REPLAY;
-
-		data.ForceClientSlot = true;
-
-		return data;
-	}
-
-	public static void LoadReplayData(Action<GetUserReplaysResponse> OnLoadReplay)
-	{
-		ClientManager.Instance.HailPVPService.GetUserReplays((err, res) =>
+		bool available = false;
+		if( currentActivity != null)
 		{
-			if (err != null)
-			{
-				return;
-			}
-			OnLoadReplay(res);
-		});
+			available = currentActivity.Call<bool>("IsCaptureSupported");
+		}
+				
+		return available;
 	}
 
-	public static void StartReplay(ReplayOptions options, string levelId = "", bool opponentTeam = false)
+	public static void StartCaptureIntent()
 	{
-		if (options == null || string.IsNullOrEmpty(options.MatchId))
+		if (!IsReplaySystemAvailable ()) 
 		{
 			return;
 		}
 
-		Action<GetMatchReplayResponse> OnLoadReplay = (response) =>
+		// When the overlay is already open, an alert is shown instead of starting a new capture.
+		if (IsCaptureOverlayOpen()) 
 		{
-			HailMode.HailData data = FormatReplayData(response);
-
-			if (data == null)
+			BELNEZA.Keystone.UI.Alert.Config alertConfig = new BELNEZA.Keystone.UI.Alert.Config()
 			{
-				return;
-			}
+				Title = LocalizationManager.Instance.Localize( "ID_BUTTON_RECORDING" ),
+				Message = LocalizationManager.Instance.Localize( "ID_BUTTON_RECORDING" ),
+				UILayer = Hail.UI.UILayer.POPUP
+			};
 
-			// A non-empty levelId overrides the level stored in the replay.
-			if (!String.IsNullOrEmpty(levelId))
-			{
-				data.LevelID = levelId;
-			}
+			BELNEZA.Keystone.UI.Alert.Show( alertConfig );
 
-			if (data != null)
-			{
-				// The current hub tab is recorded so the hub can return to it after the replay.
-				MainHubController mainHubController = WindowsManager.GetLayerComponent<MainHubController>(UILayer.SCREEN);
-				if (mainHubController != null)
-				{
-					data.HubScreen = mainHubController.GetCurrentTabType();
-				}
+			return;
+		}
 
-
-				GameModeManager.Instance.SetMode(GameModeManager.GameModeType.HailMode, data, null, true);
-			}
-		};
-
-		LoadReplay(options, opponentTeam, OnLoadReplay);
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		// The availability check above already required a non-null activity.
+		currentActivity.Call( "StartCaptureIntent" );
 	}
-}
 
-public class ReplayOptions
-{
-	public string MatchId;
-	public string GuildId;
-	public long MessageId;
-	public string UserId;
-	public bool IsDebug;
+	public static bool IsCaptureOverlayOpen()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return false;
+		}
+
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+
+		bool overlayOpen = false;
+		if (currentActivity != null)
+		{
+			overlayOpen = currentActivity.Call<bool>("IsCaptureOverlayOpen");
+		}
+
+		return overlayOpen;
+	}
+
+	/// <summary>
+	/// The event is broadcast for every message before parsing. Text that is not a number parses to
+	/// 0, which matches no state.
+	/// </summary>
+	public void OnCaptureStateChanged(string message)
+	{
+		GameEventsManager.Instance.BroadcastMessage( "ANDROID_VIDEO_CAPTURE_OVERLAY_STATE_CHANGED" );
+		
+		int messageNumber = 0;
+		int.TryParse (message, out messageNumber);
+		// GetHashCode of an int-backed enum equals its value, so this matches 2 (STARTED) and 3
+		// (STOPPED).
+		if (messageNumber == ReplayManager.OVERLAY_STATE.STARTED.GetHashCode () || messageNumber == ReplayManager.OVERLAY_STATE.STOPPED.GetHashCode ()) 
+		{
+			StartCoroutine(ForceAudioRoutine());
+		}
+	}
+
+	/// <summary>
+	/// Music and ambience are stopped one frame later and resumed a frame after that. Each step
+	/// spans a frame boundary.
+	/// </summary>
+	private IEnumerator ForceAudioRoutine()
+	{
+		if (AudioManager.Instance == null) 
+		{
+			yield break;
+		}
+
+		yield return null;
+
+		AudioManager.Instance.ForceStopMusic();
+		AudioManager.Instance.ForceStopAmbience();
+
+		yield return null;
+
+		AudioManager.Instance.ForceResumeLastMusicAudio();
+		AudioManager.Instance.ForceResumeLastAmbienceAudio();
+	}
+
+	/// <summary>
+	/// Changes the mode of the recording/broadcast to record camera 
+	/// </summary>
+	public static void ToggleCamera (bool enable)
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Changes the mode of the recording/broadcast to record microphone
+	/// </summary>
+	public static void ToggleMicrophone (bool enable)
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Resumes the broadcast on the current state.
+	/// </summary>
+	public static void ResumeBroadcast()
+	{
+		// IsBroadcasting repeats the availability check on its own.
+		if(!IsReplaySystemAvailable() || !IsBroadcasting())
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Determines whether the current device is recording this instance.
+	/// </summary>
+	/// <returns><c>true</c> if this instance is recording; otherwise, <c>false</c>.</returns>
+	public static bool IsRecording()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return false;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Determines whether the current device is broadcasting
+	/// </summary>
+	/// <returns><c>true</c> if this instance is broadcasting; otherwise, <c>false</c>.</returns>
+	public static bool IsBroadcasting()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return false;
+		}
+		
+		return false;
+	}
+
+	/// <summary>
+	/// Starts recording
+	/// </summary>
+	public static void StartRecording( bool microphoneEnabled = true )
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Starts broadcasting
+	/// </summary>
+	public static void StartBroadcast()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Stops broadcasting
+	/// </summary>
+	public static void StopBroadcast()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Stops recording
+	/// </summary>
+	public static void StopRecording()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+	
+	/// <summary>
+	/// AudioManager.Instance must exist here; it is not null-checked.
+	/// </summary>
+	public void PreviewDismissed( string result )
+	{
+		// enable audio
+		AudioManager.Instance.ToggleMute( false );
+	}
+
+	/// <summary>
+	/// Determines if preview is available
+	/// </summary>
+	/// <returns><c>true</c> if this instance is preview available; otherwise, <c>false</c>.</returns>
+	public static bool IsPreviewAvailable()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return false;
+		}
+		
+		return false;
+	}
+
+	/// <summary>
+	/// Presents the recording preview
+	/// </summary>
+	public static void PreviewRecording()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Discardlast recording
+	/// </summary>
+	public static void DiscardRecording()
+	{
+		if (!IsReplaySystemAvailable ()) 
+		{
+			return;
+		}
+	}
 }
