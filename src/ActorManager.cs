@@ -487,7 +487,7 @@ public class ActorManager : HailManager, IAIEventListener
             }
         }
 
-        var loopNovel = new List<string>();
+        var expiredLoopIds = new List<string>();
         foreach (var kv in CustomLoop)
         {
             var loop = kv.Value;
@@ -496,7 +496,7 @@ public class ActorManager : HailManager, IAIEventListener
             // enumerated.
             if (loop.FrameDuration >= 0 && AISystem.Instance.TotalTicks >= loop.FrameDuration)
             {
-                loopNovel.Add(kv.Key);
+                expiredLoopIds.Add(kv.Key);
 
                 for (int j = 0; j < loop.FXList.Count; j++)
                 {
@@ -510,9 +510,9 @@ public class ActorManager : HailManager, IAIEventListener
             }
         }
 
-        for (int i = 0; i < loopNovel.Count; i++)
+        for (int i = 0; i < expiredLoopIds.Count; i++)
         {
-            CustomLoop.Remove(loopNovel[i]);
+            CustomLoop.Remove(expiredLoopIds[i]);
         }
     }
 
@@ -1244,8 +1244,8 @@ public class ActorManager : HailManager, IAIEventListener
             var agentA = AIAgentFactory.CreateAgent(x, y, team, ad, false, null);
 
 
-            var suceededAi = new CreateAgentAISystemCommand(agentA, AISystem.Instance.TotalTicks, AISystem.Instance);
-            AISystem.Instance.AddAISystemCommand(suceededAi);
+            var createAgentCommand = new CreateAgentAISystemCommand(agentA, AISystem.Instance.TotalTicks, AISystem.Instance);
+            AISystem.Instance.AddAISystemCommand(createAgentCommand);
 
             hailActor.Init(agentA);
 
@@ -1780,7 +1780,7 @@ public class ActorManager : HailManager, IAIEventListener
                 {
                     AIDamageOrder order = (AIDamageOrder)e.Arg;
 
-                    CustomFXConfig yereplacer = null;
+                    CustomFXConfig customFXConfig = null;
                     HailAnimator.ScaleUnitConfig sucConfig = null;
 
                     // cheap way to get source actor based on registers as they're created
@@ -1790,7 +1790,7 @@ public class ActorManager : HailManager, IAIEventListener
                         {
                             if (act.AnimControl.CustomFX != null)
                             {
-                                yereplacer = new CustomFXConfig(act.AnimControl.CustomFX.name, act.AnimControl.CustomFXLoopType);
+                                customFXConfig = new CustomFXConfig(act.AnimControl.CustomFX.name, act.AnimControl.CustomFXLoopType);
                             }
 
                             // if theres supposed to be an animation when we hit people, save that info now
@@ -1804,10 +1804,10 @@ public class ActorManager : HailManager, IAIEventListener
                         }
                     }
 
-                    if (yereplacer != null)
+                    if (customFXConfig != null)
                     {
                         // Add throws if the same order is posted twice.
-                        CustomEC.Add(order, yereplacer);
+                        CustomEC.Add(order, customFXConfig);
                     }
                     if (sucConfig != null)
                     {

@@ -746,8 +746,8 @@ public class AudioManager : MonoBehaviour {
             return;
         }
 
-        var currentETopo = musicInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent;
-        if (currentETopo != null)
+        var currentMusicEvent = musicInstance.GetComponent<AudioJukebox>().m_CurrentAudioEvent;
+        if (currentMusicEvent != null)
         {
             // Asking for the track already held by the jukebox is a no-op, judged by the id of
             // the track last handed to it.

@@ -1287,10 +1287,10 @@ public class CardManager : MonoBehaviour
         List<UserCard> cards = new List<UserCard>();
 
         // One ability is picked uniformly. An empty ability list makes the index throw.
-        int randomTower = UnityEngine.Random.Range(0, allAbilities.Count);
+        int randomAbility = UnityEngine.Random.Range(0, allAbilities.Count);
 
         // Put in random ability
-        cards.Add(new UserCard() { ID = allAbilities[randomTower], Level = playerLevel });
+        cards.Add(new UserCard() { ID = allAbilities[randomAbility], Level = playerLevel });
 
         return cards;
     }

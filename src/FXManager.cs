@@ -365,12 +365,12 @@ public class FXManager : MonoBehaviour
 
                 if (move.fxTrackList[i].GetType() == typeof(FXProjectileTrack))
                 {
-                    FXProjectileTrack ecTrack = move.fxTrackList[i] as FXProjectileTrack;
-                    if (ecTrack.hitProjectile != null)
-                        FXManager.Instance.PreloadProjectile(ecTrack.hitProjectile.name, BELNEZA.AssetManager.AssetStorage.TEMPORARY);
+                    FXProjectileTrack projectileTrack = move.fxTrackList[i] as FXProjectileTrack;
+                    if (projectileTrack.hitProjectile != null)
+                        FXManager.Instance.PreloadProjectile(projectileTrack.hitProjectile.name, BELNEZA.AssetManager.AssetStorage.TEMPORARY);
 
-                    if (ecTrack.flightProjectile != null)
-                        FXManager.Instance.PreloadProjectile(ecTrack.flightProjectile.name, BELNEZA.AssetManager.AssetStorage.TEMPORARY);
+                    if (projectileTrack.flightProjectile != null)
+                        FXManager.Instance.PreloadProjectile(projectileTrack.flightProjectile.name, BELNEZA.AssetManager.AssetStorage.TEMPORARY);
                 }
             }
         }

@@ -24,7 +24,7 @@ public class FXProjectile : FXBase
 		if (fxLength >= 0 && CurrentTime < fxLength)
 			return false;
 
-		bool truech = true;
+		bool isFinished = true;
 
 		for (int i = 0; i < fxTrackList.Count; i++)
 		{
@@ -38,7 +38,7 @@ public class FXProjectile : FXBase
 
 			if (track != null && track.IsPlaying())
 			{
-				truech = false;
+				isFinished = false;
 			}
 			else
 			{
@@ -60,7 +60,7 @@ public class FXProjectile : FXBase
 
 						if (ps.particleCount != 0 || alive)
 						{
-							truech = false;
+							isFinished = false;
 							break;
 						}
 					}
@@ -69,7 +69,7 @@ public class FXProjectile : FXBase
 
 		}
 
-		return truech;
+		return isFinished;
 	}
 
 	public override void UpdateState(float dt)

@@ -143,7 +143,7 @@ public class HailMatchTester : IAIEventListener
     }
 
     /// <summary>
-    /// The flag named equal is set when a field differs, so the negated result is true only when
+    /// The flag named different is set when a field differs, so the negated result is true only when
     /// every field string matches.
     /// </summary>
     bool CompareRegisters(AIRegisters sreg, AIRegisters treg)
@@ -151,17 +151,17 @@ public class HailMatchTester : IAIEventListener
         List<string> lNReg = GetRegStr(sreg);
         List<string> cNReg = GetRegStr(treg);
 
-        bool equal = false;
+        bool different = false;
         for (int i=0; i< lNReg.Count ; ++i)
         {
             if(lNReg[i] != cNReg[i])
             {
-                equal = true;
+                different = true;
                 break;
             }
         }
 
-        return !equal;
+        return !different;
     }
 
     public void OnAIEvent(AIEvent e)

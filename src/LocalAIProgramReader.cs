@@ -38,8 +38,8 @@ public static class LocalAIProgramReader
 		{
 			return list;
 		}
-		List<AIKeyVal<string, int>> list2 = AllPrograms[data.ProgramID].Modules[module];
-		foreach (AIKeyVal<string, int> item in list2)
+		List<AIKeyVal<string, int>> moduleCommands = AllPrograms[data.ProgramID].Modules[module];
+		foreach (AIKeyVal<string, int> item in moduleCommands)
 		{
 			int num = item.Value;
 			// For STAT commands, the stored value is a StatTypes index, and it is replaced with

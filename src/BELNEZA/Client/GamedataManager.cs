@@ -81,10 +81,10 @@ namespace BELNEZA.Client
 				{
 					if (json != null)
 					{
-						string left = GenerateMD5(json);
+						string jsonHash = GenerateMD5(json);
 						// The hash is compared as lowercase hex from GenerateMD5, so an uppercase
 						// hash string never matches.
-						if (!hash.Equals(left))
+						if (!hash.Equals(jsonHash))
 						{
 							string path = CachePath(url);
 							MainThreadManager.Instance.QueueEvent(delegate

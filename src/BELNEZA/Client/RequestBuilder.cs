@@ -47,8 +47,8 @@ namespace BELNEZA.Client
 		{
 			// The id is seconds since 1970 plus a random suffix, e.g. "1700000000-4821"; two
 			// requests in the same second can still share an id.
-			var unityEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-			var timestamp = (int)(DateTime.UtcNow - unityEpoch).TotalSeconds;
+			var unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			var timestamp = (int)(DateTime.UtcNow - unixEpoch).TotalSeconds;
 			var queryParam = timestamp + "-" + UnityEngine.Random.Range(100, 100000);
 			this._id = queryParam;
 			this._client = client;

@@ -325,16 +325,16 @@ namespace BELNEZA.Simulation
             if (possibleTargets.Count > 0)
             {
                 AIRegisters target = null;
-                int minHealthValue = 0;
+                int maxHealthValue = 0;
                 for (int i = 0; i < possibleTargets.Count; ++i)
                 {
                     // Check if enemy unit is an imminent threat
                     if (possibleTargets[i].PosY > ZONE_1_MIN_Y)
                     {
-                        if (possibleTargets[i].Health > minHealthValue)
+                        if (possibleTargets[i].Health > maxHealthValue)
                         {
                             target = possibleTargets[i];
-                            minHealthValue = possibleTargets[i].Health;
+                            maxHealthValue = possibleTargets[i].Health;
                         }
                     }
                 }
@@ -623,7 +623,7 @@ namespace BELNEZA.Simulation
         int FindCardIndexFromTray()
         {
             // Stays -1 when no tray card passes the filters.
-            int artify = -1;
+            int cardIndex = -1;
             List<int> validPicks = new List<int>();
             var energy = AISystem.Instance.GetEnergy(this.Slot);
             for (int i = 0; i < CardLoadout.Tray.Length; ++i)
@@ -677,15 +677,15 @@ namespace BELNEZA.Simulation
                 {
                     // Next's upper bound is exclusive, so with a count of 1 it returns 0, and with
                     // more cards the last valid pick is never chosen.
-                    artify = validPicks [AISystem.Instance.SeededRand.Next(0, validPicks.Count - 1)];
+                    cardIndex = validPicks [AISystem.Instance.SeededRand.Next(0, validPicks.Count - 1)];
                 }
                 else
                 {
-                    artify = validPicks [AISystem.Instance.SeededRand.Next(0, validPicks.Count - 1)];
+                    cardIndex = validPicks [AISystem.Instance.SeededRand.Next(0, validPicks.Count - 1)];
                 }               
             }
 
-            return artify;
+            return cardIndex;
         }
 
         /// <summary>

@@ -23,11 +23,11 @@ namespace BELNEZA.Simulation
                 return reg;
             }
 
-            int newwX = reg.PosX + reg.MoveX;
-            int newwY = reg.PosY + reg.MoveY;
+            int newX = reg.PosX + reg.MoveX;
+            int newY = reg.PosY + reg.MoveY;
 
-            reg.PosX = newwX;
-            reg.PosY = newwY;
+            reg.PosX = newX;
+            reg.PosY = newY;
 
             return reg;
         }

@@ -101,13 +101,13 @@ namespace BELNEZA.Simulation
                     //if the target is an objective, make sure every config allows it
                     if (targetInstance.Registers.Objective >= (int)AIAgent.Objectives.OBJ_SPECIFIC)
                     {
-                        int bePath = 0;
+                        int pathTargetY = 0;
                         if (AIWorld.BeforeEnemyTowers(teamIndex, reg.PosX, reg.PosY))
                         {
-                            bePath = reg.PosY;
+                            pathTargetY = reg.PosY;
                             // The point lies 2000 units ahead in Y, positive for team 0 and
                             // negative for the other team.
-                            bePath += teamIndex == (int)AIAgent.ObjectivePaths.TEAM_0 ? 2000 : -2000;
+                            pathTargetY += teamIndex == (int)AIAgent.ObjectivePaths.TEAM_0 ? 2000 : -2000;
                             followPath = true;
                         }
 
@@ -126,10 +126,10 @@ namespace BELNEZA.Simulation
                             // Halfway in X between self and the target; e.g. PosX 1000 and target
                             // X 3000 gives 2000.
                             int myTarg = reg.PosX + (cTargX - reg.PosX) / 2;
-                            if (myTarg > 0 || bePath > 0)
+                            if (myTarg > 0 || pathTargetY > 0)
                             {
                                 targetX = myTarg;
-                                targetY = bePath;
+                                targetY = pathTargetY;
                             }
                         }
                     }

@@ -234,8 +234,8 @@ namespace BELNEZA.Simulation
 			dist = FPoint.Sqrt2(dist);
 			// Subtracts a quarter of each diameter, times 1000. Diameters 4 and 8 remove 3000 from
 			// the centre distance.
-			FInt blahOS = ((FInt)tD / (FInt)2 / (FInt)2) + ((FInt)sD / (FInt)2 / (FInt)2);
-			return dist.IntValue - (blahOS.IntValue * 1000);
+			FInt combinedRadius = ((FInt)tD / (FInt)2 / (FInt)2) + ((FInt)sD / (FInt)2 / (FInt)2);
+			return dist.IntValue - (combinedRadius.IntValue * 1000);
 		}
 
 		/// <summary>

@@ -89,11 +89,11 @@ namespace BELNEZA.Keystone.UI
                                 if (obj == null)
                                     return;
 
-                                GameObject spriteDab = obj as GameObject;
-                                if (spriteDab == null)
+                                GameObject loadedPrefab = obj as GameObject;
+                                if (loadedPrefab == null)
                                     return;
 
-                                UnityEngine.UI.Image imageComp = spriteDab.GetComponent<UnityEngine.UI.Image>();
+                                UnityEngine.UI.Image imageComp = loadedPrefab.GetComponent<UnityEngine.UI.Image>();
                                 if (imageComp == null)
                                     return;
 
