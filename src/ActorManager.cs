@@ -718,7 +718,7 @@ public class ActorManager : HailManager, IAIEventListener
     /// <returns></returns>
     private GameObject GrabActor(GameObject p, Vector3 pos, Quaternion rot)
     {
-        GameObject actor = (GameObject)Instantiate(p, pos, rot);
+        GameObject actor = Instantiate(p, pos, rot);
         return actor;
     }
 

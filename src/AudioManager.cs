@@ -276,7 +276,7 @@ public class AudioManager : MonoBehaviour {
         string tempLevelName = SceneManager.GetActiveScene().name;
         // The dictionary indexer throws KeyNotFoundException when the active scene has no entry in
         // LevelInfoList.
-        float tempVolume = (float)LevelInfoList.Instance.levelInfoList[tempLevelName].musicVolume;
+        float tempVolume = LevelInfoList.Instance.levelInfoList[tempLevelName].musicVolume;
         
         return tempVolume;
     }
@@ -431,7 +431,7 @@ public class AudioManager : MonoBehaviour {
         GameObject mix = (GameObject)AssetManager.Instance.LoadAsset("audio_bundle/audio_mix.prefab", AssetManager.AssetStorage.PERMANENT);
         if (mix != null)
         {
-            mixInstance = Instantiate(mix) as GameObject;
+            mixInstance = Instantiate(mix);
             mixInstance.name = "Audio_Mix";
             DontDestroyOnLoad(mixInstance);
             
@@ -446,7 +446,7 @@ public class AudioManager : MonoBehaviour {
         GameObject ambience = (GameObject)AssetManager.Instance.LoadAsset("audio_bundle/audio_ambientplayer.prefab", AssetManager.AssetStorage.PERMANENT);
         if (ambience != null)
         {
-            ambientInstance = Instantiate(ambience) as GameObject;
+            ambientInstance = Instantiate(ambience);
             ambientInstance.name = "Audio_AmbientPlayer";
             DontDestroyOnLoad(ambientInstance);
         }
@@ -454,14 +454,14 @@ public class AudioManager : MonoBehaviour {
         GameObject music = (GameObject)AssetManager.Instance.LoadAsset("audio_bundle/audio_musicplayer.prefab", AssetManager.AssetStorage.PERMANENT);
         if (music != null)
         {
-            musicInstance = Instantiate(music) as GameObject;
+            musicInstance = Instantiate(music);
             musicInstance.name = "Audio_MusicPlayer";
             DontDestroyOnLoad(musicInstance);
         }
 
         GameObject go = new GameObject();
         go.name = "UI_AudioEmitter";
-        uiEmitter = go.AddComponent<AudioEmitter>() as AudioEmitter;
+        uiEmitter = go.AddComponent<AudioEmitter>();
         // The shared UI emitter persists across scenes.
         uiEmitter.m_PlayMode = AudioEmitter.PlayMode.Breadcrumb;
         DontDestroyOnLoad(go);
@@ -616,7 +616,7 @@ public class AudioManager : MonoBehaviour {
                     }
                     else
                     {
-                        float curTime = Time.realtimeSinceStartup - (float)lastPlayedAudio[ev.name];
+                        float curTime = Time.realtimeSinceStartup - lastPlayedAudio[ev.name];
                         // The time is stored even when the play is rejected. Calls at 0.0 s, 0.15
                         // s and 0.3 s are therefore 0.15 s apart each time, and the last two are
                         // both refused.
@@ -634,7 +634,7 @@ public class AudioManager : MonoBehaviour {
                 GameObject go = new GameObject();
                 go.name = ev.name;
                 go.transform.parent = instanceRoot.transform;
-                tempAE = go.AddComponent<AudioEmitter>() as AudioEmitter;
+                tempAE = go.AddComponent<AudioEmitter>();
             }
 
             if (panObject)
@@ -784,7 +784,7 @@ public class AudioManager : MonoBehaviour {
                     var AudioApi = GameObject.Find("GameMusic");
                     if(AudioApi == null)
                     {
-                        AudioApi = Instantiate(musicApi) as GameObject;
+                        AudioApi = Instantiate(musicApi);
                         AudioApi.name = "GameMusic";
                     }
                     
@@ -836,8 +836,8 @@ public class AudioManager : MonoBehaviour {
             {
                 GameObject go = new GameObject();
                 go.name = "AudioAmbience_RandomEmitter";
-                AudioEmitter ae = go.AddComponent<AudioEmitter>() as AudioEmitter;
-                AudioRandomizer ar = go.AddComponent<AudioRandomizer>() as AudioRandomizer;
+                AudioEmitter ae = go.AddComponent<AudioEmitter>();
+                AudioRandomizer ar = go.AddComponent<AudioRandomizer>();
                 ar.Setup(randAE, frequency);
                 ar.StartTimer();		    
             }
@@ -881,7 +881,7 @@ public class AudioManager : MonoBehaviour {
             {
                 var ambApi = AssetManager.Instance.LoadAsset("Audio_Bundle/Helper/AudioEvent_Ambience.prefab", AssetManager.AssetStorage.PERMANENT) as GameObject;
                 // Each successful load instantiates a new persistent helper object.
-                var AudioApi = Instantiate(ambApi) as GameObject;
+                var AudioApi = Instantiate(ambApi);
                 DontDestroyOnLoad(AudioApi);
                 
                 // The helper is named after its stream path so that later calls can match the id

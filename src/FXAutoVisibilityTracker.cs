@@ -11,9 +11,9 @@ public class FXAutoVisibilityTracker : FXVisibilityTracker
         if (parent == null)
         {
             //master renderer (for options)
-            masterRenderer = GetComponent<Renderer>() as Renderer;
+            masterRenderer = GetComponent<Renderer>();
 
-            renderer = GetComponent<Renderer>() as Renderer;
+            renderer = GetComponent<Renderer>();
             childRenderers = GetComponentsInChildren<Renderer>();
         }
     }

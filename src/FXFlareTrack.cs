@@ -52,7 +52,7 @@ public class FXFlareTrack : FXTrack
             }
             else
             {
-                PrefabInstance = (GameObject) Instantiate(SrcPrefab, transform.position, transform.rotation);
+                PrefabInstance = Instantiate(SrcPrefab, transform.position, transform.rotation);
             }
         }
         // Assumes PrefabInstance exists and holds a ProFlare; otherwise the next lines dereference

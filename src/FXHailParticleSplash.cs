@@ -160,8 +160,8 @@ public class FXHailParticleSplash : MonoBehaviour{
 					{
 						if (canShakeArray[i])
 						{
-							Quaternion lookQuat = Quaternion.AngleAxis(projectileTransform.localEulerAngles.x, ((Component)projectileTransform).transform.right);
-							Quaternion elevationQuat = Quaternion.AngleAxis(arrowDirection[i].y + rotationSpeed.y*currentTime, ((Component)projectileTransform).transform.up);
+							Quaternion lookQuat = Quaternion.AngleAxis(projectileTransform.localEulerAngles.x, projectileTransform.transform.right);
+							Quaternion elevationQuat = Quaternion.AngleAxis(arrowDirection[i].y + rotationSpeed.y*currentTime, projectileTransform.transform.up);
 							Quaternion finalQuat = elevationQuat * lookQuat;
 							p[i].rotation3D = finalQuat.eulerAngles + shakeDirection; 			
 						}
@@ -179,8 +179,8 @@ public class FXHailParticleSplash : MonoBehaviour{
 				{
 					Vector3 particlePosition = gameObject.transform.position + Vector3.Lerp(startRadiusPosition[i], finalRadiusPosition[i] , currentTime/totalTime);
 					p[i].position =  particlePosition;
-					Quaternion lookQuat = Quaternion.AngleAxis(projectileTransform.localEulerAngles.x, ((Component)projectileTransform).transform.right);
-					Quaternion elevationQuat = Quaternion.AngleAxis(arrowDirection[i].y + rotationSpeed.y*currentTime, ((Component)projectileTransform).transform.up);
+					Quaternion lookQuat = Quaternion.AngleAxis(projectileTransform.localEulerAngles.x, projectileTransform.transform.right);
+					Quaternion elevationQuat = Quaternion.AngleAxis(arrowDirection[i].y + rotationSpeed.y*currentTime, projectileTransform.transform.up);
 					Quaternion finalQuat = elevationQuat * lookQuat;
 					p[i].rotation3D = finalQuat.eulerAngles;
 				}

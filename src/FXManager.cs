@@ -117,7 +117,7 @@ public class FXManager : MonoBehaviour
         {
             // Each event is instantiated so per-track state is not shared with the cached
             // originals.
-            FXEvent orig = GameObject.Instantiate(list[i]) as FXEvent;
+            FXEvent orig = GameObject.Instantiate(list[i]);
             orig.parentTrack = p;
             newEventList.Add(orig);
         }
@@ -248,7 +248,7 @@ public class FXManager : MonoBehaviour
 
         if (go != null)
         {
-            GameObject newGO = GameObject.Instantiate(go) as GameObject;
+            GameObject newGO = GameObject.Instantiate(go);
             newGO.name = id;
             Move move = newGO.GetComponent<Move>();
             move.targetEntity = g;
@@ -511,7 +511,7 @@ public class FXManager : MonoBehaviour
 
         if (go != null)
         {
-            GameObject newGO = GameObject.Instantiate(go) as GameObject;
+            GameObject newGO = GameObject.Instantiate(go);
             newGO.name = id;
             FX fx = newGO.GetComponent<FX>();
             fx.targetEntity = g;
@@ -563,7 +563,7 @@ public class FXManager : MonoBehaviour
                     activeFX.Remove(activeFXId);
             }
 
-            GameObject newGO = GameObject.Instantiate(src) as GameObject;
+            GameObject newGO = GameObject.Instantiate(src);
             newGO.name = src.name;
 
             FX fx = newGO.GetComponent<FX>();

@@ -283,7 +283,7 @@ public class FXProjectileTest : MonoBehaviour {
                 flightInst.transform.position = srcPos;
                 flightInst.transform.rotation = this.transform.rotation;
             } else {
-                flightInst = (GameObject)(GameObject.Instantiate (flightPrefab, srcPos, this.transform.rotation));
+                flightInst = GameObject.Instantiate (flightPrefab, srcPos, this.transform.rotation);
             }
 
             if (pInfo.useTeamColor)
@@ -497,7 +497,7 @@ public class FXProjectileTest : MonoBehaviour {
                         hitInst = FXPoolManager.Instance.Get(hitPrefab);
                     }
                     else { 
-                        hitInst = (GameObject)(GameObject.Instantiate(hitPrefab));
+                        hitInst = GameObject.Instantiate(hitPrefab);
                     }
 
                     hitInst.name = hitPrefab.name;

@@ -71,7 +71,7 @@ public class FXPropManager : MonoBehaviour
             return null;
         }
 
-        GameObject inst = GameObject.Instantiate(prefab) as GameObject;
+        GameObject inst = GameObject.Instantiate(prefab);
 
         FXProp fProp = inst.AddComponent<FXProp>();
 

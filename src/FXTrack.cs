@@ -122,15 +122,15 @@ public class FXTrack : MonoBehaviour
 		Move m = GetComponent<Move>();
 		if (m == null)
 		{
-			parentContainer = GetComponent<FX>() as FXBase;
+			parentContainer = GetComponent<FX>();
 			if (parentContainer == null)
 			{
-				parentContainer = GetComponent<FXProjectile>() as FXBase;
+				parentContainer = GetComponent<FXProjectile>();
 			}
 		}
 		else
 		{
-			parentContainer = m as FXBase;
+			parentContainer = m;
 		}
 	}
 
@@ -139,15 +139,15 @@ public class FXTrack : MonoBehaviour
 		Move m = GetComponent<Move>();
 		if (m == null)
 		{
-			parentContainer = GetComponent<FX>() as FXBase;
+			parentContainer = GetComponent<FX>();
 			if (parentContainer == null)
 			{
-				parentContainer = GetComponent<FXProjectile>() as FXBase;
+				parentContainer = GetComponent<FXProjectile>();
 			}
 		}
 		else
 		{
-			parentContainer = m as FXBase;
+			parentContainer = m;
 		}
 	}
 	
@@ -168,7 +168,7 @@ public class FXTrack : MonoBehaviour
 			}
 			else
 			{
-				PrefabInstance = Instantiate(SrcPrefab, transform.position, transform.rotation) as GameObject;
+				PrefabInstance = Instantiate(SrcPrefab, transform.position, transform.rotation);
 			}
 		}
 	}

@@ -15,7 +15,7 @@ public class FXTrailEvent : FXEvent
     {
         if (parentTrack != null && parentTrack.PrefabInstance != null)
         {
-            SmoothTrail trail = parentTrack.PrefabInstance.GetComponent<SmoothTrail>() as SmoothTrail;
+            SmoothTrail trail = parentTrack.PrefabInstance.GetComponent<SmoothTrail>();
 
             if (trail != null)
             {

@@ -113,7 +113,7 @@ public class GameModeManager : MonoBehaviour
 			}
 		}
 
-		currentGameMode = (GameObject)Instantiate(g);
+		currentGameMode = Instantiate(g);
 		currentGameMode.name = g.name;
 		DontDestroyOnLoad(currentGameMode);
 		GameMode gm = currentGameMode.GetComponent<GameMode>();

@@ -142,7 +142,7 @@ public class HailMode : GameMode
 		
 		// init battle
 		GameObject hailGamePrefab = Resources.Load("HailGame") as GameObject;
-		GameObject go = GameObject.Instantiate(hailGamePrefab) as GameObject;
+		GameObject go = GameObject.Instantiate(hailGamePrefab);
 		go.transform.position = Vector3.zero;
 		LoadingScreenManager.Instance.Progress();
 

@@ -442,7 +442,7 @@ public class HailPVPService
 			return;
 		}
 		// The local player is always on the Blue team, so its slot comes from that team.
-		int clientSlot = (int)AISystem.TeamToSlot((int)AISystem.Team.Blue);
+		int clientSlot = AISystem.TeamToSlot((int)AISystem.Team.Blue);
 
 		var actionContainer = new HailMatchAction();
 		actionContainer.match_id = _matchID;
@@ -732,7 +732,7 @@ public class HailPVPService
 		msg.MatchId = _matchID;
 		msg.EmoteId = emoteId;
 		// Emotes are always sent as the local Blue team's slot.
-		msg.Slot = (int)AISystem.TeamToSlot((int)AISystem.Team.Blue);
+		msg.Slot = AISystem.TeamToSlot((int)AISystem.Team.Blue);
 
 		ClientManager.Instance.Client.At("/match/emote").Body(msg).Post<BaseResponseWrapper>((err,res) => {});
 	}

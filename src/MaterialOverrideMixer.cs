@@ -270,7 +270,7 @@ public class MaterialOverrideMixer : MonoBehaviour
     {
         float timeStarted = Time.realtimeSinceStartup;
         float timeElapsed = Time.realtimeSinceStartup - timeStarted;
-        float percentLeft = ((float)seconds - timeElapsed) / (float)seconds;
+        float percentLeft = (seconds - timeElapsed) / seconds;
         while (timeElapsed < seconds)
         {
             // If there is a new override, break out of this
@@ -281,7 +281,7 @@ public class MaterialOverrideMixer : MonoBehaviour
             yield return waitForEndOfFrame;
 
             timeElapsed = Time.realtimeSinceStartup - timeStarted;
-            percentLeft = ((float)seconds - timeElapsed) / (float)seconds;
+            percentLeft = (seconds - timeElapsed) / seconds;
         }
 
         // Reached whether the fade finished or broke off for a newer override, so the pair is

@@ -87,7 +87,7 @@ public class MoviePlayer : MonoBehaviour
 
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		GameObject mv = Resources.Load<GameObject>("MoviePlayerGroup");
-		GameObject mvInstance = GameObject.Instantiate(mv) as GameObject;
+		GameObject mvInstance = GameObject.Instantiate(mv);
 
 		// Setup the player control
 		m = mvInstance.GetComponentInChildren<MediaPlayerCtrl>();

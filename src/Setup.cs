@@ -82,7 +82,7 @@ public class Setup : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		// The screen is kept awake for the whole session, and BeginSetup sets this again in case
 		// something reset it in between.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Application.targetFrameRate = 60;
 
 		gameObject.AddComponent<MoviePlayer>();
@@ -157,7 +157,7 @@ public class Setup : MonoBehaviour
 	/// title screen mode must have a game mode object before the disk check can show its popup.
 	/// </summary>
 	IEnumerator BeginSetup() {
-		UnityEngine.Screen.sleepTimeout = (int)UnityEngine.SleepTimeout.NeverSleep;
+		UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 
 		this.gameObject.RegisterComponent<RenderProfileManager>();
 		this.gameObject.RegisterComponent<ResolutionManager>();

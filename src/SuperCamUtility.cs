@@ -148,7 +148,7 @@ public static class SuperCamUtility
         GameObject targetSequenceObject = LoadSequenceObjPrefab(name);
         if(targetSequenceObject == null) { return null; }
 
-        GameObject newSequenceObject = GameObject.Instantiate(targetSequenceObject) as GameObject;
+        GameObject newSequenceObject = GameObject.Instantiate(targetSequenceObject);
 
         if(newSequenceObject == null) { return null; }
 
@@ -436,7 +436,7 @@ public static class SuperCamUtility
             return null;
         }
 
-        GameObject camCache = GameObject.Instantiate(prefab, position, rotation) as GameObject;
+        GameObject camCache = GameObject.Instantiate(prefab, position, rotation);
         camCache.name = SUPER_CAM;
 
         if (container != null) { camCache.transform.SetParent(container); }

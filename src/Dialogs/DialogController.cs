@@ -174,7 +174,7 @@ namespace Dialogs
 				{
 					// Each transition is "slot:kind", for example "2:in" slides the RightBack
 					// portrait in; malformed or out-of-range items are ignored.
-					string[] trans = ((string)data.SlideTransitions[i]).Split(new char[] { ':' });
+					string[] trans = data.SlideTransitions[i].Split(new char[] { ':' });
 					if (trans.Length == 2)
 					{
 						int portraitIndex = 0;

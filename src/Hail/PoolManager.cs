@@ -248,7 +248,7 @@ namespace Hail
 
 		void InstantiatePrefabToPool(UnityEngine.GameObject prefab, PoolConfig poolConfig)
 		{
-			var go = UnityEngine.Object.Instantiate(prefab, poolConfig.Transform, false) as UnityEngine.GameObject;
+			var go = UnityEngine.Object.Instantiate(prefab, poolConfig.Transform, false);
 
 			// get IPoolObject
 			var poolObject = go.GetComponent<IPoolObject>();

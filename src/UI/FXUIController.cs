@@ -243,7 +243,7 @@ namespace UI
 					_canvas.sortingOrder = _currentOrder;
 
 					if (gr == null) {
-						gr = occluder.AddComponent<UnityEngine.UI.GraphicRaycaster>() as UnityEngine.UI.GraphicRaycaster;
+						gr = occluder.AddComponent<UnityEngine.UI.GraphicRaycaster>();
 					}
 					
 				}

@@ -158,12 +158,12 @@ namespace UI
             timer.gameObject.SetActive(true);
             // The loser waits 10 seconds for an answer; on timeout the state goes to TERMINAL so a
             // late accept is dropped by OnRevengeRequestResponse.
-            timer.Init(TimeProvider.GetUTCTime() + 10d, (Action)(() =>
+            timer.Init(TimeProvider.GetUTCTime() + 10d, () =>
             {
                 ContinueButton.GetComponent<ButtonBaseController>().SetState(ButtonState.ACTIVE, true);
                 timer.TimeLabel.text = LocalizationManager.Instance.Localize("ID_REVENGE_NOT_ACCEPTED");
                 CurrentState = State.TERMINAL;
-            }), LocalizationManager.Instance.Localize("ID_GLOBAL_WAITINGFOROPPONENT_TIMER"));
+            }, LocalizationManager.Instance.Localize("ID_GLOBAL_WAITINGFOROPPONENT_TIMER"));
 
             RevengeMessage revengeMessage = new RevengeMessage
             {
@@ -322,7 +322,7 @@ namespace UI
         void DisplayRevengeRequestPopup()
         {
             RevengeRequestPopupController popup = Hail.UI.WindowsManager.Open<RevengeRequestPopupController>("Hail/1.0_Battle/ConfirmRevengePopup", Hail.UI.UILayer.POPUP);
-            popup.Init((Action)OnAcceptRevengeClick, (Action)OnDeclineRevengeClick);
+            popup.Init(OnAcceptRevengeClick, OnDeclineRevengeClick);
         }
 
         void DisplayDeckSelector()
@@ -331,7 +331,7 @@ namespace UI
 
             _confirmPopup = Hail.UI.WindowsManager.Open<BattleConfirmPopupController>("Hail/2.0_MainHub/2.1.1_BattleConfirm", Hail.UI.UILayer.POPUP);
             // Both players get the same 10-second window to confirm a deck before OnFight.
-            _confirmPopup.Init(TimeProvider.GetUTCTime() + 10d, (Action)OnFight);
+            _confirmPopup.Init(TimeProvider.GetUTCTime() + 10d, OnFight);
         }
         void DelayedAction(Action action, float delay)
         {
@@ -353,11 +353,11 @@ namespace UI
             }
 
             timer.gameObject.SetActive(true);
-            timer.Init(TimeProvider.GetUTCTime() + 10d, (Action)(() =>
+            timer.Init(TimeProvider.GetUTCTime() + 10d, () =>
             {
                 ContinueButton.GetComponent<ButtonBaseController>().SetState(ButtonState.ACTIVE, true);
                 timer.TimeLabel.text = LocalizationManager.Instance.Localize("ID_REVENGE_NOT_ACCEPTED");
-            }), LocalizationManager.Instance.Localize("ID_GLOBAL_WAITINGFOROPPONENT_TIMER"));
+            }, LocalizationManager.Instance.Localize("ID_GLOBAL_WAITINGFOROPPONENT_TIMER"));
 
             CurrentState = State.READY_TO_FIGHT;
             ContinueButton.GetComponent<ButtonBaseController>().SetState(ButtonState.DISABLED, true);

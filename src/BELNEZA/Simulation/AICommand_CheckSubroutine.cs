@@ -14,7 +14,7 @@ namespace BELNEZA.Simulation
         public override AIRegisters Execute(AIRegisters reg)
         {
             // The result is TRUE when no subroutine is running, an inverted check.
-            reg.Result = reg.Subroutine == AIAgent.FALSE ? (int)AIAgent.TRUE : (int)AIAgent.FALSE;
+            reg.Result = reg.Subroutine == AIAgent.FALSE ? AIAgent.TRUE : AIAgent.FALSE;
             return reg;
         }
     }

@@ -167,7 +167,7 @@ namespace BELNEZA.Simulation
 			int difY = Math.Abs(sourcePos.Y - targetPos.Y);
 			difY = AIMath.Clamp(difY, 0, int.MaxValue);
 			// The sum is computed as an int, so both differences must stay below 32768.
-			int dist = (int)difX * (int)difX + (int)difY * (int)difY;
+			int dist = difX * difX + difY * difY;
 			return dist;
 		}
 

@@ -67,7 +67,7 @@ namespace Hail.UI
 			// one second to launch.
 			for (int i = 0; i < _amountToSpawn; ++i)
 			{
-				FlyingIcon iconClone = Instantiate(prefab, Container, false) as FlyingIcon;
+				FlyingIcon iconClone = Instantiate(prefab, Container, false);
 
 				Vector3 pos = iconClone.transform.position;
 				pos.x += UnityEngine.Random.Range(-0.5f, 0.5f);

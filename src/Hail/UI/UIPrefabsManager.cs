@@ -103,7 +103,7 @@ public class UIPrefabsManager {
 		{
 			// Without instantiation, T comes from the loaded asset itself, so edits to it change
 			// the shared asset.
-			obj = (GameObject) GameObject.Instantiate(obj);
+			obj = GameObject.Instantiate(obj);
 
 			if (obj == null)
 			{

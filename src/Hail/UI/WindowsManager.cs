@@ -31,7 +31,7 @@ namespace Hail.UI {
 				{
 					// Reuses an existing object named MainUI in the scene; otherwise it loads and
 					// instantiates the prefab.
-					var canvasobj = GameObject.Find("MainUI") as GameObject;
+					var canvasobj = GameObject.Find("MainUI");
 					if (canvasobj == null)
 					{
 						// A failed load leaves canvasobj null and the next line throws.
