@@ -718,8 +718,7 @@ public class ActorManager : HailManager, IAIEventListener
     /// <returns></returns>
     private GameObject GrabActor(GameObject p, Vector3 pos, Quaternion rot)
     {
-        GameObject actor = Instantiate(p, pos, rot);
-        return actor;
+        return Instantiate(p, pos, rot);
     }
 
     #region Proxy Construction

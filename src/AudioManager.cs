@@ -276,9 +276,7 @@ public class AudioManager : MonoBehaviour {
         string tempLevelName = SceneManager.GetActiveScene().name;
         // The dictionary indexer throws KeyNotFoundException when the active scene has no entry in
         // LevelInfoList.
-        float tempVolume = LevelInfoList.Instance.levelInfoList[tempLevelName].musicVolume;
-        
-        return tempVolume;
+        return LevelInfoList.Instance.levelInfoList[tempLevelName].musicVolume;
     }
     
     /// <summary>

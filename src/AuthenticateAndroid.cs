@@ -30,8 +30,7 @@ public class AuthenticateAndroid : AuthenticationManager {
     bool WasSignInDeclined() {
         AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-        bool result = activity.Call<bool>("IsSignInDeclined");
-        return result;
+        return activity.Call<bool>("IsSignInDeclined");
     }
 
     public override void Authenticate(Action<bool> cb, bool force = false) {

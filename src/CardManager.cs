@@ -1230,9 +1230,7 @@ public class CardManager : MonoBehaviour
         utcTimeNow = utcTimeNow.AddSeconds(ClientManager.Instance.GetUTCTime());
 
         // Clever hack to get difference in time
-        TimeSpan result = GetReleaseDateTime(dateAvailable).Subtract(utcTimeNow);
-
-        return result;
+        return GetReleaseDateTime(dateAvailable).Subtract(utcTimeNow);
     }
 
     /// <summary>

@@ -135,8 +135,7 @@ public class FXManager : MonoBehaviour
     public List<FXEvent> CloneCachedEventList(string id,FXTrack p)
     {
         // Throws KeyNotFoundException if the id was never cached.
-        var list = cachedEventList[id];
-        return CloneEventList(list, p);
+        return CloneEventList(cachedEventList[id], p);
     }
 
     public void OnDestroy()

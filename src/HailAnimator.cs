@@ -546,8 +546,7 @@ public class HailAnimator : MonoBehaviour, IAIEventListener
             // Clip length is in seconds and targetDuration in milliseconds, so the ratio is the
             // playback rate that fits the clip into the stat; e.g. a 1.5 s clip and a 1000 ms hit
             // speed give 1.5, playing 50% faster. A targetDuration of 0 gives infinity.
-            float animSpeedMod =  _clip.length * 1000 / (float)targetDuration;
-            return animSpeedMod;
+            return _clip.length * 1000 / (float)targetDuration;
         }
 
         public void SetSpeedMods(float animMod)

@@ -642,8 +642,7 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
             BattleModeData.CardLevelOverride.Count == OVERRIDE_LEVEL_SCHEMA &&
             BattleModeData.CardLevelOverride[rarity] > 0)
         {
-            int overrideLevel = BattleModeData.CardLevelOverride[rarity];
-            return overrideLevel;
+            return BattleModeData.CardLevelOverride[rarity];
         }
 
         // clamp card levels

@@ -58,8 +58,7 @@ public class HailReplayManager
 	private string ReturnNextMatch()
 	{
 		index++;
-		string matchId = _cachedMatches[index];
-		return matchId;
+		return _cachedMatches[index];
 	}
 
 	/// <summary>

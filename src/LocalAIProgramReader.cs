@@ -71,8 +71,7 @@ public static class LocalAIProgramReader
 
 	public static Dictionary<string, AIProgramData> ReadLocal()
 	{
-        Dictionary<string, AIProgramData> dictionary = new Dictionary<string, AIProgramData>();
-        return dictionary;
+        return new Dictionary<string, AIProgramData>();
 	}
 
 	private static List<AIKeyVal<string, int>> Deserialize(JToken token)
@@ -87,8 +86,7 @@ public static class LocalAIProgramReader
 			// Entries missing "k" or "v" are skipped without an error.
 			if (!(item.SelectToken("k") == null) && !(item.SelectToken("v") == null))
 			{
-				AIKeyVal<string, int> item2 = new AIKeyVal<string, int>(item.SelectToken("k").Value<string>(), item.SelectToken("v").Value<int>());
-				list.Add(item2);
+				list.Add(new AIKeyVal<string, int>(item.SelectToken("k").Value<string>(), item.SelectToken("v").Value<int>()));
 			}
 		}
 		return list;

@@ -361,8 +361,7 @@ public class MaterialProperties
 		if (material.HasProperty(name))
 		{
 			Color materialColor = material.GetColor(name);
-			Gradient gradient = GetGradientFromColor(materialColor);
-			return gradient;
+			return GetGradientFromColor(materialColor);
 		}
 		
 		return new Gradient();

@@ -201,9 +201,7 @@ public static class SuperCamUtility
     /// <returns></returns>
     public static GameObject[] LoadSequencePrefabs()
     {
-        GameObject[] assetCollection = Resources.LoadAll<GameObject>(GetSequencesDirectory());
-
-        return assetCollection;
+        return Resources.LoadAll<GameObject>(GetSequencesDirectory());
     }
 
     /// <summary>

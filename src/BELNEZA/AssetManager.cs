@@ -403,8 +403,7 @@ public class AssetManager : MonoBehaviour
         if (chunks.Length != 2)
             return string.Empty;
             
-        string len = chunks[1].Replace("_merged", "_additive");
-        return len;
+        return chunks[1].Replace("_merged", "_additive");
     }
     
     IEnumerator LoadAssetAsync(string assetId, Action<UnityEngine.Object> loadedCallback, AssetStorage assetState=AssetStorage.PERMANENT, bool unloadBundle=false)

@@ -401,8 +401,7 @@ namespace OZ
 		{
 			// velocity carries over between frames; the caller must pass the same variable back
 			// every frame.
-			Vector3 step = Vector3.SmoothDamp(current, target, ref velocity, time);
-			return step;
+			return Vector3.SmoothDamp(current, target, ref velocity, time);
 		}
 		public static float GetPositionDistance(Vector3 a, Vector3 b)
 		{

@@ -50,8 +50,7 @@ namespace UI
 				}
 			}
 			
-			ListenerConfig config2 = new ListenerConfig(listener);
-			_listenerConfigs.Add(config2);
+			_listenerConfigs.Add(new ListenerConfig(listener));
 		}
 		
 		public void UnregisterListener(FXUIListener listener)

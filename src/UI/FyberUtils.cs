@@ -98,8 +98,7 @@ namespace UI {
         public static int GetFyberPVPChestTimerDecreaseTime() {
             // Unset returns 0 hours, so callers get no decrease unless the server supplies a
             // value.
-            int timedecrease = GamedataManager.Instance.Gamedata.Constants.GetIntConstant( "fyber_pvp_chest_timer_decrease_hours", 0 );
-            return timedecrease;
+            return GamedataManager.Instance.Gamedata.Constants.GetIntConstant( "fyber_pvp_chest_timer_decrease_hours", 0 );
         }
         /**
          * @method IsOfferWallEnabled

@@ -1027,9 +1027,7 @@ namespace BELNEZA.Client
         
         public DateTime GetLocalTimeByUTCTimestamp(long utcTimestampSeconds )
         {
-            DateTime dt_GameCreation_Time = UnixTimeStampToLocalDateTime(  utcTimestampSeconds );
-            
-            return dt_GameCreation_Time;
+            return UnixTimeStampToLocalDateTime(utcTimestampSeconds);
         }
 
         #endregion

@@ -171,8 +171,7 @@ namespace BELNEZA.Client
 			// The cache file name comes from string.GetHashCode, so it only stays stable while
 			// that hash stays the same for the same URL.
 			string arg = "gd" + url.GetHashCode();
-			string text = Path.Combine(Application.persistentDataPath, arg);
-			return text;
+			return Path.Combine(Application.persistentDataPath, arg);
 		}
 
 		private IEnumerator CachedDownload(string url, Action<string> callback)

@@ -167,8 +167,7 @@ namespace BELNEZA.Simulation
 			int difY = Math.Abs(sourcePos.Y - targetPos.Y);
 			difY = AIMath.Clamp(difY, 0, int.MaxValue);
 			// The sum is computed as an int, so both differences must stay below 32768.
-			int dist = difX * difX + difY * difY;
-			return dist;
+			return difX * difX + difY * difY;
 		}
 
 		/// <summary>

@@ -2106,7 +2106,7 @@ namespace BELNEZA.Simulation
         /// </summary>
         public AISystemSnapshot CreateSnapshot()
         {
-            var snapshot = new AISystemSnapshot()
+            return new AISystemSnapshot()
             {
                 agentIndex = agentIndex,
                 totalFixedUpdateCount = _totalFixedUpdateCount,
@@ -2114,13 +2114,11 @@ namespace BELNEZA.Simulation
                 damageOrders = _damageOrders,
                 agents = Agents
             };
-            return snapshot;
         }
 
         public AISystemSnapshot SnapshotAISystemState()
         {
-            var snapshot = CreateSnapshot();
-            return snapshot;
+            return CreateSnapshot();
         }
 
         public string SnapshotAISystemStateJson()

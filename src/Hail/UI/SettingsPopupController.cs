@@ -247,8 +247,7 @@ namespace Hail.UI
             // culture's general date/time pattern.
             DateTime origin = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             DateTime dateTime = origin.AddSeconds(utcSeconds);
-            string dateStr = dateTime.ToString("G");
-            return dateStr;
+            return dateTime.ToString("G");
         }
 
         private void PrepareConfig()

@@ -56,8 +56,7 @@ namespace Hail.UI
 		{
 			// Rounds up so a partial unit still costs a whole premium unit, e.g. 250 missing at a
 			// rate of 100 gives 3.
-			int result = Mathf.CeilToInt((float)amount / GamedataProvider.Gamedata.Constants.GetIntConstant("currency_conversion_soft"));
-			return result;
+			return Mathf.CeilToInt((float)amount / GamedataProvider.Gamedata.Constants.GetIntConstant("currency_conversion_soft"));
 		}
 
 		private void BuyMissingCurrency()
