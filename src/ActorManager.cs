@@ -365,8 +365,7 @@ public class ActorManager : HailManager, IAIEventListener
         foreach (var kv in Actors)
         {
             var _actor = kv.Value;
-            // 4 is the king tower objective
-            if (_actor.Agent.Registers.Destroy && _actor.Agent.Registers.Objective != 4)
+            if (_actor.Agent.Registers.Destroy && _actor.Agent.Registers.Objective != AISystem.KING_TOWER_OBJECTIVE)
             {
                 _actorBuffer.Add(_actor);
             }
@@ -975,8 +974,7 @@ public class ActorManager : HailManager, IAIEventListener
                 }
             }
 
-            // 4 is the king tower objective
-            if (agent.Registers.Objective == 4)
+            if (agent.Registers.Objective == AISystem.KING_TOWER_OBJECTIVE)
             {
                 // The slot indexes a two-entry array, so only slots 0 and 1 are valid.
                 kingTowerList[agent.Registers.Slot] = actor;
@@ -1666,8 +1664,7 @@ public class ActorManager : HailManager, IAIEventListener
         {
             var reg = actor.Agent.Registers;
             actor.FreezeAnimation();
-            // 4 is the king tower objective
-            if (reg.Objective != 4)
+            if (reg.Objective != AISystem.KING_TOWER_OBJECTIVE)
             {
                 continue;
             }

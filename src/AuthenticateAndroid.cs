@@ -123,7 +123,7 @@ public class AuthenticateAndroid : AuthenticationManager {
         if (err != null) {
             // 409 means the Google account already belongs to another game account, so the player
             // is offered a switch.
-            if (err.statusCode == 409) {
+            if (err.statusCode == ClientErrorCodes.CONFLICT) {
                 ShowSwitchAccount();
             } else {
                 ClientErrorManager.HandleFatalError(err.message);

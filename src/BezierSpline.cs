@@ -491,7 +491,7 @@ public class BezierSpline {
 		if (convertToConstantTime && this.CurveCount > 0) {
 			// The map is rebuilt when it is missing or its size does not match 25 samples per
 			// segment plus one.
-			if (_arcTimeLengthMap == null || _arcTimeLengthMap.Count == 0 || _arcTimeLengthMap.Count < 25 || (_arcTimeLengthMap.Count - 1) / CurveCount % 25 != 0) {
+			if (_arcTimeLengthMap == null || _arcTimeLengthMap.Count == 0 || _arcTimeLengthMap.Count < BezierUtility.APPROXIMATION_INTERVALS || (_arcTimeLengthMap.Count - 1) / CurveCount % BezierUtility.APPROXIMATION_INTERVALS != 0) {
 				UpdateArcTimeLengthMap();
 			}
 			t = BezierUtility.GetConstantTime(t, _arcTimeLengthMap);

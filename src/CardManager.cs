@@ -809,9 +809,9 @@ public class CardManager : MonoBehaviour
             if (deck == null || deck.Cards == null)
                 continue;
 
-            if (deck.Cards.Count < 8)
+            if (deck.Cards.Count < HailGame.MAX_CARD_COUNT)
             {
-                int missingCount = 8 - deck.Cards.Count;
+                int missingCount = HailGame.MAX_CARD_COUNT - deck.Cards.Count;
                 // The fill count is capped by how many collection cards are not yet equipped. For
                 // example, with 5 cards in the deck and 6 owned, 3 are missing but only 1 is
                 // added. A negative cap clamps to 0.
@@ -1243,7 +1243,7 @@ public class CardManager : MonoBehaviour
         List<UserCard> cards = new List<UserCard>();
         // Eight distinct cards are drawn without replacement by removing each pick. Fewer than
         // eight available cards makes Range return 0 on an empty list and the index throws.
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < HailGame.MAX_CARD_COUNT; i++)
         {
             int randomCard = UnityEngine.Random.Range(0, allCards.Count);
             UserCard userCard = new UserCard();

@@ -215,7 +215,7 @@ public class ChatManager : MonoBehaviour
 			message.MessageType == GuildMessageTypes.ASK_DONATION &&
 			ClientManager.Instance.UserStat.GuildJoinAtSeconds != 0 &&
 			ClientManager.Instance.UserStat.GuildJoinAtSeconds + 
-		   donationAllowedFrequencyInHour * 3600 > ClientManager.Instance.GetUTCTime())
+		   donationAllowedFrequencyInHour * ConstantsManager.TimeConstants.SECONDS_IN_HOUR > ClientManager.Instance.GetUTCTime())
 		{
 			return;
 		}

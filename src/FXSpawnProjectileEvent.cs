@@ -180,7 +180,7 @@ public class FXSpawnProjectileEvent : FXEvent
             if (useProjectileGameData && customInfo.ProjectileTime >= 0)
             {
                 projectileType = FXProjectileTest.ProjectileType.TIME;
-                timeBasedTotalTime = (customInfo.ProjectileTime - BELNEZA.Simulation.AISystem.Instance.TotalTicks - PROJECTILE_BUFFER) * 0.033f;
+                timeBasedTotalTime = (customInfo.ProjectileTime - BELNEZA.Simulation.AISystem.Instance.TotalTicks - PROJECTILE_BUFFER) * AISystem.FRAMES_TO_SECONDS;
             }
 
             if (useTeamColor)

@@ -389,8 +389,8 @@ public class HailActor : MonoBehaviour, IAIEventListener
 
         // Seconds are turned into simulation ticks at 33 ms per tick, truncated: 0.5 s gives 500 /
         // 33 = 15 ticks.
-        var enter = (int)(config.ScaleEnterDuration * 1000 / 33f);
-        var exit = (int)(config.ScaleExitDuration * 1000 / 33f);
+        var enter = (int)(config.ScaleEnterDuration * 1000 / AISystem.MILISECONDS_PER_TICK);
+        var exit = (int)(config.ScaleExitDuration * 1000 / AISystem.MILISECONDS_PER_TICK);
         var duration = config.DurationFrames / 33;
 
         this.StartCoroutine(ScaleRoutine(config.ScaleUnitsVector, duration, enter, exit));

@@ -1254,9 +1254,9 @@ public class HailGame : MonoBehaviour, IAIEventListener, AISystem.IAISystemProfi
     {
         // The grid drawn here is 18 by 32 cells, and cells blocked by buildings are drawn in red,
         // slightly raised.
-        for (int y = 0; y < 32; y++)
+        for (int y = 0; y < AIWorld.GRID_HEIGHT; y++)
         {
-            for (int x = 0; x < 18; x++)
+            for (int x = 0; x < AIWorld.GRID_WIDTH; x++)
             {
                 Gizmos.color = Color.white;
                 Vector3 v;

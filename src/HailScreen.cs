@@ -628,7 +628,7 @@ public class HailTickManager : MonoBehaviour, BELNEZA.Simulation.IAIEventListene
         {
             case AIEvent.AIEventTypes.TICK:
                 if(TickUpdateEvents != null)
-                    TickUpdateEvents(1f / 30f);
+                    TickUpdateEvents(1f / AISystem.FRAMES_PER_SECOND);
                 break;
             default:
                 break;

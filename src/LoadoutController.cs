@@ -20,7 +20,7 @@ public class LoadoutController
 	/// Reused buffer filled by the Tray getter; callers get the same array each time, so it changes
 	/// under them on the next read.
 	/// </summary>
-	private CardData[] _tray = new CardData[4];
+	private CardData[] _tray = new CardData[HailGame.MAX_TRAY_COUNT];
 
 	public CardData[] Tray
 	{

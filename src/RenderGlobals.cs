@@ -253,9 +253,9 @@ public class RenderGlobals : MonoBehaviour
 	/// ********* Global vertex light gradient stuff ***********
 	/// </summary>
 	[System.NonSerialized]
-	public VertexLightMixer GlobalVertexLightMixer = new VertexLightMixer("GlobalVertexLightMixer", 3);
+	public VertexLightMixer GlobalVertexLightMixer = new VertexLightMixer("GlobalVertexLightMixer", (int)OverrideChannel.NUM_CHANNELS);
 	[System.NonSerialized]
-	public VertexLightMixer UIVertexLightMixer = new VertexLightMixer("UIVertexLightMixer", 3);
+	public VertexLightMixer UIVertexLightMixer = new VertexLightMixer("UIVertexLightMixer", (int)OverrideChannel.NUM_CHANNELS);
 
 	/// <summary>
 	/// The possible ways a vertex light gradient can be overriden by an external script.

@@ -102,7 +102,7 @@ namespace Hail
             float                   prevSC                  = 0.0f;
             // Same baseline as DEFAULT_FREE_CHEST_COUNT; a level only records chests when its
             // count is above the count of the row before it.
-            int                     prevFreeChests          = 2;
+            int                     prevFreeChests          = DEFAULT_FREE_CHEST_COUNT;
             float                   prevCardDiscount        = 0.0f;
             Dictionary<string, float> prevQuestItemsIncrease  = new Dictionary<string,float>();
            

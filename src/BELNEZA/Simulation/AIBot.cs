@@ -185,7 +185,7 @@ namespace BELNEZA.Simulation
                         continue;
                     }
                     // If building is in mid lane and on my side, then don't include it in evaluation
-                    if (Mathf.Abs(agent.Registers.PosX - 9000) < 5000 && 
+                    if (Mathf.Abs(agent.Registers.PosX - AIWorld.SIM_HALF_WIDTH) < 5000 && 
                         AIWorld.BeforeAllyTowers(1 - Team, agent.Registers.PosX, agent.Registers.PosY))
                     {
                         continue;
@@ -199,7 +199,7 @@ namespace BELNEZA.Simulation
                 {
                     // X of 9000 splits the lanes: below it counts as left, 9000 and above as
                     // right.
-                    if (agent.Registers.PosX < 9000)
+                    if (agent.Registers.PosX < AIWorld.SIM_HALF_WIDTH)
                     {
                         CurrentBotInfo.LeftOffensiveRating += agressiveness;
                     }
@@ -219,7 +219,7 @@ namespace BELNEZA.Simulation
                 }
                 else
                 {
-                    if (agent.Registers.PosX < 9000)
+                    if (agent.Registers.PosX < AIWorld.SIM_HALF_WIDTH)
                     {
                         CurrentBotInfo.LeftDefensiveRating += agressiveness;
                     }
@@ -534,10 +534,10 @@ namespace BELNEZA.Simulation
             {
                 // invokeQuery cards go near mid X, leaning up to 2249 toward the target's lane,
                 // with Y drawn from zone 1 to the top of zone 2.
-                posX = 9000;
+                posX = AIWorld.SIM_HALF_WIDTH;
                 if (target != null)
                 {
-                    if (target.PosX < 9000)
+                    if (target.PosX < AIWorld.SIM_HALF_WIDTH)
                     {
                         posX -= AISystem.Instance.SeededRand.Next(2250);
                     }
@@ -592,7 +592,7 @@ namespace BELNEZA.Simulation
                 var killHealthUnit = PickWeakest(CurrentBotInfo.EnemyUnits);
                 if (killHealthUnit != null)
                 {
-                    if (killHealthUnit.PosX < 9000)
+                    if (killHealthUnit.PosX < AIWorld.SIM_HALF_WIDTH)
                     {
                         posX = AIWorld.GetClosestCenterLaneXOffset (0);
                     }

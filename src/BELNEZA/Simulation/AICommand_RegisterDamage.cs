@@ -280,7 +280,7 @@ namespace BELNEZA.Simulation
             {
                 int teamSlot = AISystem.SlotToTeam(reg.Slot);
                 // Waves measure from the team's back edge in Y, 0 or 32000, to the target.
-                reg.TargetDistance = AIMath.GridDistance(target.PosX, teamSlot == (int)AIAgent.TeamSlot.SLOT_0 ? 0 : 32000, 0, target.PosX, target.PosY, 0);
+                reg.TargetDistance = AIMath.GridDistance(target.PosX, teamSlot == (int)AIAgent.TeamSlot.SLOT_0 ? 0 : AIWorld.SIM_HEIGHT, 0, target.PosX, target.PosY, 0);
                 _t = AIMath.GetDistanceProjectileDelay(reg.TargetDistance, reg.Data.ProjectileSpeed);
             }
             else if(reg.Data.SpawnFromBase == 1)

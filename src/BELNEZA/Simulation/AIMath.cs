@@ -156,9 +156,9 @@ namespace BELNEZA.Simulation
 			// A tick is 33 ms, and a remainder counts only past half a tick. 49 ms gives 1 tick
 			// and 50 ms gives 2. 16 ms gives 0 and 17 ms gives 1.
 			if (miliseconds == 0) return 0;
-			int rem = miliseconds / 33;
-			int mil = miliseconds % 33;
-			return rem + ((mil * 2) > 33 ? 1 : 0);
+			int rem = miliseconds / AISystem.MILISECONDS_PER_TICK;
+			int mil = miliseconds % AISystem.MILISECONDS_PER_TICK;
+			return rem + ((mil * 2) > AISystem.MILISECONDS_PER_TICK ? 1 : 0);
 		}
 
 		public static int DistanceSquared(IntVector2 sourcePos, IntVector2 targetPos, IntVector2 targetSize) {

@@ -137,7 +137,7 @@ namespace BELNEZA.Simulation
 				case "SET_SUB":
 					// The second argument is fixed at 33, the same unit the WAIT conversion
 					// divides by.
-					list.Add(new AICommand_SetSubroutine(parameter, 33));
+					list.Add(new AICommand_SetSubroutine(parameter, AISystem.MILISECONDS_PER_TICK));
 					break;
 				case "REG_DAMAGE":
 					list.Add(new AICommand_RegisterDamage());

@@ -562,7 +562,7 @@ namespace BELNEZA.Simulation
 			if (config.DistanceYOnly)
 			{
 				config.PosX = PosX;
-				config.PosY = config.Team == 0 ? 0 : 32000;
+				config.PosY = config.Team == 0 ? 0 : AIWorld.SIM_HEIGHT;
 			}
 			int kbX, kbY;
 			AIMath.GetKnockbackComponents (config.PosX, config.PosY, this.PosX, this.PosY, config.Force, out kbX, out kbY);

@@ -268,7 +268,7 @@ namespace BELNEZA.Simulation
 
         public string AILoggerAgentID = string.Empty;
 
-        private double _tickRate = 1.0 / 30.0;
+        private double _tickRate = 1.0 / FRAMES_PER_SECOND;
 
         public const string CONSTANT_SPECIAL_COOLDOWN = "battle_special_cooldown_objective";
 
@@ -1953,12 +1953,12 @@ namespace BELNEZA.Simulation
 
         public static int GetInverseX(int x)
         {
-            return 18000 - x;
+            return AIWorld.SIM_WIDTH - x;
         }
 
         public static int GetInverseY(int y)
         {
-            return 32000 - y;
+            return AIWorld.SIM_HEIGHT - y;
         }
 
         /// <summary>
@@ -2429,7 +2429,7 @@ namespace BELNEZA.Simulation
 
             bool left = true;
 
-            if (reg.PosX > 9000)
+            if (reg.PosX > AIWorld.SIM_HALF_WIDTH)
             {
                 left = false;
             }
@@ -2467,7 +2467,7 @@ namespace BELNEZA.Simulation
             }
 
             AIAgent ret = same;
-            bool passedFirstTower = AIWorld.BeforeEnemyTowers(team, reg.PosX, reg.PosY) && !AIWorld.InDefensiveEnd(team, reg.PosX, reg.PosY) && Math.Abs(reg.PosX - 9000) < 2000;
+            bool passedFirstTower = AIWorld.BeforeEnemyTowers(team, reg.PosX, reg.PosY) && !AIWorld.InDefensiveEnd(team, reg.PosX, reg.PosY) && Math.Abs(reg.PosX - AIWorld.SIM_HALF_WIDTH) < 2000;
 
             if (priorityLeft)
             {
@@ -2766,8 +2766,8 @@ namespace BELNEZA.Simulation
         public KDTreeBoundingBox KDTreeGetMaxBoundingBox()
         {
             // set game board dimensions
-            int sizeX = 18000;
-            int sizeY = 32000;
+            int sizeX = AIWorld.SIM_WIDTH;
+            int sizeY = AIWorld.SIM_HEIGHT;
 
             _maxBoundingBox = KDTreeBoundingBox.GetKDTreeBoundingBox(0, sizeX, 0, sizeY);
             return _maxBoundingBox;

@@ -53,11 +53,11 @@ namespace BELNEZA.Simulation
                 switch (objectiveIndex)
                 {
                     case 4:
-                        return AISystem.Instance.GetLayout(model.Layout, 9000, 3000, slot);
+                        return AISystem.Instance.GetLayout(model.Layout, AIWorld.SIM_HALF_WIDTH, AIWorld.SIM_KING_TOWER_POSITION_Y, slot);
                     case 1:
-                        return AISystem.Instance.GetLayout(model.Layout, 14500, 6500, slot);
+                        return AISystem.Instance.GetLayout(model.Layout, AIWorld.SIM_TOWER_B_X, AIWorld.SIM_TOWER_TEAM0_Y, slot);
                     case 2:
-                        return AISystem.Instance.GetLayout(model.Layout, 3500, 6500, slot);
+                        return AISystem.Instance.GetLayout(model.Layout, AIWorld.SIM_TOWER_A_X, AIWorld.SIM_TOWER_TEAM0_Y, slot);
                 }
             }
             else
@@ -65,11 +65,11 @@ namespace BELNEZA.Simulation
                 switch (objectiveIndex)
                 {
                     case 4:
-                        return AISystem.Instance.GetLayout(model.Layout, 9000, 29000, slot);
+                        return AISystem.Instance.GetLayout(model.Layout, AIWorld.SIM_HALF_WIDTH, 29000, slot);
                     case 1:
-                        return AISystem.Instance.GetLayout(model.Layout, 3500, 25500, slot);
+                        return AISystem.Instance.GetLayout(model.Layout, AIWorld.SIM_TOWER_A_X, AIWorld.SIM_TOWER_TEAM1_Y, slot);
                     case 2:
-                        return AISystem.Instance.GetLayout(model.Layout, 14500, 25500, slot);
+                        return AISystem.Instance.GetLayout(model.Layout, AIWorld.SIM_TOWER_B_X, AIWorld.SIM_TOWER_TEAM1_Y, slot);
                 }
             }
 

@@ -46,7 +46,7 @@ namespace Hail.UI
             {
                 // TokenRefresh is in hours; the full unlock time in seconds is the denominator of
                 // the scaling.
-                int baseUnlockTime = (int)((chest.Product.TokenRefresh) * 3600);
+                int baseUnlockTime = (int)((chest.Product.TokenRefresh) * Constants.TimeConstants.SECONDS_IN_HOUR);
                 // Countdown is an absolute UTC end time in seconds, so subtracting the server time
                 // gives the seconds still left.
                 TimeSpan timeLeft = TimeSpan.FromSeconds(chest.Countdown - ClientManager.Instance.GetUTCTime());

@@ -185,7 +185,7 @@ namespace Hail.UI
                     _UnlockTimeGroup.TimerHeader.text = LocalizationProvider.Localize("ID_2_2_UNLOCKTIME");
                     // TokenRefresh is in hours; it is turned into seconds to show the full unlock
                     // duration.
-                    TimeSpan time = TimeSpan.FromSeconds(_chestConfig.Product.TokenRefresh * 3600);
+                    TimeSpan time = TimeSpan.FromSeconds(_chestConfig.Product.TokenRefresh * Constants.TimeConstants.SECONDS_IN_HOUR);
                     _UnlockTimeGroup.TimerWidget.TimeLabel.text = time.GetFormattedTime(2);
                     SetButtonText(_BuyButton, LocalizationProvider.Localize("ID_2_2_START_UNLOCK"), string.Empty, MaterialPresetAnimation.MaterialStyles.IDLE);
                     if (_BuyButton != null)

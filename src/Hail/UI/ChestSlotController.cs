@@ -169,7 +169,7 @@ namespace Hail.UI
 					}
 
 					// TokenRefresh is in hours; 2 becomes a 7200-second span.
-					TimeSpan span = TimeSpan.FromSeconds(_config.Product.TokenRefresh * 3600);
+					TimeSpan span = TimeSpan.FromSeconds(_config.Product.TokenRefresh * Constants.TimeConstants.SECONDS_IN_HOUR);
 					LockedState.TimeText.text = span.GetFormattedTime(2);
 					break;
 				case SlotState.OPENING:
@@ -229,7 +229,7 @@ namespace Hail.UI
 
 			// Progress is the elapsed share of the full unlock time: 7200 seconds total with 1800
 			// left gives 0.75.
-			int duration = (int)(_config.Product.TokenRefresh * 3600);
+			int duration = (int)(_config.Product.TokenRefresh * Constants.TimeConstants.SECONDS_IN_HOUR);
 			int timeLeft = (int)UnlockingState.TimeWidget.TimeLeft.TotalSeconds;
 
 			UnlockingState.ProgressBar.Set(1 - (timeLeft / (float)duration));
