@@ -238,13 +238,8 @@ public class HailPVPService
 
 		
 		// The timer fires off the main thread, so the check and the callback are queued onto the
-		// main thread. The delay is in milliseconds, so 30 seconds becomes 30000.
-		if (_matchRequestTimer != null)
-		{
-			_matchRequestTimer.Dispose();
-			_matchRequestTimer = null;
-		}
-
+		// main thread. The delay is in milliseconds, so 30 seconds becomes 30000. An earlier wait's
+		// timer was disposed by ListenToMessages, through StopListening.
 		_matchRequestTimer = EasyTimer.SetTimeout(()=>{
 			
 			MainThreadManager.Instance.QueueEvent(() => {
