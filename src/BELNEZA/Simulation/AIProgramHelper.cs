@@ -280,12 +280,12 @@ namespace BELNEZA.Simulation
 
         private static void BuildGroup_SpawnDamage(AIRegisters reg, List<AICommandBase> commands)
         {
-            // Same layout as the death damage group, using event 22 and the SpawnDamage value as
+            // Same layout as the death damage group, using event 22 and the spawn damage diameter as
             // the range.
             int count = commands.Count;
             commands.Add(new AICommand_Target());
             commands.Add(new AICommand_Event(22));
-            commands.Add(new AICommand_IsInRange(reg.Data.SpawnDamage));
+            commands.Add(new AICommand_IsInRange(reg.Data.SpawnDamageDiameter));
             commands.Add(new AICommand_GotoZ(5, count));
             commands.Add(new AICommand_RegisterDamage());
         }
