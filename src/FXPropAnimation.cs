@@ -28,6 +28,12 @@ public class FXPropAnimation : MonoBehaviour {
                 Debug.LogError("Not a prop! No FXProp");
                 GameObject.Destroy(this.gameObject);
             }
+            else if (string.IsNullOrEmpty(propInfo.propId))
+            {
+                // A prop registered without an id is kept in the manager's no-id list instead.
+                FXPropManager.Instance.NoIdPropList.Remove(propInfo);
+                GameObject.Destroy(this.gameObject);
+            }
             else
             {
                 // Removal goes through the manager so that its id entry is dropped together with
