@@ -54,12 +54,10 @@ namespace Hail.UI
             if (_TextValidator != null)
             {
                 _TextValidator.Init(textValidatorConfig);
-                // TextValueChanged uses _TextValidator without a null check, so a popup with no
-                // validator assigned reaches a null reference at the call below.
                 _TextInputField.RegisterOnValueChanged(TextValueChanged);
+                // TextValueChanged uses the validator, so it runs only when there is one.
+                TextValueChanged();
             }
-
-            TextValueChanged();
         }
 
         private void TextValueChanged()
@@ -161,7 +159,7 @@ namespace Hail.UI
 
         private bool IsValid()
         {
-            return _TextValidator.IsValid();
+            return _TextValidator == null || _TextValidator.IsValid();
         }
 
         private bool TextEmpty()

@@ -73,10 +73,10 @@ namespace Hail.UI
 			{
 				_TextValidator.Init(validateConfig);
 				_UsernameInputField.RegisterOnValueChanged(TextValueChanged);
+				// Runs once by hand so the confirm button state matches the prefilled text before
+				// any edit.
+				TextValueChanged();
 			}
-			// Runs once by hand so the confirm button state matches the prefilled text before any
-			// edit.
-			TextValueChanged();
 		}
 
 		private void TextValueChanged()
@@ -209,7 +209,7 @@ namespace Hail.UI
 
 		private bool IsValid()
 		{
-			return _TextValidator.IsValid();
+			return _TextValidator == null || _TextValidator.IsValid();
 		}
 
 		private bool UsernameEmpty()
