@@ -174,10 +174,14 @@ namespace Hail.UI
 		{
 			if (RadialTimer != null) {
 					RadialTimer.gameObject.SetActive(true);
+					// Moved to the battle canvas so it outlives this indicator, which is destroyed
+					// just after.
+					WindowsManager.AddToCanvas(RadialTimer.gameObject, UILayer.BATTLE);
+					RadialTimer.transform.position = worldPos;
 					RadialTimer.ShowSpawn(duration / 1000f, Color.white);
 			} else {
-				// With no timer attached, a standalone one is added to the battle canvas so it
-				// outlives this indicator, which is destroyed just after.
+				// With no timer attached, a standalone one is added to the battle canvas in the
+				// same way.
 				var newSpawnTimer = UIPrefabsManager.Load<SpawnIndicatorController>("Hail/1.0_Battle/Indicators/SpellTimer");
 				WindowsManager.AddToCanvas(newSpawnTimer.gameObject, UILayer.BATTLE);
 				newSpawnTimer.transform.position = worldPos;
