@@ -139,15 +139,16 @@ namespace UI
             // Stops the animation wait so the callback cannot fire a second time from it.
             StopAllCoroutines();
 
+            // Cleared before the callback, so a callout that the callback opens does not stomp
+            // this one again.
+            _currentCallout = null;
+
             if (_onComplete != null)
             {
                 _onComplete();
             }
 
             Hail.UI.WindowsManager.RemoveFromCanvas(gameObject);
-
-            // Clears the shared slot even if another callout has since taken it.
-            _currentCallout = null;
         }
     }
 }
