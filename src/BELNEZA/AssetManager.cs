@@ -231,11 +231,10 @@ public class AssetManager : MonoBehaviour
     
     public void LoadBundle(string bundle, System.Action<string> cb=null)
     {
-        // The result from the load is discarded and callers always receive an empty string, even
-        // after an error.
+        // The load's result is passed on: "error" on a failure, an empty string otherwise.
         StartCoroutine(LoadBundleAsync(bundle, (s)=>{
             if (cb != null)
-                cb(string.Empty);
+                cb(s);
         }));
     }
 
@@ -460,6 +459,8 @@ public class AssetManager : MonoBehaviour
         if (!useBundles)
             return;
 
+        // Bundles are kept under their lower-case names, as LoadBundleAsync stores them.
+        bundleId = bundleId.ToLower();
         Action<string> start = (err) => {
            
             if(!string.IsNullOrEmpty(err))
