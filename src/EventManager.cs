@@ -20,10 +20,11 @@ public class EventManager : MonoBehaviour
 
     public void ListEvents(Action<List<EventInfo>> callback)
     {
-        // On error the callback is never called, and _events keeps its previous value.
+        // On error the callback gets null, and _events keeps its previous value.
         ClientManager.Instance.EventService.ListEvents((err, events) => {
             if (err != null)
             {
+                callback(null);
                 return;
             }
 
