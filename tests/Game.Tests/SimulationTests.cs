@@ -108,5 +108,16 @@ namespace Game.Tests
             Assert.True(spawned.Single(a => a.Registers.Slot == 1).Registers.PosY >= AIWorld.SIM_HEIGHT - 14000);
             ai.CleanUp();
         }
+
+        [Fact]
+        public void AnExtraTargetCountsAsInTheDamageFieldOfViewByTheAngleFromTheMainTarget()
+        {
+            var hit = new AICommand_RegisterDamage();
+            var source = new AIRegisters { PosX = 9000, PosY = 10000, Data = new AgentData { DamageFieldOfView = 60 } };
+            var main = new AIRegisters { PosX = 9000, PosY = 12000 };
+            // 30 degrees off the main target's direction, then 90.
+            Assert.True(hit.InFOV(source, main, new AIRegisters { PosX = 10000, PosY = 11732 }));
+            Assert.False(hit.InFOV(source, main, new AIRegisters { PosX = 11000, PosY = 10000 }));
+        }
     }
 }

@@ -96,8 +96,8 @@ namespace BELNEZA.Simulation
                 //second one is closest valid in range target
                 if (reg.Data.DamageFieldOfView == 0)
                 {
-                    // The same closest query runs each pass, so this can add at most one distinct
-                    // extra target.
+                    // The closest query skips agents already in MultiTargetIDs, so each pass can
+                    // add the next closest one.
                     for (int i = 0; i < reg.Data.TargetCount - 1; i++)
                     {
                         string ID_0;
@@ -367,8 +367,8 @@ namespace BELNEZA.Simulation
         }
 
         /// <summary>
-        /// Compares the dot of the unit directions with PI*degrees/180 in radians rather than a
-        /// cosine; an overlapping position normalises a zero vector.
+        /// Compares the dot of the unit directions with the cosine of the field of view; an
+        /// overlapping position normalises a zero vector.
         /// </summary>
         public bool InFOV(AIRegisters source, AIRegisters mainTarget, AIRegisters check)
         {
@@ -382,7 +382,7 @@ namespace BELNEZA.Simulation
             checkDir.Normalize();
 
             FInt dot = FIntVector2.Dot(checkDir, mainDir);
-            FInt fov = FPoint.PI * (FInt)source.Data.DamageFieldOfView / (FInt)180;
+            FInt fov = FInt.Create(Math.Cos(Math.PI * source.Data.DamageFieldOfView / 180));
             return dot.RawValue >= (fov).RawValue;
         }
     }
