@@ -24,6 +24,7 @@ public class ECActionSet : FXMessageListener
 		public bool HasDependency;
 		public bool CleanUpOnLoad;
 		private bool _markedForClean;
+		private bool _triggered;
 		public List<DependencyInfo> Dependencies = new List<DependencyInfo>();
 
 		[Serializable]
@@ -73,6 +74,7 @@ public class ECActionSet : FXMessageListener
 		{
 			if(!CheckDependency())
 				return;
+			_triggered = true;
 
 			FX fx = FXManager.Instance.LoadFX(EC.name, ECTarget, BELNEZA.AssetManager.AssetStorage.TEMPORARY, true);
 			if(fx == null)
@@ -98,13 +100,19 @@ public class ECActionSet : FXMessageListener
 			for(int i = 0; i < Dependencies.Count; i++)
 			{
 				DependencyInfo dependency = Dependencies[i];
+				// An empty entry asks for nothing.
 				if(dependency == null)
+				{
+					count++;
 					continue;
+				}
 				foreach(ECAction pooled in ECPool)
 				{
 					if(pooled == null)
 						continue;
 					if(pooled.UniqueID != dependency.DependencyID)
+						continue;
+					if(pooled._triggered != (dependency.DependencyRequirement == DependencyReqs.TRIGGERED))
 						continue;
 					count++;
 					break;
