@@ -60,12 +60,12 @@ namespace Hail.UI {
 
     /// <summary>
     /// The whole mana plus the fraction earned toward the next point. With 60 ticks per mana and 15
-    /// ticks remaining, mana 4 gives 4.75. The next target is capped at 10, not at MAX_MANA.
+    /// ticks remaining, mana 4 gives 4.75. The next target is capped at MAX_MANA.
     /// </summary>
     public float currentMana {
       get {
         var ticksUntilEnoughEnergy = AISystem.Instance.GetTicksUntilEnoughEnergy(AISystem.TeamToSlot((int)_owner), 
-            _currentMana < 10 ? _currentMana + 1 : 10);
+            _currentMana < BattleHudManaBarController.MAX_MANA ? _currentMana + 1 : BattleHudManaBarController.MAX_MANA);
         if(ticksUntilEnoughEnergy == _ticksPerMana){
           return _currentMana + 1f;
         }else{
@@ -144,7 +144,7 @@ namespace Hail.UI {
         // Same ticks-to-fraction formula as currentMana, smoothed with the same 0.25 easing on
         // rises above MAX_DELTA.
         var ticksUntilEnoughEnergy = AISystem.Instance.GetTicksUntilEnoughEnergy(AISystem.TeamToSlot((int)_owner), 
-            manaCount < 10 ? manaCount + 1 : 10);
+            manaCount < BattleHudManaBarController.MAX_MANA ? manaCount + 1 : BattleHudManaBarController.MAX_MANA);
 
         var t = Mathf.Clamp((_ticksPerMana - ticksUntilEnoughEnergy) / _ticksPerMana, 0.0f, 1.0f);
 
