@@ -85,7 +85,7 @@ public class BootScript : MonoBehaviour {
         DownloadObbOriginal downloader = FindObjectOfType<DownloadObbOriginal>();
         int wifiResult = PlayerPrefs.GetInt("WifiOk", 0);
 
-        // "WifiOk" is set once the permission step has run, so a returning player goes straight to
+        // "WifiOk" is set once the permission is granted, so a returning player goes straight to
         // mounting without the fade-in and popups.
         if(wifiResult == 1) {
             downloader.BeginOBBMount();
@@ -145,6 +145,7 @@ public class BootScript : MonoBehaviour {
 
     void OnPermissionResult(bool result) {
         if(result) {
+            PlayerPrefs.SetInt("WifiOk",1);
             UpdatePermissionFlow(true);
         } 
         else {
@@ -185,10 +186,8 @@ public class BootScript : MonoBehaviour {
             popupMediaRequired.SetActive(false);
             break;
             case PermissionFlow.STORAGE_PERMISSION:
+            // The flag is written by OnPermissionResult once the request is granted.
             PermissionGranter.GrantPermission(PermissionGranter.AndroidPermission.WRITE_EXTERNAL_STORAGE);
-            // The flag is written as soon as the request is made, before the result arrives
-            // through OnPermissionResult.
-            PlayerPrefs.SetInt("WifiOk",1);
             break;
             case PermissionFlow.SHOW_WIFI:
             popupMediaRequired.SetActive(false);

@@ -60,6 +60,12 @@ namespace Game.Tests
             Assert.False(boot.popupPermissions.activeInHierarchy);
             Assert.Equal(1, PlayerPrefs.GetInt("denied_google_twice"));
             Assert.Null(MainObb());
+
+            // The next launch, still denied, asks again at once instead of mounting without storage access.
+            PlayerPrefs.Save();
+            boot = GameHost.StartBoot(dir => PermissionGranter.DenyRequests = true, System.Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+            GameHost.RunUntil(() => boot.popupMediaRequired.activeInHierarchy);
+            Assert.Null(MainObb());
         }
     }
 }
