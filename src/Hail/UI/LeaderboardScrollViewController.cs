@@ -168,6 +168,12 @@ namespace Hail.UI
         /// </summary>
         public void SetMode(LeaderboardController.LeaderboardMode mode, bool global, LeaderboardType leaderboardType)
         {
+            if (_leaderboardType != leaderboardType)
+            {
+                // The cached global lists are of the other leaderboard type.
+                _shouldCallGetUsers = true;
+                _shouldCallGetGuilds = true;
+            }
             _leaderboardType = leaderboardType;
             _currentMode = mode;
             _global = global;
